@@ -1,0 +1,133 @@
+using System;
+using System.Xml;
+using System.Collections.Generic;
+using ProcessorLib;
+
+namespace ArcDoc
+{
+    public class Measurements : BaseMeasurements
+    {
+        int version = CUR_VERSION;
+
+        public Measurements() : base() { }
+
+        public virtual void ReadXml(XmlReader reader, Processor proc)
+        {
+            int startDepth = reader.Depth;
+
+            int v = Helper.ReadAttributeInt(reader, "Version");
+            version = v;
+            if (v > CUR_VERSION)
+                throw new XmlException("Unrecognized file version");
+
+            // The current time is used when the attribute is missing, unparsable or parses to the
+            // default DateTime.
+            DateTime t = DateTime.Now;
+            string tr = null;
+            if (Helper.TryReadAttributeString(reader, "MeasurementDate", ref tr))
+            {
+                DateTime.TryParse(tr, out t);
+                if (t == new DateTime())
+                    t = DateTime.Now;
+                else
+                    t.ToLocalTime();
+            }
+
+            measurementDate = t;
+
+            reader.ReadStartElement();
+
+            // Built separately and assigned only after the whole element is read, so a thrown
+            // exception leaves the previous measurements in place.
+            Dictionary<MeasurementInfo, MeasurementCurve> results = new Dictionary<MeasurementInfo, MeasurementCurve>();
+            if (reader.NodeType == XmlNodeType.Element) do
+            {
+                // Stops once the reader has left this element's subtree.
+                if (startDepth > reader.Depth)
+                    break;
+                if (reader.Name.Equals("Original"))
+                {
+                    MeasurementInfo i = proc.ReadXmlMeasurementInfo(reader);
+                    reader.ReadStartElement();
+                    MeasurementCurve c = new MeasurementCurve();
+                    Helper.ReadXml(c, reader);
+                    reader.ReadEndElement();
+                    results.Add(i, c);
+                }
+                else if (reader.Name.Equals("LevelTrim"))
+                {
+                    int innerStartDepth = reader.Depth;
+
+                    Profile p = proc.ReadXmlProfile(reader);
+                    Speaker s = proc.ReadXmlSpeaker(reader);
+
+                    double dummyRelLevel;
+                    // Levels in files of version 2 or lower are read with the V1 number format;
+                    // CUR_VERSION is 2, so the other branch is not reached while reading.
+                    if (version <= 2)
+                        dummyRelLevel = Helper.ReadAttributeDoubleV1(reader, "Val");
+                    else
+                        dummyRelLevel = Helper.ReadAttributeDouble(reader, "Val");
+
+                    reader.ReadStartElement();
+
+                    // Self-closing elements have no end tag, so ReadEndElement runs only when the
+                    // end tag belongs to this element.
+                    if (reader.NodeType == XmlNodeType.EndElement && innerStartDepth <= reader.Depth)
+                        reader.ReadEndElement();
+
+                    // Uses the creating indexer setter, so a duplicate entry overwrites instead of
+                    // throwing.
+                    this[p, s] = dummyRelLevel;
+                }
+                else if (reader.Name.Equals("RefLevel"))
+                {
+                    int innerStartDepth = reader.Depth;
+
+                    Profile p = proc.ReadXmlProfile(reader);
+                    double dummyLevel;
+                    if (version <= 2)
+                        dummyLevel = Helper.ReadAttributeDoubleV1(reader, "Val");
+                    else
+                        dummyLevel = Helper.ReadAttributeDouble(reader, "Val");
+
+                    reader.ReadStartElement();
+
+                    if (reader.NodeType == XmlNodeType.EndElement && innerStartDepth <= reader.Depth)
+                        reader.ReadEndElement();
+                    set_RefLevel(p, dummyLevel);
+                }
+                else if (reader.Name.Equals("RefLevelOffset"))
+                {
+                    int innerStartDepth = reader.Depth;
+
+                    Profile p = proc.ReadXmlProfile(reader);
+                    double dummyLevelOffset;
+                    if (version <= 2)
+                        dummyLevelOffset = Helper.ReadAttributeDoubleV1(reader, "Val");
+                    else
+                        dummyLevelOffset = Helper.ReadAttributeDouble(reader, "Val");
+
+                    reader.ReadStartElement();
+
+                    if (reader.NodeType == XmlNodeType.EndElement && innerStartDepth <= reader.Depth)
+                        reader.ReadEndElement();
+                    set_RefLevelOffset(p, dummyLevelOffset);
+                }
+                else if (reader.Name.Equals("Context"))
+                {
+                    Context = proc.ReadXmlMeasurementContext(reader);
+                }
+                else
+                    throw new XmlException("Unexpected element: " + reader.Name);
+            } while (reader.NodeType == XmlNodeType.Element);
+            // Assumes the loop ended on this element's end tag; an empty element would fail here.
+            reader.ReadEndElement();
+
+            originalSpeakerMeasurements = results;
+        }
+
+
+        private static int CUR_VERSION = 2;
+    }
+}

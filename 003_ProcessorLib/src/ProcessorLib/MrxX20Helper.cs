@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace ProcessorLib
+{
+    class MrxX20Helper
+    {
+	    /// <summary>
+	    /// hasSubs is found in a first pass because the full-range choice for every combination,
+	    /// including ones listed before the sub, depends on it.
+	    /// </summary>
+	    public static TargetCustomizationInfo MakeDefaultCustomizationInfo(List<SpeakerCombination> spkrs, string name, [MarshalAs(UnmanagedType.U1)] bool is_soundbar)
+	    {
+		    TargetCustomizationInfo customizationInfo = new TargetCustomizationInfo();
+		    bool hasSubs = false;
+		    foreach (SpeakerCombination current in spkrs)
+		    {
+			    if (current.IsSub)
+			    {
+				    hasSubs = true;
+			    }
+		    }
+		    // Fixed defaults: a room gain of 4.0 and an EQ upper limit of 5000.
+		    customizationInfo.RoomGain = 4.0;
+		    customizationInfo.MaxEqFs = 5000u;
+		    customizationInfo.Name = name;
+		    foreach (SpeakerCombination current in spkrs)
+		    {
+			    // The default crossover is 80 for a soundbar and 120 otherwise.
+			    customizationInfo.set_Crossover(current, (is_soundbar ? 80u : 120u));
+			    if (current.IsSub)
+			    {
+				    SubInfo info = MrxX20Helper.GetDefaultSubInfo();
+				    customizationInfo.set_SubInfo(current, info);
+			    }
+			    else
+			    {
+				    SpkrInfo info2 = MrxX20Helper.GetDefaultSpkrInfo();
+				    customizationInfo[current] = info2;
+			    }
+			    if (is_soundbar)
+			    {
+				    // On a soundbar, every combination is full range exactly when there are no
+				    // subs.
+				    byte b = (byte)(hasSubs ? 0 : 1);
+				    customizationInfo.set_IsFullRange(current, b != 0);
+			    }
+			    else
+			    {
+				    // ReferenceEquals matches only the shared Fronts instance itself, not an equal
+				    // copy. Outside a soundbar, only the fronts can be full range, and only when
+				    // there are no subs.
+				    byte b = (byte)(ReferenceEquals(current, BasicSpeakerCombination.Fronts) && !hasSubs ? 1 : 0);
+				    customizationInfo.set_IsFullRange(current, b != 0);
+			    }
+		    }
+		    return customizationInfo;
+	    }
+
+	    public static SubInfo GetDefaultSubInfo()
+	    {
+		    return new SubInfo
+		    {
+			    Order = SubInfo.ORDER.O_2ND,
+			    HpFreq = 20u,
+			    MinSubEqFreq = 20u
+		    };
+	    }
+
+	    public static SpkrInfo GetDefaultSpkrInfo()
+	    {
+		    return new SpkrInfo
+		    {
+			    Q = 30.0,
+			    hpOrder = SpkrInfo.ORDER.AUTO
+		    };
+	    }
+    }
+}

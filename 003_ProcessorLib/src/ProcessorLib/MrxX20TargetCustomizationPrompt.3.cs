@@ -1,0 +1,625 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.ExceptionServices;
+using System.Windows.Forms;
+
+namespace ProcessorLib
+{
+    internal partial class MrxX20TargetCustomizationPrompt : Form
+    {
+
+        private static Profile config1 = BasicProfile.Config1, config2 = BasicProfile.Config2, config3 = BasicProfile.Config3, config4 = BasicProfile.Config4;
+
+        private static SpeakerCombination
+          fronts = BasicSpeakerCombination.Fronts,
+          centers = BasicSpeakerCombination.Center,
+          surrounds = BasicSpeakerCombination.Surrounds,
+          backs = BasicSpeakerCombination.Backs,
+          heights1 = BasicSpeakerCombination.Heights1,
+          heights2 = BasicSpeakerCombination.Heights2;
+
+        private static Speaker frontLeft = BasicSpeaker.FrontLeft, frontRight = BasicSpeaker.FrontRight, center = BasicSpeaker.Center,
+          surroundLeft = BasicSpeaker.SurroundLeft, surroundRight = BasicSpeaker.SurroundRight, backLeft = BasicSpeaker.BackLeft, backRight = BasicSpeaker.BackRight,
+          height1Left = BasicSpeaker.Height1Left, height1Right = BasicSpeaker.Height1Right, height2Left = BasicSpeaker.Height2Left, height2Right = BasicSpeaker.Height2Right;
+
+        /// <summary>
+        /// Groups the controls for one subwoofer's high-pass frequency, high-pass order and minimum
+        /// EQ frequency so handlers can reach them through a single lookup.
+        /// </summary>
+        private class SubComboInfo
+        {
+
+            public SubComboInfo(Label mainlabel, Label hplabel, Label minEqLabel, NumericUpDown hpOrderFreq, ComboBox hpOrderCombo, NumericUpDown minEqFreq, HpStrings hpStrings)
+            {
+                this.mainlabel = mainlabel;
+                this.hplabel = hplabel;
+                this.minEqLabel = minEqLabel;
+                this.hpOrderFreq = hpOrderFreq;
+                this.hpOrderCombo = hpOrderCombo;
+                this.minEqFreq = minEqFreq;
+                this.hpStrings = hpStrings;
+            }
+
+            public Label mainlabel;
+            public Label hplabel;
+            public Label minEqLabel;
+            public NumericUpDown hpOrderFreq;
+            public ComboBox hpOrderCombo;
+            public NumericUpDown minEqFreq;
+            public HpStrings hpStrings;
+        }
+
+
+        /// <summary>
+        /// Binds a speaker crossover combo box to two value lists, a normal one and an extended one
+        /// used when the speaker is full range, plus an optional high-pass order combo.
+        /// </summary>
+        private class SpkrComboInfo
+        {
+
+            public DropData Data
+            {
+                get
+                {
+                    return isFullRange ? dropDataExtended : dropData;
+                }
+            }
+
+
+            public ValueType Default
+            {
+                get
+                {
+                    return isFullRange ? defaultDropDataExtended : defaultDropData;
+                }
+            }
+
+
+            /// <summary>
+            /// Refills the combo from the active list and reselects prefValue when that list holds
+            /// it; otherwise the default entry's index is used, so a value missing from the new
+            /// list falls back instead of leaving no selection.
+            /// </summary>
+            public void updateComboValues(uint prefValue)
+            {
+                int index = -1;
+                combo.Items.Clear();
+                foreach (ValueType value in Data.Data())
+                {
+                    combo.Items.Add(value);
+                    // Entries are stored boxed as ValueType, so each one is unboxed to compare its
+                    // value.
+                    if (((DropData.Entry)value).value == prefValue)
+                        index = combo.Items.Count - 1;
+                }
+                if (index == -1)
+                    index = ((DropData.Entry)Default).index;
+                combo.SelectedIndex = index;
+                // The order combo is only shown for full-range speakers; some speakers have no
+                // order combo, so it may be null.
+                if (order != null)
+                    order.Visible = isFullRange;
+            }
+
+
+            public ValueType FindByValue(SpkrInfo.ORDER value)
+            {
+                return orderData.FindByValueT(value);
+            }
+
+
+            /// <summary>
+            /// The lookup uses whichever list is active, so the same frequency can be found in one
+            /// mode and missing in the other.
+            /// </summary>
+            public ValueType FindByValue(uint value)
+            {
+                return isFullRange ? dropDataExtended.FindByValueT(value) : dropData.FindByValueT(value);
+            }
+
+
+            /// <summary>
+            /// Reads the current selection before flipping the flag, because GetSelectedValue
+            /// indexes into the active list and would read the wrong list after the switch.
+            /// </summary>
+            public void UpdateFullRange(bool newFr)
+            {
+                if (isFullRange != newFr)
+                {
+                    uint prefValue = GetSelectedValue();
+                    isFullRange = newFr;
+                    updateComboValues(prefValue);
+                }
+            }
+
+
+            public uint GetSelectedValue()
+            {
+                int index = combo.SelectedIndex;
+                return Data.ValueFromIndex(index);
+            }
+
+
+            /// <summary>
+            /// Throws for speakers set up without an order combo or order list, so callers must
+            /// only ask where both exist.
+            /// </summary>
+            public SpkrInfo.ORDER GetHpOrder()
+            {
+                if (order != null && orderData != null)
+                    return orderData.ValueFromIndex(order.SelectedIndex);
+                else
+                    throw new ArgumentException("Can't get high pass order when order and orderData are null");
+            }
+
+
+            public DropData dropData;
+            public ValueType defaultDropData;
+            public DropData dropDataExtended;
+            public ValueType defaultDropDataExtended;
+            public Label label;
+            public ComboBox combo;
+            public CheckBox check;
+            public bool isFullRange;
+            public ComboBox order;
+            public DataOrder orderData;
+        }
+
+
+        /// <summary>
+        /// Maps each speaker to its level text box and label; a null speaker stands for the
+        /// calibration level box and label.
+        /// </summary>
+        private struct MrxX20ProfileEnables
+        {
+            public Dictionary<Speaker, TextBox> levelBox;
+            public Dictionary<Speaker, Label> levelLabel;
+            public TextBox calLevel;
+            public Label calLevelLabel;
+
+            //Add values for speakers
+            public void Add(Speaker s, TextBox t, Label l)
+            {
+                // A null speaker hides its controls instead of registering them.
+                if (s != null)
+                {
+                    Add(s, t);
+                    Add(s, l);
+                }
+                else
+                {
+                    t.Visible = false;
+                    l.Visible = false;
+                }
+            }
+
+            public void Add(TextBox t, Label l)
+            {
+                calLevel = t;
+                calLevelLabel = l;
+            }
+            public void Add(Label l)
+            {
+                calLevelLabel = l;
+            }
+
+            public void Add(TextBox t)
+            {
+                calLevel = t;
+            }
+
+            public void Add(Speaker s, Label l)
+            {
+                if (s != null)
+                {
+                    // The dictionaries are created on first use because a struct's fields start
+                    // out null.
+                    if (levelLabel == null)
+                        levelLabel = new Dictionary<Speaker, Label>();
+                    levelLabel[s] = l;
+                    // Registering a label also sets its text to the speaker's name.
+                    l.Text = s.Name;
+                }
+                else
+                    calLevelLabel = l;
+            }
+            public void Add(Speaker s, TextBox t)
+            {
+                if (s != null)
+                {
+                    if (levelBox == null)
+                        levelBox = new Dictionary<Speaker, TextBox>();
+                    levelBox[s] = t;
+                }
+                else
+                    calLevel = t;
+            }
+
+            /// <summary>
+            /// Returns null for a speaker that was never registered, so callers must check for
+            /// null.
+            /// </summary>
+            public TextBox LevelBox(Speaker s)
+            {
+                if (s == null)
+                    return calLevel;
+                else if (levelBox != null && levelBox.ContainsKey(s))
+                    return levelBox[s];
+                else
+                    return null;
+            }
+            public Label LevelLabel(Speaker s)
+            {
+                if (s == null)
+                    return calLevelLabel;
+                else if (levelLabel != null && levelLabel.ContainsKey(s))
+                    return levelLabel[s];
+                else
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Ordered list of value and display-text pairs behind a combo box; each entry's index
+        /// matches its position in the combo.
+        /// </summary>
+        private class DropData
+        {
+
+            public struct Entry
+            {
+                public int index;
+                public uint value;
+                public string @string;
+
+                public override string ToString()
+                {
+                    return @string;
+                }
+            }
+
+
+            public void Add(uint value, string str)
+            {
+                Entry entry = new Entry();
+                // The index is the list position at insertion, which keeps it equal to the combo
+                // index when items are added in the same order.
+                entry.index = data.Count;
+                entry.value = value;
+                entry.@string = str;
+                data.Add(entry);
+            }
+
+            public ValueType FindByValueT(uint value)
+            {
+                foreach (ValueType entry in data)
+                    if (((Entry)entry).value == value)
+                        return entry;
+                // A missing value asserts in debug builds and returns null in release builds, so
+                // callers must handle null.
+                Debug.Assert(false, "Failed to find a value in the combo box");
+                return null;
+            }
+
+            public uint ValueFromIndex(int index)
+            {
+                // Throws if index is out of range, including -1 when the combo has no selection.
+                Entry entry = data[index];
+                return entry.value;
+            }
+
+            public List<Entry> Data()
+            {
+                return data;
+            }
+
+            private readonly List<Entry> data = new List<Entry>();
+        }
+
+
+        private class DataOrder
+        {
+
+            public struct Entry
+            {
+                public int index;
+                public SpkrInfo.ORDER value;
+                public string @string;
+
+                public override string ToString()
+                {
+                    return @string;
+                }
+            }
+
+
+            public void Add(SpkrInfo.ORDER value, string str)
+            {
+                Entry entry = new Entry();
+                entry.index = data.Count;
+                entry.value = value;
+                entry.@string = str;
+                data.Add(entry);
+            }
+
+            /// <summary>
+            /// Unlike the frequency lookup, a missing order returns null without asserting.
+            /// </summary>
+            public ValueType FindByValueT(SpkrInfo.ORDER value)
+            {
+                foreach (ValueType entry in data)
+                    if (((Entry)entry).value == value)
+                        return entry;
+                return null;
+            }
+
+            public SpkrInfo.ORDER ValueFromIndex(int index)
+            {
+                Entry entry = data[index];
+                return entry.value;
+            }
+
+            public List<Entry> Data()
+            {
+                return data;
+            }
+
+            private readonly List<Entry> data = new List<Entry>();
+        }
+
+
+        private class HpStrings
+        {
+
+            public struct Entry
+            {
+                public int index;
+                public SubInfo.ORDER value;
+                public string @string;
+
+                public override string ToString()
+                {
+                    return @string;
+                }
+            }
+
+
+            public void Add(SubInfo.ORDER value, string str)
+            {
+                Entry entry = new Entry();
+                entry.index = data.Count;
+                entry.value = value;
+                entry.@string = str;
+                data.Add(entry);
+            }
+
+            public SubInfo.ORDER ValueFromIndex(int index)
+            {
+                Entry entry = data[index];
+                return entry.value;
+            }
+
+            public List<Entry> Data()
+            {
+                return data;
+            }
+
+            private readonly List<Entry> data = new List<Entry>();
+        }
+
+
+        /// <summary>
+        /// Handlers ignore events while firstTimeUpdate is set, so the dialog filling its own
+        /// controls is not taken as a user edit.
+        /// </summary>
+        private void subwoofer2HighPassOrder_SelectedIndexChanged(object A_0, EventArgs A_1)
+        {
+            if (!firstTimeUpdate)
+            {
+                SubInfo.ORDER hpOrder = hpOrderSub.ValueFromIndex(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderCombo.SelectedIndex);
+                SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
+                // The profile is only written and the controls refreshed when the order really
+                // changes, which avoids rebuilding the controls on a repeated selection.
+                if (si.Order != hpOrder)
+                {
+                    curCombination[curProfileView] = GetSubwoofers2(curProfileView);
+                    // Reads the SubInfo again after switching the current combination before
+                    // changing it, then writes it back, since the value returned by get_SubInfo is
+                    // changed on a local and only stored through set_SubInfo.
+                    si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
+                    si.Order = hpOrder;
+                    custInfo[curProfileView].set_SubInfo(GetSubwoofers2(curProfileView), si);
+                    updateControls();
+                }
+            }
+        }
+
+
+        private void subwoofer2HighPassFrequency_Validated(object A_0, EventArgs A_1)
+        {
+            if (!firstTimeUpdate)
+            {
+                // uint.Parse throws on empty, negative or non-numeric text, so the control has to
+                // keep its text a valid whole number.
+                uint v = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderFreq.Text);
+                SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
+                if (si.HpFreq != v)
+                {
+                    curCombination[curProfileView] = GetSubwoofers2(curProfileView);
+                    si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
+                    si.HpFreq = v;
+                    custInfo[curProfileView].set_SubInfo(GetSubwoofers2(curProfileView), si);
+                    updateControls();
+                }
+            }
+        }
+
+        private void subwoofer2MinimumEqFrequency_Validated(object A_0, EventArgs A_1)
+        {
+            if (!firstTimeUpdate)
+            {
+                uint v = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Text);
+                SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
+                if (si.MinSubEqFreq != v)
+                {
+                    curCombination[curProfileView] = GetSubwoofers2(curProfileView);
+                    si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
+                    si.MinSubEqFreq = v;
+                    custInfo[curProfileView].set_SubInfo(GetSubwoofers2(curProfileView), si);
+                    updateControls();
+                }
+            }
+        }
+
+        private void subwoofer2Crossover_FocusEnter(object sender, EventArgs e)
+        {
+            if (!firstTimeUpdate)
+                Focus(curProfileView, GetSubwoofers2(curProfileView));
+        }
+
+        private void roomGain_Validated(object A_0, EventArgs A_1)
+        {
+            if (!firstTimeUpdate)
+            {
+                // double.Parse uses the current culture, so the decimal separator follows the
+                // user's locale.
+                double newValue = double.Parse(roomGain[curProfileView].Text);
+                if (custInfo[curProfileView].RoomGain != newValue)
+                {
+                    custInfo[curProfileView].RoomGain = newValue;
+                    updateControls();
+                }
+            }
+        }
+
+
+        private void maximumEqFrequency_Validated(object A_0, EventArgs A_1)
+        {
+            if (!firstTimeUpdate)
+            {
+                // Unlike room gain, this is stored and refreshed on every validation, even when
+                // the value has not changed.
+                custInfo[curProfileView].MaxEqFs = uint.Parse(maximumEqFrequency[curProfileView].Text);
+                updateControls();
+            }
+        }
+
+
+        private void name_Validated(object A_0, EventArgs A_1)
+        {
+            if (!firstTimeUpdate)
+            {
+                custInfo[curProfileView].Name = name[curProfileView].Text;
+                updateControls();
+            }
+        }
+
+
+        private void autoDetectButton_Click(object A_0, EventArgs A_1)
+        {
+            // Auto-detect throws away every profile's edits and builds fresh defaults before
+            // detection fills them in.
+            custInfo = new Dictionary<Profile, TargetCustomizationInfo>();
+            TargetCustomizationInfo pf = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[config1], config1.Name, soundbar);
+            pf1 = pf;
+            custInfo.Add(config1, pf);
+            // Profile 1 gets ranges that depend on the soundbar flag; the other profiles are only
+            // built when there is no soundbar.
+            autoDetector.autoDetect(this, config1, GetMrxX20ValidCrossoverRange(type, soundbar), GetMrxX20ExtendedCrossoverRange(soundbar), pf1, refLevel[config1]);
+            if (!soundbar)
+            {
+                // Profile 2 is always built as not a soundbar, while profiles 3 and 4 pass the
+                // flag, which is always false inside this branch.
+                pf2 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[config2], config2.Name, false);
+                pf3 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[config3], config3.Name, soundbar);
+                pf4 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[config4], config4.Name, soundbar);
+                custInfo.Add(config2, pf2);
+                custInfo.Add(config3, pf3);
+                custInfo.Add(config4, pf4);
+                autoDetector.autoDetect(this, config2, GetMrxX20ValidCrossoverRange(type), GetMrxX20ExtendedCrossoverRange(), pf2, refLevel[config2]);
+                autoDetector.autoDetect(this, config3, GetMrxX20ValidCrossoverRange(type), GetMrxX20ExtendedCrossoverRange(), pf3, refLevel[config3]);
+                autoDetector.autoDetect(this, config4, GetMrxX20ValidCrossoverRange(type), GetMrxX20ExtendedCrossoverRange(), pf4, refLevel[config4]);
+            }
+            updateControls();
+        }
+
+
+        private void tabControl_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (!soundbar)
+            {
+                // Tabs 0-3 and 4-7 are two pages per profile and map to the same profile; any
+                // other index leaves the current profile as it is.
+                switch (tabControl.SelectedIndex)
+                {
+                    case 0:
+                    case 4:
+                        curProfileView = config1;
+                        break;
+                    case 1:
+                    case 5:
+                        curProfileView = config2;
+                        break;
+                    case 2:
+                    case 6:
+                        curProfileView = config3;
+                        break;
+                    case 3:
+                    case 7:
+                        curProfileView = config4;
+                        break;
+                }
+            }
+            else
+                curProfileView = config1;
+            updateControls();
+        }
+
+
+        private void frontHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (!firstTimeUpdate)
+                UpdateOrderValue(curProfileView, fronts);
+        }
+
+        private void centerHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (!firstTimeUpdate)
+                UpdateOrderValue(curProfileView, centers);
+        }
+
+        private void surroundHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (!firstTimeUpdate)
+                UpdateOrderValue(curProfileView, surrounds);
+        }
+
+        private void backHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (!firstTimeUpdate)
+                UpdateOrderValue(curProfileView, backs);
+        }
+
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(bool A_0)
+        {
+            if (A_0)
+            {
+                // The finally block makes sure the base form is disposed even if my() throws.
+                try
+                {
+                    my();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+
+    }
+}

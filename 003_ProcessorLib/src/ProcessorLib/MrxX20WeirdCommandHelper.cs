@@ -1,0 +1,30 @@
+using System;
+using System.Threading;
+
+namespace ProcessorLib
+{
+	class MrxX20WeirdCommandHelper : CommandHelper
+	{
+		private string altAcceptedResponse;
+		public MrxX20WeirdCommandHelper (string set, string get, string description, string altAcceptedResponse) : base(set,get,description)
+		{	
+			this.altAcceptedResponse = altAcceptedResponse;
+		}
+		
+		/// <summary>
+		/// The alternative response also counts as success, after waiting the delay when it is not
+		/// negative.
+		/// </summary>
+		public override Result isRespOk (string response)
+		{
+			if (altAcceptedResponse.Equals(response)) {
+				int d = delay;
+				if (d >= 0) {
+					Thread.Sleep (d);
+				}
+				return Result.OK;
+			}
+			return base.isRespOk (response);
+		}
+	}
+}

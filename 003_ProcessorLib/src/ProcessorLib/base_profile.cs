@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.Xml;
+
+namespace ProcessorLib {
+	internal abstract class base_profile : Processor {
+		public override Profile ReadXmlProfile(XmlReader reader) {
+			return XmlReadHelper.ReadProfileAttribute(reader, "nP");
+		}
+
+		public override void WriteXmlProfile(XmlWriter writer, Profile p) {
+			writer.WriteAttributeString("nP", p.Name);
+		}
+
+		public override Frequency ReadXmlFrequency(XmlReader reader) {
+			return XmlReadHelper.ReadFrequencyAttribute(reader, "F");
+		}
+
+		public override void WriteXmlFrequency(XmlWriter writer, Frequency p) {
+			writer.WriteAttributeString("F", XmlConvert.ToString(p.Hertz));
+		}
+
+		public override Speaker ReadXmlSpeaker(XmlReader reader) {
+			return XmlReadHelper.ReadSpeakerAttribute(reader, "nS");
+		}
+
+		public override void WriteXmlSpeaker(XmlWriter writer, Speaker p) {
+			writer.WriteAttributeString("nS", p.Name);
+		}
+
+		public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader) {
+			return XmlReadHelper.ReadSpeakerCombinationAttribute(reader, "nC");
+		}
+
+		public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p) {
+			writer.WriteAttributeString("nC", p.Name);
+		}
+
+		public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader) {
+			// The position defaults to 0 when the attribute is absent.
+			uint pos = 0;
+			XmlReadHelper.ReadUIntAttribute(reader, "Pos", ref pos);
+			BasicProfile profile = (BasicProfile)ReadXmlProfile(reader);
+			BasicSpeaker spkr = (BasicSpeaker)ReadXmlSpeaker(reader);
+			return new base_measurement_info(this, spkr, profile, pos);
+		}
+
+		public override void WriteXmlMeasurementInfo(XmlWriter writer, MeasurementInfo p) {
+			base_measurement_info info = (base_measurement_info)p;
+			// The stored position is zero-based; the description shows it one-based, e.g. 0
+			// appears as "Position #1".
+			uint displayPos = info.getListenerPosition() + 1u;
+			// Desc is only written for readers of the file; ReadXmlMeasurementInfo ignores it.
+			writer.WriteAttributeString("Desc", "Position #" + displayPos.ToString() + " " + info.getProfile().ToString() + " " + info.getSpeaker().ToString());
+			writer.WriteAttributeString("Pos", XmlConvert.ToString(info.getListenerPosition()));
+			WriteXmlProfile(writer, info.getProfile());
+			WriteXmlSpeaker(writer, info.getSpeaker());
+		}
+
+		public override MeasurementContext ReadXmlMeasurementContext(XmlReader reader) {
+			// The context element carries no data; this only consumes its start tag and a matching
+			// end tag.
+			int depth = reader.Depth;
+			reader.ReadStartElement();
+			if (reader.NodeType == XmlNodeType.EndElement && depth <= reader.Depth) {
+				reader.ReadEndElement();
+			}
+			return new base_measurmeent_context();
+		}
+
+		public override void WriteXmlMeasurementContext(XmlWriter writer, MeasurementContext eq) {
+			base_measurmeent_context context = (base_measurmeent_context)eq;
+		}
+	}
+
+	internal partial class base_measurement_info : MeasurementInfo {
+		private List<Command> start;
+		private List<Command> stop;
+		private uint posn;
+		private BasicSpeaker spkr;
+		private BasicProfile profile;
+
+		public override List<Command> getStart() {
+			return start;
+		}
+
+		public override List<Command> getStop() {
+			return stop;
+		}
+
+		public override uint getListenerPosition() {
+			return posn;
+		}
+
+		public override Speaker getSpeaker() {
+			return spkr;
+		}
+
+		public override Profile getProfile() {
+			return profile;
+		}
+	}
+
+	internal class base_measurmeent_context : MeasurementContext {
+		public virtual object Clone() {
+			return new base_measurmeent_context();
+		}
+	}
+}
