@@ -525,10 +525,9 @@ class MrxX10MeasurementContext : MeasurementContext
     }
 
     /// <summary>
-    /// Declared with new, so a call through a MeasurementContext reference runs the base Clone, not
-    /// this one. Only backAmpSelection is carried into the clone.
+    /// Only backAmpSelection is carried into the clone.
     /// </summary>
-    public new virtual object Clone()
+    public override object Clone()
     {
         MrxX10MeasurementContext clone = new MrxX10MeasurementContext();
         clone.backAmpSelection = this.backAmpSelection;       

@@ -374,7 +374,7 @@ namespace PriveRel {
 	}
 
 	internal class PriveRelMeasurementContext : ProcessorLib.MeasurementContext {
-		public virtual object Clone() {
+		public override object Clone() {
 			return new PriveRelMeasurementContext();
 		}
 	}

@@ -78,7 +78,7 @@ namespace ProcessorLib
 	    /// sameAsPfs is passed through CloneTrivialDictionary rather than assigned directly, so the
 	    /// clone does not hold the same dictionary reference.
 	    /// </summary>
-	    public virtual object Clone()
+	    public override object Clone()
 	    {
 		    return new MrxX20MeasurementContext
 		    {

@@ -184,8 +184,8 @@ namespace ProcessorLib
         /// new measurement completes
         /// </summary>
         public abstract List<Command> getUploadCommands(
-                MrxX10.SystemEq eq,
-                MrxX10.SpeakerConfiguration spkrConfig,
+                SystemEq eq,
+                SpeakerConfiguration spkrConfig,
                 MeasurementContext context);
 
         /// <summary>

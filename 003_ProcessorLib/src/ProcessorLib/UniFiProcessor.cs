@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Diagnostics;
-using WizMain;
 using CProcessorLib;
 using System.Xml;
 using System.Runtime.InteropServices;
 using CGraph;
-using ProcessorLib.UniFiBasePrivate;
+using UniFiBasePrivate;
 
 namespace ProcessorLib
 {

@@ -101,7 +101,7 @@ namespace ProcessorLib {
 	}
 
 	internal class base_measurmeent_context : MeasurementContext {
-		public virtual object Clone() {
+		public override object Clone() {
 			return new base_measurmeent_context();
 		}
 	}

@@ -153,7 +153,7 @@ namespace UniFiBasePrivate
 
     class UniFiBaseMeasurementContext : MeasurementContext
     {
-        public virtual object Clone()
+        public override object Clone()
         {
             return new UniFiBaseMeasurementContext();
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 namespace ProcessorLib {
-	internal class ValueStringDrop {
+	internal class GenericCrossoverList {
 		public struct Entry {
 			public int index;
 			public uint value;

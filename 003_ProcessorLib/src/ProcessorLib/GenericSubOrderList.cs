@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ProcessorLib
 {
-    class ENUMORDER
+    class GenericSubOrderList
     {
         /// <summary>
         /// Linear scan returning the first matching entry boxed as a ValueType, or null when the
@@ -47,7 +47,7 @@ namespace ProcessorLib
             }
         }
 
-        public ENUMORDER()
+        public GenericSubOrderList()
         {
         }
 

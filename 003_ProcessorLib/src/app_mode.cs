@@ -1,0 +1,24 @@
+/// <summary>
+/// The state a USB subwoofer's application is left in after programming (see
+/// ProcessorHelpers.AddModeCommands); an..as are the names another version gives the same modes.
+/// </summary>
+internal enum app_mode
+{
+    DEFAULT,
+    ARC_MODE,
+    MUTE,
+    ARC_CHIRP_STOP,
+    ARC_CHIRP_0,
+    ARC_CHIRP_1,
+    an = DEFAULT,
+    ao = ARC_MODE,
+    ap = MUTE,
+    aq = ARC_CHIRP_STOP,
+    ar = ARC_CHIRP_0,
+    @as = ARC_CHIRP_1,
+}
+
+/// <summary>A block of a USB subwoofer's flash; only its address is used.</summary>
+internal struct flash_segment
+{
+}
