@@ -7,15 +7,15 @@ internal enum app_mode
     DEFAULT,
     ARC_MODE,
     MUTE,
-    ARC_CHIRP_STOP,
     ARC_CHIRP_0,
     ARC_CHIRP_1,
+    ARC_CHIRP_EQ,
     an = DEFAULT,
     ao = ARC_MODE,
     ap = MUTE,
-    aq = ARC_CHIRP_STOP,
-    ar = ARC_CHIRP_0,
-    @as = ARC_CHIRP_1,
+    aq = ARC_CHIRP_0,
+    ar = ARC_CHIRP_1,
+    @as = ARC_CHIRP_EQ,
 }
 
 /// <summary>A block of a USB subwoofer's flash; only its address is used.</summary>

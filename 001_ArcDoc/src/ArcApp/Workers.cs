@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using ProcessorLib;
+
+namespace ArcApp
+{
+    /// <summary>
+    /// A window that shows a worker's log and progress. Its members may be called from the
+    /// worker's thread; they reach the window on its own thread.
+    /// </summary>
+    public interface IBaseWorkerWindow : IWin32Window
+    {
+        DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
+        void AppendToLog(string text);
+        void SetProgress(int permille);
+    }
+
+    /// <summary>What the workers share: talking to their window from the worker thread.</summary>
+    public abstract class IBaseWorker
+    {
+        protected DialogResult MessageBox(IBaseWorkerWindow window, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return window.ShowMessage(text, caption, buttons, icon);
+        }
+
+        protected internal void UserAppendToLog(IBaseWorkerWindow window, string text)
+        {
+            window.AppendToLog(text);
+        }
+
+        protected void SetProgress(IBaseWorkerWindow window, int permille)
+        {
+            window.SetProgress(permille);
+        }
+
+        public abstract string Caption { get; }
+
+        public abstract DialogResult InitialSetup(IWin32Window window);
+    }
+
+    /// <summary>A job run once in an IWorkerWindow: InitialSetup on the UI thread, then DoWork.</summary>
+    public abstract class IWorker : IBaseWorker
+    {
+        public abstract DialogResult DoWork(IBaseWorkerWindow wind, BackgroundWorker bw, DoWorkEventArgs args);
+    }
+
+    /// <summary>The quick measurement's worker, driven by its IQuickMeasurementWindow.</summary>
+    public abstract class IQuickMeasurementWorker : IBaseWorker
+    {
+        public abstract DialogResult Connect(IWin32Window wind, ref List<Profile> profileList, ref List<Speaker> spkrList, ref bool canMeasureWithArcOn, ref bool canMeasureWithBassManagementOn);
+
+        public abstract void Disconnect(IBaseWorkerWindow wind, BackgroundWorker bw, DoWorkEventArgs args);
+    }
+
+    /// <summary>
+    /// The modal window of an IWorker: runs InitialSetup, then DoWork on a BackgroundWorker while
+    /// showing the worker's Caption, log and progress; closes with DoWork's result.
+    /// </summary>
+    public abstract class IWorkerWindow : Form, IBaseWorkerWindow
+    {
+        public static IWorkerWindow Create(IWorker worker)
+        {
+            return new WorkerWindow(worker);
+        }
+
+        public abstract DialogResult RunModal(IWin32Window owner);
+
+        public abstract DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
+
+        public abstract void AppendToLog(string text);
+
+        public abstract void SetProgress(int permille);
+    }
+
+    internal class WorkerWindow : IWorkerWindow
+    {
+        private readonly IWorker worker;
+        private readonly TextBox log = new TextBox();
+        private readonly ProgressBar progress = new ProgressBar();
+        private readonly BackgroundWorker bw = new BackgroundWorker();
+        private DialogResult workResult = DialogResult.Cancel;
+
+        public WorkerWindow(IWorker worker)
+        {
+            this.worker = worker;
+            Text = worker.Caption;
+            ClientSize = new System.Drawing.Size(480, 300);
+            StartPosition = FormStartPosition.CenterParent;
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MinimizeBox = MaximizeBox = false;
+            log.Multiline = true;
+            log.ReadOnly = true;
+            log.ScrollBars = ScrollBars.Vertical;
+            log.SetBounds(10, 10, 460, 240);
+            progress.Maximum = 1000;
+            progress.SetBounds(10, 260, 460, 25);
+            Controls.Add(log);
+            Controls.Add(progress);
+            bw.DoWork += (s, e) => { workResult = worker.DoWork(this, bw, e); };
+            bw.RunWorkerCompleted += (s, e) =>
+            {
+                if (e.Error != null)
+                    System.Windows.Forms.MessageBox.Show(this, e.Error.Message, worker.Caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                DialogResult = e.Error == null ? workResult : DialogResult.Cancel;
+            };
+            Shown += (s, e) => bw.RunWorkerAsync();
+        }
+
+        public override DialogResult RunModal(IWin32Window owner)
+        {
+            if (worker.InitialSetup(owner) != DialogResult.OK)
+                return DialogResult.Cancel;
+            ShowDialog(owner);
+            return workResult;
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            // the work can't be stopped half way (a device may be half programmed)
+            if (bw.IsBusy)
+                e.Cancel = true;
+            base.OnFormClosing(e);
+        }
+
+        public override DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            if (InvokeRequired)
+                return (DialogResult)Invoke(new Func<DialogResult>(() => ShowMessage(text, caption, buttons, icon)));
+            return System.Windows.Forms.MessageBox.Show(this, text, caption, buttons, icon);
+        }
+
+        public override void AppendToLog(string text)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string>(AppendToLog), text);
+                return;
+            }
+            log.AppendText(text.EndsWith("\n") ? text : text + Environment.NewLine);
+        }
+
+        public override void SetProgress(int permille)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<int>(SetProgress), permille);
+                return;
+            }
+            progress.Value = Math.Max(0, Math.Min(1000, permille));
+        }
+    }
+}
