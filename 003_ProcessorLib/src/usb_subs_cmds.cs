@@ -45,8 +45,7 @@ internal class usb_subs_biquad
   }
 
   /// <summary>
-  /// Each biquad takes 4 shorts plus 2 ints, which is 16 bytes, and this is more than 4 * 4 counts,
-  /// so a buffer sized from this value is too small.
+  /// Each biquad takes 4 shorts plus 2 ints, which is 16 bytes (see GetCoeffs).
   /// </summary>
   public static int ByteCount = 4 * 4;
 

@@ -4,7 +4,7 @@ using System.Xml;
 namespace ProcessorLib {
 	internal abstract class base_profile : Processor {
 		public override Profile ReadXmlProfile(XmlReader reader) {
-			return XmlReadHelper.ReadProfileAttribute(reader, "nP");
+			return ProcessorHelpers.ReadBasicProfile(reader, "nP");
 		}
 
 		public override void WriteXmlProfile(XmlWriter writer, Profile p) {
@@ -12,7 +12,7 @@ namespace ProcessorLib {
 		}
 
 		public override Frequency ReadXmlFrequency(XmlReader reader) {
-			return XmlReadHelper.ReadFrequencyAttribute(reader, "F");
+			return ProcessorHelpers.ReadBasicFrequency(reader, "F");
 		}
 
 		public override void WriteXmlFrequency(XmlWriter writer, Frequency p) {
@@ -20,7 +20,7 @@ namespace ProcessorLib {
 		}
 
 		public override Speaker ReadXmlSpeaker(XmlReader reader) {
-			return XmlReadHelper.ReadSpeakerAttribute(reader, "nS");
+			return ProcessorHelpers.ReadBasicSpeaker(reader, "nS");
 		}
 
 		public override void WriteXmlSpeaker(XmlWriter writer, Speaker p) {
@@ -28,7 +28,7 @@ namespace ProcessorLib {
 		}
 
 		public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader) {
-			return XmlReadHelper.ReadSpeakerCombinationAttribute(reader, "nC");
+			return ProcessorHelpers.ReadBasicSpeakerCombination(reader, "nC");
 		}
 
 		public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p) {
@@ -38,7 +38,7 @@ namespace ProcessorLib {
 		public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader) {
 			// The position defaults to 0 when the attribute is absent.
 			uint pos = 0;
-			XmlReadHelper.ReadUIntAttribute(reader, "Pos", ref pos);
+			if (reader.GetAttribute("Pos") != null) ProcessorHelpers.ReadUInt32Attribute(reader, "Pos", ref pos);
 			BasicProfile profile = (BasicProfile)ReadXmlProfile(reader);
 			BasicSpeaker spkr = (BasicSpeaker)ReadXmlSpeaker(reader);
 			return new base_measurement_info(this, spkr, profile, pos);
@@ -77,7 +77,18 @@ namespace ProcessorLib {
 		private List<Command> stop;
 		private uint posn;
 		private BasicSpeaker spkr;
-		private BasicProfile profile;
+		private Profile profile;
+
+		/// <summary>
+		/// The measurement sweeps the processor's chirp for the speaker and stops it afterwards.
+		/// </summary>
+		public base_measurement_info(Processor proc, BasicSpeaker spkr, Profile profile, uint posn) {
+			this.start = proc.getArcChirpCommand(spkr);
+			this.stop = proc.getStopArcChirpCommand();
+			this.posn = posn;
+			this.spkr = spkr;
+			this.profile = profile;
+		}
 
 		public override List<Command> getStart() {
 			return start;

@@ -203,13 +203,76 @@ namespace ProcessorLib
             return null;
         }
 
+        /// <summary>
+        /// Writes the room EQ into the sub's flash through its bootloader: one block of biqCount
+        /// biquads per profile, rate and speaker of the caps, at the model's room EQ segment,
+        /// then restarts the application.
+        /// </summary>
+        public override List<Command> getUploadCommands(SystemEq eq, SpeakerConfiguration spkrConfig, MeasurementContext context)
+        {
+            EqCaps caps = getCaps();
+            byte[] data = new byte[caps.profiles.Count * caps.sampleFs.Count * caps.speakers.Count * (int)caps.biqCount * usb_subs_biquad.ByteCount];
+            uint offset = 0;
+            foreach (Profile p in caps.profiles)
+            {
+                foreach (Frequency f in caps.sampleFs)
+                {
+                    foreach (Speaker s in caps.speakers)
+                    {
+                        ChanEq ceq = eq.TryGetChanEq(p, s, f);
+                        usb_subs_chan_eq chan;
+                        if (ceq != null)
+                        {
+                            // The level and room gain in dB become one linear gain.
+                            double level = spkrConfig.level(p, s);
+                            TargetCustomizationInfo tci = spkrConfig.GetCustInfo(p);
+                            if (tci != null)
+                            {
+                                level += tci.RoomGain;
+                            }
+                            chan = new usb_subs_chan_eq(ceq, Math.Pow(10.0, level / 20.0));
+                        }
+                        else
+                        {
+                            chan = new usb_subs_chan_eq((int)caps.biqCount);
+                        }
+                        // Unused biquads stay pass-through so every block has the same size.
+                        while (chan.biquads.Count < caps.biqCount)
+                        {
+                            chan.biquads.Add(new usb_subs_biquad());
+                        }
+                        foreach (usb_subs_biquad b in chan.biquads)
+                        {
+                            b.GetCoeffs(data, ref offset);
+                        }
+                    }
+                }
+            }
+
+            List<Command> cmdList = new List<Command>();
+            ProcessorHelpers.AddEnterProgrammingCommands(cmdList, bootloader_name);
+            uint address = (uint)room_eq_segment;
+            cmdList.Add(ProcessorHelpers.MakeHighAddressCommand(address >> 16));
+            cmdList.Add(ProcessorHelpers.MakeWordAddressCommand(address & 0xFFFF));
+            cmdList.Add(ProcessorHelpers.MakeSizeCommand((uint)data.Length));
+            cmdList.Add(ProcessorHelpers.MakeUploadCommand((uint)data.Length));
+            String hex = "";
+            foreach (byte b in data)
+            {
+                hex += b.ToString("X2");
+            }
+            cmdList.Add(new CommandHelper(hex, "<GET>", "Uploading the room EQ"));
+            ProcessorHelpers.AddExitProgrammingCommands(cmdList, application_name, app_mode.DEFAULT);
+            return cmdList;
+        }
+
         public override List<Command> getArcModeEnterCommand([MarshalAs(UnmanagedType.U1)] bool measuring)
         {
             List<Command> cmdList = new List<Command>();
 
             // Entering ARC mode restarts the sub application in ARC mode whether or not a
             // measurement is about to start; the flag is ignored.
-            APP_USB_RESTORE_COMMAND(cmdList, application_name, app_mode.ARC_MODE);
+            ProcessorHelpers.AddExitProgrammingCommands(cmdList, application_name, app_mode.ARC_MODE);
 
             return cmdList;
         }
@@ -222,7 +285,7 @@ namespace ProcessorLib
         {
             List<Command> cmdList = new List<Command>();
 
-            APP_USB_RESTORE_COMMAND(cmdList, application_name, app_mode.DEFAULT);
+            ProcessorHelpers.AddExitProgrammingCommands(cmdList, application_name, app_mode.DEFAULT);
             return cmdList;
         }
 
@@ -231,14 +294,14 @@ namespace ProcessorLib
             List<Command> cmdList = new List<Command>();
 
             // Unlike the enter and exit commands, the chirp commands pass no application name.
-            APP_USB_RESTORE_COMMAND(cmdList, app_mode.ARC_CHIRP_0);
+            ProcessorHelpers.AddModeCommands(cmdList, app_mode.ARC_CHIRP_0);
             return cmdList;
         }
         public override List<Command> getArcChirpCommand(Speaker s)
         {
             List<Command> cmdList = new List<Command>();
             // With only a single driver, the speaker argument is ignored.
-            APP_USB_RESTORE_COMMAND(cmdList, app_mode.ARC_CHIRP_1);
+            ProcessorHelpers.AddModeCommands(cmdList, app_mode.ARC_CHIRP_1);
             return cmdList;
         }
 
