@@ -44,6 +44,20 @@ namespace ProcessorLib {
 		/// those given a config also carry a sensitivity range of min and max, e.g. 30 to 120 for
 		/// subs.
 		/// </summary>
+		protected BasicSpeaker(BasicSpeakerCombination combination, string name, string subName, Color color)
+			: this(combination, name, subName, color, ExtraOptConfig.Speaker, 0.0, 0.0) {
+		}
+
+		protected BasicSpeaker(BasicSpeakerCombination combination, string name, string subName, Color color, ExtraOptConfig cnfg, double sensMin, double sensMax) {
+			this.combination = combination;
+			this.name = name;
+			this.subName = subName;
+			this.color = color;
+			this.cnfg = cnfg;
+			this.sensMin = sensMin;
+			this.sensMax = sensMax;
+		}
+
 		static BasicSpeaker() {
 			FrontLeft = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Fronts, "Front Left", "Left", Color.Blue);
 			Center = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Center, "Center", "Center", Color.Green);

@@ -65,6 +65,22 @@ namespace ProcessorLib
     {
         protected String set, get, description;
         protected int delay;
+        protected CommandHelper()
+        {
+        }
+        public CommandHelper(String set, String get, String description) : this(set, get, description, 0)
+        {
+        }
+        /// <summary>
+        /// delay is the time in milliseconds that isRespOk waits after an OK response.
+        /// </summary>
+        public CommandHelper(String set, String get, String description, int delay)
+        {
+            this.set = set;
+            this.get = get;
+            this.description = description;
+            this.delay = delay;
+        }
         public override string setter()
         {
             return set;
@@ -143,9 +159,31 @@ namespace ProcessorLib
     {
         private String set, get, expectedResult, description;
         private int delay;
+        /// <summary>
+        /// delay is the time in milliseconds waited before the set command is sent; a response
+        /// equal to expectedResult counts as OK.
+        /// </summary>
+        public PreDelayCommand(int delay, String set, String get, String expectedResult, String description)
+        {
+            this.delay = delay;
+            this.set = set;
+            this.get = get;
+            this.expectedResult = expectedResult;
+            this.description = description;
+        }
         public override string setter()
         {
+            if (set != null && delay > 0)
+                Thread.Sleep(delay);
             return set;
+        }
+        public override string getter()
+        {
+            return get;
+        }
+        public override Result isRespOk(string response)
+        {
+            return String.Equals(expectedResult, response) ? Result.OK : Result.RETRY;
         }
         public override string userDescription()
         {
@@ -158,6 +196,39 @@ namespace ProcessorLib
         private String set, get, expectedResultDelayAndSet, expectedResultNoDelayAndNoSet, descriptionDelayAndSet, descriptionNoDelayAndNoSet;
         private bool doDelayAndSet;
         private int delay;
+        /// <summary>
+        /// The get is sent first. A response equal to expectedResultDelayAndSet makes the next
+        /// round send set and wait delay milliseconds once the device answers with
+        /// expectedResultNoDelayAndNoSet; that response alone needs no set.
+        /// </summary>
+        public MultiStageGetThenMaybeDelayAndSetCommand(int delay, String set, String get, String expectedResultDelayAndSet, String expectedResultNoDelayAndNoSet, String descriptionDelayAndSet, String descriptionNoDelayAndNoSet)
+        {
+            this.delay = delay;
+            this.set = set;
+            this.get = get;
+            this.expectedResultDelayAndSet = expectedResultDelayAndSet;
+            this.expectedResultNoDelayAndNoSet = expectedResultNoDelayAndNoSet;
+            this.descriptionDelayAndSet = descriptionDelayAndSet;
+            this.descriptionNoDelayAndNoSet = descriptionNoDelayAndNoSet;
+        }
+
+        public override Result isRespOk(string response)
+        {
+            if (String.Equals(expectedResultDelayAndSet, response))
+            {
+                doDelayAndSet = true;
+                return Result.OK;
+            }
+            if (String.Equals(expectedResultNoDelayAndNoSet, response))
+            {
+                if (doDelayAndSet && delay > 0)
+                    Thread.Sleep(delay);
+                doDelayAndSet = false;
+                return Result.OK;
+            }
+            return Result.RETRY;
+        }
+
         public override string setter()
         {
             if (doDelayAndSet)
@@ -224,6 +295,10 @@ namespace ProcessorLib
         public static BasicProfile Config2 = new BasicProfile("Profile2");
         public static BasicProfile Config3 = new BasicProfile("Profile3");
         public static BasicProfile Config4 = new BasicProfile("Profile4");
+        protected BasicProfile(String name)
+        {
+            this.name = name;
+        }
         public override string Name
         {
             get { return name; }
@@ -271,6 +346,10 @@ namespace ProcessorLib
         public static BasicFrequency Fs128000 = new BasicFrequency(128000);
         public static BasicFrequency Fs3000 = new BasicFrequency(3000);
 	public static BasicFrequency Fs46875 = new BasicFrequency(46875);
+        protected BasicFrequency(UInt32 fs)
+        {
+            this.fs = fs;
+        }
         public override uint Hertz
         {
             get { return fs; }
@@ -320,6 +399,14 @@ namespace ProcessorLib
         public static BasicSpeakerCombination Subwoofer = new BasicSpeakerCombination("Subwoofer", true);
         public static BasicSpeakerCombination Subwoofer1 = new BasicSpeakerCombination("Subwoofer 1", true);
         public static BasicSpeakerCombination Subwoofer2 = new BasicSpeakerCombination("Subwoofer 2", true);
+        protected BasicSpeakerCombination(String name) : this(name, false)
+        {
+        }
+        protected BasicSpeakerCombination(String name, bool isSub)
+        {
+            this.name = name;
+            this.isSub = isSub;
+        }
         public override string Name
         {
             get { return name; }

@@ -9,6 +9,9 @@ namespace ProcessorLib
         public RepeatedCommandHelper(String set, String get, String description) : base(set, get, description)
         {
         }
+        public RepeatedCommandHelper(String set, String get, String description, int delay) : base(set, get, description, delay)
+        {
+        }
         override public Result isRespOk(String response)
         {
             // Only an exact, case-sensitive echo of the set command counts as OK.
