@@ -284,8 +284,8 @@ internal class pml_subs:base_profile    {
             int block_upload_row = 128;
             
             const int header = 12;
-            // Block count rounds up: 200 coefficients of 4 bytes give 800 bytes, so (800 + 127) /
-            // 128 = 7 blocks, six of 128 bytes and a last one of 32 bytes.
+            // Block count rounds up: 200 bytes give (200 + 127) / 128 = 2 blocks, one of 128
+            // bytes and a last one of 72 bytes.
             for (int i = 0; i < (allSubs.Length + (block_upload_row - 1))
                 / block_upload_row; i++)
             {

@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using CGraph;
+using ProcessorLib;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The USB and PML subwoofers and their target customisation dialog.</summary>
+    [Collection("WinForms")]
+    public class SubsTests
+    {
+        class Eq : SystemEq
+        {
+            public Eq() { Data = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>(); }
+        }
+
+        class Detector : AutoDetector
+        {
+            public int curves;
+            public bool getCurveData(IWin32Window parent, Profile profile, SpeakerCombination speaker, TargetCustomizationInfo cust, double refLevel, ref List<CurveData> data)
+            {
+                curves++;
+                data = new List<CurveData>();
+                return true;
+            }
+            public bool autoDetect(IWin32Window parent, Profile profile, List<uint> validCrossoverRange, List<uint> extendedFullRangeValues, TargetCustomizationInfo dest, double refLevel)
+            {
+                return true;
+            }
+        }
+
+        static string[] Setters(List<Command> cmds)
+        {
+            return cmds.Select(c => c.setter()).ToArray();
+        }
+
+        [Fact]
+        public void ArcModeIsEnteredAndLeftThroughTheApplication()
+        {
+            Processor usb = Processor.Lookup("X850");
+            List<Command> enter = usb.getArcModeEnterCommand(true);
+            Assert.Equal("V2", enter[0].getter());
+            Assert.Equal(new[] { null, "B", "t0" }, Setters(enter));
+            Assert.Equal(new[] { null, "B", "t1", "t0" }, Setters(usb.getArcModeExitCommand()));
+
+            Processor pml = Processor.Lookup("SW110");
+            Assert.Equal(new[] { "CTRL1", "Z1POW1", "ARCMEN0", "ARCPRC0" }, Setters(pml.getArcModeEnterCommand(true)));
+            Assert.Equal(new[] { "CTRL1" }, Setters(pml.getArcModeEnterCommand(false)));
+            Assert.Equal(new[] { "CTRL0" }, Setters(pml.getArcModeExitCommand()));
+        }
+
+        [Fact]
+        public void ChirpStartsAndStops()
+        {
+            Processor usb = Processor.Lookup("MILENIA");
+            Speaker sub = usb.getCaps().speakers[0];
+            // The room is measured without EQ (t3); the stop command stops the chirp (t4).
+            Assert.Equal(new[] { "t3" }, Setters(usb.getArcChirpCommand(sub)));
+            Assert.Equal(new[] { "t4" }, Setters(usb.getStopArcChirpCommand()));
+
+            Processor pml = Processor.Lookup("DSW226");
+            Assert.Equal(new[] { "ARCCRP1" }, Setters(pml.getArcChirpCommand(sub)));
+            Assert.Equal(new[] { "ARCCRP0" }, Setters(pml.getStopArcChirpCommand()));
+        }
+
+        [Fact]
+        public void FiveSubwooferMeasurementsEachSweepingTheChirp()
+        {
+            Processor usb = Processor.Lookup("SEISMIC 110");
+            List<MeasurementInfo> list = null;
+            List<Command> setup = null;
+            MeasurementContext context = null;
+            Assert.True(usb.getMeasurementInfoFromUser(null, ref list, ref setup, ref context, null));
+            Assert.Equal(new uint[] { 0, 1, 2, 3, 4 }, list.Select(m => m.getListenerPosition()).ToArray());
+            Assert.All(list, m => Assert.Equal("Subwoofer", m.getSpeaker().Name));
+            Assert.Equal(Setters(usb.getArcChirpCommand(list[0].getSpeaker())), Setters(list[0].getStart()));
+            Assert.Equal(Setters(usb.getStopArcChirpCommand()), Setters(list[0].getStop()));
+            Assert.Empty(setup);
+            Assert.NotNull(context);
+        }
+
+        [Fact]
+        public void TargetCustomisationRoundTripsThroughXml()
+        {
+            Processor usb = Processor.Lookup("PRESTIGE 1000SW");
+            SpeakerCombination sub = usb.getCaps().combinations[0];
+            TargetCustomizationInfo tci = new TargetCustomizationInfo();
+            tci.Name = "Den";
+            tci.RoomGain = 2.5;
+            tci.MaxEqFs = 300;
+            tci.set_Crossover(sub, 150);
+            SubInfo si = new SubInfo();
+            si.Order = SubInfo.ORDER.O_4TH;
+            si.HpFreq = 25;
+            tci.set_SubInfo(sub, si);
+
+            StringBuilder sb = new StringBuilder();
+            using (XmlWriter w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("Target");
+                usb.WriteXmlTargetCust(w, tci);
+                w.WriteEndElement();
+            }
+            using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
+            {
+                r.MoveToContent();
+                TargetCustomizationInfo back = usb.ReadXmlTargetCust(r);
+                Assert.Equal("Den", back.Name);
+                Assert.Equal(2.5, back.RoomGain);
+                Assert.Equal(300u, back.MaxEqFs);
+                Assert.Equal(150u, back.get_Crossover(sub));
+                Assert.Equal(SubInfo.ORDER.O_4TH, back.get_SubInfo(sub).Order);
+                Assert.Equal(25u, back.get_SubInfo(sub).HpFreq);
+            }
+        }
+
+        [Fact]
+        public void UsbSubUploadWritesTheEqIntoTheRoomEqSegment()
+        {
+            Processor usb = Processor.Lookup("X850");
+            EqCaps caps = usb.getCaps();
+            Profile p = caps.profiles[0];
+            ChanEq ceq = new ChanEq(1);
+            Eq eq = new Eq();
+            eq[p, caps.speakers[0], caps.sampleFs[0]] = ceq;
+            TargetCustomizationInfo tci = new TargetCustomizationInfo();
+            tci.RoomGain = 6.0;
+            SpeakerConfiguration config = new SpeakerConfiguration(
+                new Dictionary<Profile, TargetCustomizationInfo> { { p, tci } },
+                new Dictionary<Profile, Dictionary<Speaker, double>>(),
+                new Dictionary<Profile, double>(), "Room");
+
+            List<Command> cmds = usb.getUploadCommands(eq, config, null);
+            string[] s = Setters(cmds);
+            Assert.Equal("V2", cmds[0].getter());
+            Assert.Equal(new[] { null, "b", "h0", "a52C0", "sa0", "<SEND_WITH_FAKE_RX_LF>u50" }, s.Take(6).ToArray());
+            Assert.Equal(new[] { null, "B", "t1", "t0" }, s.Skip(7).ToArray());
+            // 10 biquads of 16 bytes; the 6 dB room gain (x1.995) is in the first biquad only, the
+            // nine padding biquads pass through.
+            string data = s[6];
+            Assert.Equal(320, data.Length);
+            Assert.Equal("00000000B17F00000000000000000000", data.Substring(0, 32));
+            Assert.Equal("00000000FF3F00000000000000000000", data.Substring(32, 32));
+        }
+
+        [Fact]
+        public void PmlUploadPutsTheHeaderBlockAfterTheErase()
+        {
+            Processor pml = Processor.Lookup("SW112");
+            EqCaps caps = pml.getCaps();
+            Eq eq = new Eq();
+            SpeakerConfiguration config = new SpeakerConfiguration(
+                new Dictionary<Profile, TargetCustomizationInfo>(),
+                new Dictionary<Profile, Dictionary<Speaker, double>>(),
+                new Dictionary<Profile, double>(), "Room");
+            string[] s = Setters(pml.getUploadCommands(eq, config, null));
+            // Erase, 12-byte header at 0, 200 bytes of coefficients in two blocks from 12, startup.
+            Assert.Equal(5, s.Length);
+            Assert.Equal("PRGS11", s[0]);
+            Assert.StartsWith("PRGB100000000000C", s[1]);
+            Assert.StartsWith("PRGB10000000C0080", s[2]);
+            Assert.StartsWith("PRGB10000008C0048", s[3]);
+            Assert.StartsWith("PRGF11000000D4", s[4]);
+        }
+
+        [Fact]
+        public void PmlFirmwareUpdateSendsTheFile()
+        {
+            Processor pml = Processor.Lookup("SW108");
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(file, Enumerable.Range(0, 300).Select(i => (byte)i).ToArray());
+                List<Command> cmds;
+                using (BinaryReader r = new BinaryReader(File.OpenRead(file)))
+                {
+                    cmds = pml.GetFirmwareReprogramer().getUpdateCommands(r, file);
+                }
+                Assert.NotEmpty(cmds);
+                Assert.All(cmds, c => Assert.True(c.setter() != null || c.getter() != null));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        static void WhenDialogShows(Action<Form> act)
+        {
+            Timer t = new Timer();
+            t.Interval = 50;
+            t.Tick += (o, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f.GetType().Name == "EvsaVioTargetCustomization" && f.Visible)
+                    {
+                        t.Stop();
+                        act(f);
+                        return;
+                    }
+                }
+            };
+            t.Start();
+        }
+
+        static Control Find(Form f, string name)
+        {
+            return f.Controls.Find(name, true)[0];
+        }
+
+        static void Pick(ComboBox box, string text)
+        {
+            box.SelectedIndex = box.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(text);
+        }
+
+        [Fact]
+        public void DialogReturnsWhatTheUserPicked()
+        {
+            Processor usb = Processor.Lookup("Persona sub");
+            EqCaps caps = usb.getCaps();
+            Profile p = caps.profiles[0];
+            SpeakerCombination sub = caps.combinations[0];
+            Detector detector = new Detector();
+            Dictionary<Profile, TargetCustomizationInfo> custInfo = null;
+            WhenDialogShows(f =>
+            {
+                Pick((ComboBox)Find(f, "crossover0"), "150 Hz");
+                Pick((ComboBox)Find(f, "order0"), "4th Order");
+                ((NumericUpDown)Find(f, "roomGain")).Value = 2.5m;
+                ((Button)Find(f, "okBtn")).PerformClick();
+            });
+            bool ok = usb.getTargetCusomizationInfoFromUser(null,
+                new Dictionary<Profile, List<SpeakerCombination>> { { p, new List<SpeakerCombination> { sub } } },
+                detector, ref custInfo,
+                new Dictionary<Profile, double> { { p, 75.0 } },
+                new Dictionary<Profile, double>(),
+                new Dictionary<Profile, Dictionary<Speaker, double>>());
+            Assert.True(ok);
+            TargetCustomizationInfo tci = custInfo[p];
+            Assert.Equal(150u, tci.get_Crossover(sub));
+            Assert.Equal(SubInfo.ORDER.O_4TH, tci.get_SubInfo(sub).Order);
+            Assert.Equal(2.5, tci.RoomGain);
+            Assert.Equal(400u, tci.MaxEqFs);
+            Assert.True(detector.curves > 0);
+        }
+
+        [Fact]
+        public void CancelledDialogLeavesTheCustomisationAlone()
+        {
+            Processor pml = Processor.Lookup("SW110X");
+            EqCaps caps = pml.getCaps();
+            Profile p = caps.profiles[0];
+            SpeakerCombination sub = caps.combinations[0];
+            TargetCustomizationInfo tci = new TargetCustomizationInfo();
+            tci.Name = "Den";
+            tci.MaxEqFs = 400;
+            tci.set_Crossover(sub, 200);
+            tci.set_SubInfo(sub, new SubInfo());
+            Dictionary<Profile, TargetCustomizationInfo> custInfo = new Dictionary<Profile, TargetCustomizationInfo> { { p, tci } };
+            WhenDialogShows(f =>
+            {
+                Pick((ComboBox)Find(f, "crossover0"), "120 Hz");
+                ((Button)Find(f, "cancelBtn")).PerformClick();
+            });
+            bool ok = pml.getTargetCusomizationInfoFromUser(null,
+                new Dictionary<Profile, List<SpeakerCombination>> { { p, new List<SpeakerCombination> { sub } } },
+                new Detector(), ref custInfo,
+                new Dictionary<Profile, double> { { p, 75.0 } },
+                new Dictionary<Profile, double>(),
+                new Dictionary<Profile, Dictionary<Speaker, double>>());
+            Assert.False(ok);
+            Assert.Same(tci, custInfo[p]);
+            Assert.Equal(200u, custInfo[p].get_Crossover(sub));
+        }
+    }
+}
