@@ -321,6 +321,18 @@ namespace PriveRel {
 		ProcessorLib.BasicSpeaker spkr;
 		ProcessorLib.BasicProfile profile;
 
+		/// <summary>
+		/// The start commands begin the sweep for spkr and the stop commands end it, on both units
+		/// when paired.
+		/// </summary>
+		public PriveRelSpeakerMeasInfo(bool pair, ProcessorLib.BasicSpeaker spkr, ProcessorLib.BasicProfile profile, uint posn) {
+			this.start = getArcChirpCommand(pair, spkr);
+			this.stop = getStopArcChirpCommand(pair);
+			this.posn = posn;
+			this.spkr = spkr;
+			this.profile = profile;
+		}
+
 		public override List<ProcessorLib.Command> getStart() {
 			return start;
 		}

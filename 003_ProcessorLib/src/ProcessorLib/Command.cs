@@ -16,7 +16,12 @@ namespace ProcessorLib
             FAIL = 0,
             RETRY,
             RESEND,
-            OK
+            OK,
+            // The names another version used for the same results.
+            Error = FAIL,
+            Okay = OK,
+            QUERY_OK = OK,
+            QUERY_BAD = RETRY
         }
         public abstract string setter();
         public abstract string getter();
