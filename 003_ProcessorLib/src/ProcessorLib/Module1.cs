@@ -1,0 +1,62 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// The short names the formatters use for the checksum and a few shared commands.
+/// </summary>
+internal static class Module1
+{
+    /// <summary>
+    /// Prepares the checksum table.
+    /// </summary>
+    internal static void ko()
+    {
+        ProcessorLib.CRC32Tables.init();
+    }
+
+    /// <summary>
+    /// The starting value of a checksum.
+    /// </summary>
+    internal static uint kr()
+    {
+        return ProcessorLib.CRC32Tables.initialValue;
+    }
+
+    internal static uint kq(byte b, uint crc)
+    {
+        return ProcessorLib.CRC32Tables.calcNext(b, crc);
+    }
+
+    /// <summary>
+    /// Feeds one 32-bit word, low byte first.
+    /// </summary>
+    internal static uint ks(uint value, uint crc)
+    {
+        crc = kq((byte)value, crc);
+        crc = kq((byte)(value >> 8), crc);
+        crc = kq((byte)(value >> 16), crc);
+        return kq((byte)(value >> 24), crc);
+    }
+
+    /// <summary>
+    /// The finished checksum.
+    /// </summary>
+    internal static uint kp(uint crc)
+    {
+        return ProcessorLib.CRC32Tables.finish(crc);
+    }
+
+    internal static ProcessorLib.Command gf(MrxX10.BACK_AMP_SELECTION backAmpSelection)
+    {
+        return ProcessorHelpers.MakeBackAmpSelectionCommand(backAmpSelection);
+    }
+
+    /// <summary>
+    /// Frees a native narrow-char buffer; null is ignored.
+    /// </summary>
+    internal static unsafe void lc(sbyte* ptr)
+    {
+        if (ptr != null)
+            Marshal.FreeHGlobal((IntPtr)ptr);
+    }
+}
