@@ -100,9 +100,7 @@ namespace ProcessorLib
             if (biqCount > 0)
             {
                 this.biquads.Capacity = biqCount;
-                // A single Biquad instance is added biqCount times, so every slot starts as the
-                // same object. Replace a slot through SetBiq rather than editing its fields, or
-                // every slot changes together.
+                // Every slot gets its own copy, so editing one slot's fields leaves the others.
                 Biquad newB = new Biquad();
                 newB.A0 = 1;
                 newB.A1 = 0;
@@ -111,9 +109,36 @@ namespace ProcessorLib
                 newB.B2 = 0;
                 for (int i = 0; i < biqCount; ++i)
                 {
-                    biquads.Add(newB);
+                    biquads.Add(new Biquad(newB));
                 }
             }
+        }
+        /// <summary>
+        /// Reads the text form written by asSaveString: the gain, then A0 A1 A2 B1 B2 of each
+        /// biquad, separated by white space. Any other count of numbers throws XmlException.
+        /// </summary>
+        public ChanEq(string s)
+        {
+            biquads = new List<Biquad>();
+            string[] parts = (s ?? "").Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || (parts.Length - 1) % 5 != 0)
+                throw new System.Xml.XmlException("Invalid ChanEq text");
+            this.gain = System.Xml.XmlConvert.ToDouble(parts[0]);
+            for (int i = 1; i < parts.Length; i += 5)
+                biquads.Add(new Biquad(System.Xml.XmlConvert.ToDouble(parts[i]), System.Xml.XmlConvert.ToDouble(parts[i + 1]),
+                    System.Xml.XmlConvert.ToDouble(parts[i + 2]), System.Xml.XmlConvert.ToDouble(parts[i + 3]), System.Xml.XmlConvert.ToDouble(parts[i + 4])));
+        }
+
+        /// <summary>
+        /// The text form of this EQ that ChanEq(string) reads back; numbers round-trip exactly.
+        /// </summary>
+        public string asSaveString()
+        {
+            StringBuilder sb = new StringBuilder(System.Xml.XmlConvert.ToString(gain));
+            foreach (Biquad b in biquads)
+                foreach (double d in new double[] { b.A0, b.A1, b.A2, b.B1, b.B2 })
+                    sb.Append(' ').Append(System.Xml.XmlConvert.ToString(d));
+            return sb.ToString();
         }
         #region ICloneable Members
 

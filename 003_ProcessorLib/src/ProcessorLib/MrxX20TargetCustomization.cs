@@ -82,7 +82,8 @@ namespace ProcessorLib
     public enum LEVEL_MODES
 	{
         PARTIAL = 0,
-        FULL = PARTIAL + 1
+        FULL = PARTIAL + 1,
+        LEVEL_BALANCE = FULL + 1
     }
 
 	internal enum StrSubModeSelection
