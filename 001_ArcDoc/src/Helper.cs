@@ -1,7 +1,7 @@
 /// <summary>
 /// Holds no state; the constructor does nothing.
 /// </summary>
-internal sealed class Helper
+internal sealed partial class Helper
 {
     public Helper()
     {

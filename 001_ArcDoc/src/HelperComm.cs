@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using ArcApp;
+using Comm;
+using DeviceComm;
+using ProcessorLib;
+
+/// <summary>
+/// Sending commands to the processor and connecting to the microphone, for every worker.
+/// </summary>
+internal sealed partial class Helper
+{
+    /// <summary>How often one command is asked or sent again before it counts as failed.</summary>
+    const int MaxTries = 10;
+
+    /// <summary>
+    /// Sends each command (its setter, or its getter when it has none) and follows isRespOk:
+    /// RETRY asks again, RESEND sends again, FAIL stops, OK goes on. A command with no getter is
+    /// set-only: its reply is not checked. A failure is reported to the user.
+    /// </summary>
+    public static bool Set(BackgroundWorker worker, IBaseWorker w, IBaseWorkerWindow window, Dev comm, List<Command> commands, bool log)
+    {
+        return Send(worker, w, window, comm, commands, log, true);
+    }
+
+    public static bool Set(BackgroundWorker worker, IBaseWorker w, IBaseWorkerWindow window, Dev comm, Command command, bool log)
+    {
+        return Send(worker, w, window, comm, new List<Command> { command }, log, true);
+    }
+
+    /// <summary>Best effort: like Set, but a failure is not reported.</summary>
+    public static bool TrySet(BackgroundWorker worker, IBaseWorker w, IBaseWorkerWindow window, Dev comm, List<Command> commands, bool log)
+    {
+        return Send(worker, w, window, comm, commands, log, false);
+    }
+
+    public static bool TrySet(BackgroundWorker worker, IBaseWorker w, IBaseWorkerWindow window, Dev comm, Command command, bool log)
+    {
+        return Send(worker, w, window, comm, new List<Command> { command }, log, false);
+    }
+
+    static bool Send(BackgroundWorker worker, IBaseWorker w, IBaseWorkerWindow window, Dev comm, List<Command> commands, bool log, bool report)
+    {
+        if (commands == null)
+            return true;
+        foreach (Command command in commands)
+        {
+            if (worker != null && worker.WorkerSupportsCancellation && worker.CancellationPending)
+                return false;
+            string error = SendOne(comm, command);
+            if (log && window != null && !string.IsNullOrEmpty(command.userDescription()))
+                window.AppendToLog(command.userDescription());
+            if (error != null)
+            {
+                string msg = string.Format("Command failed: {0}\r\n{1}", command.userDescription() ?? command.setter() ?? command.getter(), error);
+                if (window != null)
+                {
+                    window.AppendToLog(msg);
+                    if (report)
+                        window.ShowMessage(msg, "Room Correction 2", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                return false;
+            }
+        }
+        return true;
+    }
+
+    /// <summary>Sends one command; null when it went through, else why not.</summary>
+    static string SendOne(Dev comm, Command command)
+    {
+        string set = command.setter();
+        string get = command.getter();
+        if (set == null && get == null)
+            return null;
+        try
+        {
+            string reply = comm.Send(set ?? get);
+            if (get == null)
+                return null;
+            for (int tries = 1; ; ++tries)
+            {
+                Command.Result r = reply == null ? Command.Result.RETRY : command.isRespOk(reply);
+                if (r == Command.Result.OK)
+                    return null;
+                if (r == Command.Result.FAIL || tries >= MaxTries)
+                {
+                    if (get == "<GET_IGNORE_FAILURE>")
+                        return null;
+                    return reply == null ? "No reply from the device" : "Unexpected reply: " + reply;
+                }
+                reply = comm.Send(r == Command.Result.RESEND ? (set ?? get) : get);
+            }
+        }
+        catch (CommException ex)
+        {
+            return ex.Message + " " + ex.Details;
+        }
+    }
+
+    /// <summary>Connects to the microphone (or, with a path, the device's audio stream).</summary>
+    public static bool ConnectToMic(BackgroundWorker worker, IBaseWorker w, IBaseWorkerWindow window, ref AudioStreamer audioRec, string path)
+    {
+        try
+        {
+            if (audioRec == null)
+                audioRec = new AudioStreamer(path);
+            return true;
+        }
+        catch (CommException ex)
+        {
+            string msg = string.Format("Could not connect to the microphone: {0}\r\n{1}", ex.Message, ex.Details);
+            if (window != null)
+                window.ShowMessage(msg, "Room Correction 2", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return false;
+        }
+    }
+}
