@@ -10,6 +10,12 @@ namespace ProcessorLib
 		private string get;
 		private string expectedResponse;
 		private bool displayVerifying;
+		public MrxX20ArcBlockChecksumCommand(string get, string expectedResponse, bool displayVerifying)
+		{
+			this.get = get;
+			this.expectedResponse = expectedResponse;
+			this.displayVerifying = displayVerifying;
+		}
 		public override string setter ()
 		{
             return null;

@@ -451,5 +451,84 @@ namespace ProcessorLib
 		{
 			return getCaps();
 		}
+
+		// The X20 bodies stand in ProcessorHelpers; these members give them the names this family calls.
+		protected EqCaps getMrxX20Caps(bool is520Style, bool isPwSoundbarStyle, bool isUpload)
+		{
+			return ProcessorHelpers.MakeX20EqCaps(is520Style, isPwSoundbarStyle, isUpload);
+		}
+
+		protected List<Command> getUploadCommandsX20Gen(SystemEq eq, SpeakerConfiguration spkrConfig, MeasurementContext context, EqCaps caps, bool pwReducedCommands)
+		{
+			return ProcessorHelpers.MakeX20UploadCommands(eq, spkrConfig, context, caps, pwReducedCommands);
+		}
+
+		protected List<Command> getEraseARCCommandsX20Gen()
+		{
+			return ProcessorHelpers.MakeX20CoefficientsInvalidCommands();
+		}
+
+		protected List<Command> getArcModeEnterCommandX20Gen()
+		{
+			return ProcessorHelpers.MakeX20EnterArcCommands();
+		}
+
+		protected List<Command> getArcModeExitCommandX20Gen()
+		{
+			return ProcessorHelpers.MakeX20ExitArcCommands();
+		}
+
+		protected List<Command> getStopArcChirpCommandX20Gen()
+		{
+			return ProcessorHelpers.MakeX20StopSweepCommands();
+		}
+
+		protected List<Command> getArcChirpCommandX20Gen(Speaker s)
+		{
+			return ProcessorHelpers.MakeX20SpeakerMeasurementCommands(s);
+		}
+
+		protected bool isDolbyAtmosSpeakerX20Gen(Profile p, Speaker s, MeasurementContext context)
+		{
+			return ProcessorHelpers.IsDolbyHeight(p, s, context);
+		}
+
+		protected Profile ReadXmlProfileX20Gen(XmlReader reader, string name)
+		{
+			return ProcessorHelpers.ReadBasicProfile(reader, name);
+		}
+
+		protected Frequency ReadXmlFrequencyX20Gen(XmlReader reader, string name)
+		{
+			return ProcessorHelpers.ReadBasicFrequency(reader, name);
+		}
+
+		protected Speaker ReadXmlSpeakerX20Gen(XmlReader reader, string name)
+		{
+			return ProcessorHelpers.ReadBasicSpeaker(reader, name);
+		}
+
+		protected SpeakerCombination ReadXmlSpeakerCombinationGen(XmlReader reader, string name)
+		{
+			return ProcessorHelpers.ReadBasicSpeakerCombination(reader, name);
+		}
+
+		protected void ReadXmlMrxX20MeasInfo(XmlReader reader, string name, ref uint value)
+		{
+			ProcessorHelpers.ReadUInt32Attribute(reader, name, ref value);
+		}
+
+		protected int ReadXmlMrxX20MeasInfoEnum(XmlReader reader, string name)
+		{
+			return ProcessorHelpers.ReadIntAttribute(reader, name);
+		}
+
+		protected static class AutoTargetForm
+		{
+			public static void ask(X20ModelType type, IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, bool pwReducedCommands)
+			{
+				ProcessorHelpers.AutoDetectX20Customizations(type, parent, spkrList, autoDetector, ref custInfo, refLevel, pwReducedCommands);
+			}
+		}
 	}
 }

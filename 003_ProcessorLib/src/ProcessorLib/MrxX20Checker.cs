@@ -24,7 +24,7 @@ namespace ProcessorLib
 		    if (BasicSpeakerCombination.Fronts.Equals(s))
 		    {
 			    *(sbyte*)comboEnable = 1;
-			    *checkEnable = p.HasSubEnabled;
+			    *checkEnable = p.HasSubEnabled();
 		    }
 		    else if (BasicSpeakerCombination.Backs.Equals(s))
 		    {
@@ -57,7 +57,7 @@ namespace ProcessorLib
 	    /// </summary>
 	    public static void CheckValues(TargetCustomizationInfo p, List<SpeakerCombination> spkrList)
 	    {
-		    if (p.contains(BasicSpeakerCombination.Fronts) && !p.HasSubEnabled)
+		    if (p.contains(BasicSpeakerCombination.Fronts) && !p.HasSubEnabled())
 		    {
 			    p.set_IsFullRange(BasicSpeakerCombination.Fronts, true);
 		    }

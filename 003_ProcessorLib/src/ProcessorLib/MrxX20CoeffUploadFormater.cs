@@ -63,6 +63,16 @@ namespace ProcessorLib
 				FormatHelper.Format(@"Writing block #{0} of ARC coefficients", this.curTxBlock + 1));
 		}
 
+		/// <summary>
+		/// The upload time, local, as year to second.
+		/// </summary>
+		Command FormUploadTimeCommand(DateTime time)
+		{
+			return new CommandHelper(FormatHelper.Format("ARCTIM{0:yyyyMMddHHmmss}", time),
+				FormatHelper.Format("ARCTIM?"),
+				FormatHelper.Format(@"Setting the upload time to {0:yyyy-MM-dd HH:mm:ss}", time));
+		}
+
 		Command FormArcNameCommand(string arcName)
 		{
 			// Names longer than 16 characters are cut. A null name sends "ARC", but the

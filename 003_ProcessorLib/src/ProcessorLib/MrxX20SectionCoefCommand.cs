@@ -11,6 +11,10 @@ namespace ProcessorLib
 		{
 			this.set = set;
 		}
+
+		public MrxX20SectionCoefCommand (string set) : this(set, null)
+		{
+		}
 		
 		public override string setter ()
 		{

@@ -43,12 +43,20 @@ namespace ProcessorLib
 	    /// The start commands are built from the speaker, profile, listener and target before any
 	    /// fields are set, so startCommands cannot depend on instance state.
 	    /// </summary>
-	    private MrxX20SpeakerMeasInfo(BasicSpeaker s, BasicProfile p, uint listener, Processor target)
-	    : base(startCommands(s, p, listener, target), stop)
+	    internal MrxX20SpeakerMeasInfo(BasicSpeaker s, BasicProfile p, uint listener, Processor target)
 	    {
+		    this.start = startCommands(s, p, listener, target);
 		    this.posn = listener;
 		    this.spkr = s;
 		    this.profile = p;
+	    }
+
+	    /// <summary>
+	    /// The sweep for the speaker, as the model sends it.
+	    /// </summary>
+	    private static List<Command> startCommands(BasicSpeaker s, BasicProfile p, uint listener, Processor target)
+	    {
+		    return target.getArcChirpCommand(s);
 	    }
 
         #region conversion

@@ -12,6 +12,18 @@ namespace ProcessorLib
 		public bool center, surrounds, backs, heights1, heights2, subwoofer;
 		public StrSubModeSelection sub_mode;
 		public uint numberOfPositions;
+		/// <summary>
+		/// Every speaker group the model has is measured by default, from five positions.
+		/// </summary>
+		public MrxX20ProfileMeasInfo(X20ModelType type)
+		{
+			bool full = type != X20ModelType.MRX520 && type != X20ModelType.STR;
+			center = surrounds = type != X20ModelType.STR;
+			backs = heights1 = heights2 = full;
+			subwoofer = true;
+			sub_mode = StrSubModeSelection.OneSub;
+			numberOfPositions = 5;
+		}
 		public void check(X20Height1Selection h1s, X20Height2Selection h2s)
 		{
 			// Backs need surrounds; height 2 needs height 1 and an available height-2 selection.

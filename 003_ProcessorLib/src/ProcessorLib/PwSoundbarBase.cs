@@ -96,6 +96,10 @@ namespace ProcessorLib
 		{
 			bool old_try;
 			PwSoundbarBase_PreMeasurementInfo info;
+			public CheckIfSubConnectedCommand (PwSoundbarBase_PreMeasurementInfo info)
+			{
+				this.info = info;
+			}
 			public override string setter ()
 			{
 				return null;
@@ -143,6 +147,10 @@ namespace ProcessorLib
 		{
 			bool old_try;
 			PwSoundbarBase_PreMeasurementInfo info;
+			public CheckIfSurroundConnectedCommand (PwSoundbarBase_PreMeasurementInfo info)
+			{
+				this.info = info;
+			}
 			public override string setter ()
 			{
 				return null;

@@ -21,6 +21,10 @@ namespace ProcessorLib
     /// </summary>
     class stereo_preamp_and_integrated_amp_base_firmware : BaseProcessorFirmware
     {
+        public stereo_preamp_and_integrated_amp_base_firmware(string name, uint prodCode, uint packageVer, string packageName)
+            : base(name, prodCode, packageVer, packageName, StaticHelper_STR_PREAMP.PwrOn, StaticHelper_STR_PREAMP.PwrOff)
+        {
+        }
         public override List<Command> getSerializationCommands(Dictionary<string, string> @params)
         {
             return null;

@@ -133,15 +133,14 @@ namespace ProcessorLib
             {
                 measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontLeft, BasicProfile.Config1, pos));
                 measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontRight, BasicProfile.Config1, pos));
-				// Config2 to Config4 are created here as OtherProfile instances by name rather
-				// than taken from BasicProfile, even though getCaps lists the BasicProfile ones.
-				Profile cfg2 = new OtherProfile("Config2");
+				// Config2 to Config4 are the BasicProfile ones that getCaps lists.
+				Profile cfg2 = BasicProfile.Config2;
 				measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontLeft, cfg2, pos));
 				measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontRight, cfg2, pos));
-				Profile cfg3 = new OtherProfile("Config3");
+				Profile cfg3 = BasicProfile.Config3;
 				measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontLeft, cfg3, pos));
 				measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontRight, cfg3, pos));
-				Profile cfg4 = new OtherProfile("Config4");
+				Profile cfg4 = BasicProfile.Config4;
 				measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontLeft, cfg4, pos));
 				measurementList.Add(new base_measurement_info(this, BasicSpeaker.FrontRight, cfg4, pos));
 		
@@ -254,9 +253,8 @@ namespace ProcessorLib
             {
                 if (p != null)
                 {
-                    // The cast throws InvalidCastException if p is not a StereoProfile. The
-                    // processor counts profiles from 1, so the index is shifted up by one.
-                    cmdList.Add(new CommandHelper(FormatHelper.Format("ARCPRC{0}", (Int32)(((StereoProfile)p).getIndexForProcessor() + 1)), "ARCPRC?", FormatHelper.Format("Enabling processing from {0}...", p.Name)));
+                    // The processor counts profiles from 1, so the index is shifted up by one.
+                    cmdList.Add(new CommandHelper(FormatHelper.Format("ARCPRC{0}", (Int32)(ProcessorHelpers.ToIndex(p) + 1)), "ARCPRC?", FormatHelper.Format("Enabling processing from {0}...", p.Name)));
                 }
                 else
                 {
