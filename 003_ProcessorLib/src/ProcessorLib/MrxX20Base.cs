@@ -77,6 +77,25 @@ namespace ProcessorLib
 			}
 		}
 		
+		public override bool getTargetCusomizationInfoFromUser (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+		{
+			MrxX20TargetCustomizationPrompt prompt = new MrxX20TargetCustomizationPrompt(type, this is PwSoundbarBase, spkrList, autoDetector, custInfo, refLevel, refLevelOffset, spkrLevels);
+			try
+			{
+				// Cancelling leaves the caller's customisations as they were.
+				if (DialogResult.OK != prompt.ShowDialog(parent))
+				{
+					return false;
+				}
+				custInfo = prompt.GetCustInfo();
+				return true;
+			}
+			finally
+			{
+				prompt.Dispose();
+			}
+		}
+		
 		public override void getAutoTargetCusomizationInfo (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
 		{
 			AutoTargetForm.ask(type, parent, spkrList, autoDetector, ref custInfo, refLevel, false);

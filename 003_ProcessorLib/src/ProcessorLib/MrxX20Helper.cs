@@ -26,8 +26,8 @@ namespace ProcessorLib
 		    customizationInfo.Name = name;
 		    foreach (SpeakerCombination current in spkrs)
 		    {
-			    // The default crossover is 80 for a soundbar and 120 otherwise.
-			    customizationInfo.set_Crossover(current, (is_soundbar ? 80u : 120u));
+			    // The default crossover is 120, the only one a soundbar takes.
+			    customizationInfo.set_Crossover(current, 120u);
 			    if (current.IsSub)
 			    {
 				    SubInfo info = MrxX20Helper.GetDefaultSubInfo();

@@ -129,53 +129,5 @@ namespace ProcessorLib
         public UInt32 MinSubEqFreq;
     }
 
-    /// <summary>
-    /// Represents the collection of controls on the dialog box that encapsulates getting User Customization information
-    /// </summary>
-    internal partial class MrxX20TargetCustomizationPrompt : Form
-    {
-
-        #region enum helpers
-
-        private partial class SubOrderEnumHelper
-        {
-            /// <summary>
-            /// Every item in data is cast to Entry, so any other element type throws. When no item
-            /// matches, debug builds assert and the method returns null.
-            /// </summary>
-            public ValueType FindByValueT(SubInfo.ORDER value)
-            {
-                foreach (Object o in data)
-                {
-                    ValueType t = (ValueType)o;
-                    if (((Entry)t).value == value)
-                        return t;
-                }
-                Debug.Assert(false, "Failed to find a value in the combo box");
-                return null;
-            }
-        }
-
-        private partial class SpkrOrderEnumHelper
-        {
-            /// <summary>
-            /// Works the same way as the subwoofer version, but matches SpkrInfo.ORDER values.
-            /// </summary>
-            public ValueType FindByValueT(SpkrInfo.ORDER value)
-            {
-                foreach (Object o in data)
-                {
-                    ValueType t = (ValueType)o;
-                    if (((Entry)t).value == value)
-                        return t;
-                }
-                Debug.Assert(false, "Failed to find a value in the combo box");
-                return null;
-            }
-        }
-
-        #endregion
-    }
-
     #endregion
 }

@@ -40,8 +40,10 @@ namespace ProcessorLib
                 spkrComboInfo.dropDataExtended = extended;
                 // Subs are never treated as full range, whatever custInfo would report for them.
                 spkrComboInfo.isFullRange = ((!s.IsSub) ? custInfo[p].get_IsFullRange(s) : false);
-                spkrComboInfo.defaultDropData = data.FindByValueT(defaultValue);
-                spkrComboInfo.defaultDropDataExtended = extended.FindByValueT(defaultValue);
+                // A default the list lacks (80 Hz where a soundbar offers only 120 Hz, or any of
+                // them in the low extended list) falls back to the list's first entry.
+                spkrComboInfo.defaultDropData = data.FindByValueT(defaultValue) ?? data.Data()[0];
+                spkrComboInfo.defaultDropDataExtended = extended.FindByValueT(defaultValue) ?? extended.Data()[0];
                 spkrComboInfo.order = order;
                 spkrComboInfo.orderData = orderData;
                 if (label != null)
@@ -191,7 +193,7 @@ namespace ProcessorLib
             if (targetCustomizationInfo.contains(subs) && targetCustomizationInfo.get_Crossover(subs) != 0)
             {
                 SubInfo.ORDER order = targetCustomizationInfo.get_SubInfo(subs).Order;
-                al.Entry entry = subComboInfo.hpStrings.FindByValueT(order);
+                al.Entry entry = (al.Entry)subComboInfo.hpStrings.FindByValueT(order);
                 // SelectedValue is compared to the entry by reference. SelectedIndex is only
                 // reassigned when the selection differs, because an index change raises
                 // SelectedIndexChanged on the order combo.

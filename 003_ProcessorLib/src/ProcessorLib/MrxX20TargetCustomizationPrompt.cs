@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -370,6 +371,168 @@ namespace ProcessorLib
         private IContainer components;
 
         /// <summary>
+        /// The dialog edits copies of the caller's customisations (defaults for a profile that has
+        /// none); GetCustInfo hands them back. A soundbar has Config1 only, every other model all
+        /// four profiles.
+        /// </summary>
+        public MrxX20TargetCustomizationPrompt(X20ModelType type, bool soundbar, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+        {
+            this.type = type;
+            this.soundbar = soundbar;
+            this.spkrList = spkrList;
+            this.autoDetector = autoDetector;
+            this.refLevel = refLevel ?? new Dictionary<Profile, double>();
+            this.refLevelOffset = refLevelOffset ?? new Dictionary<Profile, double>();
+            this.spkrLevels = spkrLevels ?? new Dictionary<Profile, Dictionary<Speaker, double>>();
+            crossoverStrings = MakeCrossoverStrings(GetMrxX20ValidCrossoverRange(type, soundbar));
+            crossoverStringsFronts = MakeCrossoverStrings(GetMrxX20ValidCrossoverRange(type, soundbar));
+            crossoverStringsExtended = MakeCrossoverStrings(GetMrxX20ExtendedCrossoverRange(soundbar));
+            crossoverStringsFrontsExtended = MakeCrossoverStrings(GetMrxX20ExtendedCrossoverRange(soundbar));
+            hpOrderSub = new SubHpOrderList();
+            for (SubInfo.ORDER o = SubInfo.ORDER.AUTO; o < SubInfo.ORDER.LAST; o++)
+                hpOrderSub.Add(o, o == SubInfo.ORDER.AUTO ? "Auto" : o == SubInfo.ORDER.FLAT ? "Flat" : OrderName((int)o - 1));
+            hpOrderSpkr = new SpkrHpOrderList();
+            for (SpkrInfo.ORDER o = SpkrInfo.ORDER.AUTO; o < SpkrInfo.ORDER.LAST; o++)
+                hpOrderSpkr.Add(o, o == SpkrInfo.ORDER.AUTO ? "Auto" : OrderName((int)o));
+            spkrInfo = new Dictionary<Profile, Dictionary<SpeakerCombination, SpkrComboInfo>>();
+            subInfo = new Dictionary<Profile, Dictionary<SpeakerCombination, SubComboInfo>>();
+            pfs = new Dictionary<Profile, MrxX20ProfileEnables>();
+            maximumEqFrequency = new Dictionary<Profile, NumericUpDown>();
+            roomGain = new Dictionary<Profile, NumericUpDown>();
+            name = new Dictionary<Profile, TextBox>();
+            curCombination = new Dictionary<Profile, SpeakerCombination>();
+            lastCombination = new Dictionary<Profile, SpeakerCombination>();
+            subwoofers1 = new Dictionary<Profile, SpeakerCombination>();
+            subwoofers2 = new Dictionary<Profile, SpeakerCombination>();
+            subwoofer1 = new Dictionary<Profile, Speaker>();
+            subwoofer2 = new Dictionary<Profile, Speaker>();
+            profiles = new List<Profile>();
+            this.custInfo = new Dictionary<Profile, TargetCustomizationInfo>();
+            foreach (Profile p in soundbar ? new Profile[] { config1 } : new Profile[] { config1, config2, config3, config4 })
+            {
+                if (!spkrList.ContainsKey(p))
+                    throw new ArgumentException("Must include all profiles in the customization window");
+                profiles.Add(p);
+                this.custInfo[p] = (custInfo != null && custInfo.ContainsKey(p)) ? custInfo[p].Clone() : MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[p], p.Name, soundbar);
+                foreach (SpeakerCombination s in spkrList[p])
+                {
+                    if (!s.IsSub)
+                        continue;
+                    Dictionary<Profile, SpeakerCombination> subs = subwoofers1.ContainsKey(p) ? subwoofers2 : subwoofers1;
+                    Dictionary<Profile, Speaker> sub = subwoofers1.ContainsKey(p) ? subwoofer2 : subwoofer1;
+                    subs[p] = s;
+                    foreach (BasicSpeaker b in new BasicSpeaker[] { BasicSpeaker.Subwoofer, BasicSpeaker.Subwoofer1, BasicSpeaker.Subwoofer2 })
+                        if (b.Combination == s)
+                            sub[p] = b;
+                }
+                curCombination[p] = fronts;
+            }
+            this.custInfo.TryGetValue(config1, out pf1);
+            this.custInfo.TryGetValue(config2, out pf2);
+            this.custInfo.TryGetValue(config3, out pf3);
+            this.custInfo.TryGetValue(config4, out pf4);
+            curProfileView = config1;
+            InitializeComponent();
+            firstTimeUpdate = true;
+            initControls();
+            updateControls_impl(true);
+        }
+
+        private static CrossoverStringList MakeCrossoverStrings(List<uint> values)
+        {
+            CrossoverStringList list = new CrossoverStringList();
+            foreach (uint v in values)
+                list.Add(v, v + " Hz");
+            return list;
+        }
+
+        private static string OrderName(int n)
+        {
+            return n + (n == 1 ? "st" : n == 2 ? "nd" : n == 3 ? "rd" : "th") + " order";
+        }
+
+        /// <summary>
+        /// Applies the X20 rules to every profile, then shows each one's values and which controls
+        /// the rules leave enabled; the graph shows the current combination of the current profile.
+        /// Handlers are held off while the controls are set.
+        /// </summary>
+        private unsafe void updateControls_impl(bool firstTime)
+        {
+            firstTimeUpdate = true;
+            try
+            {
+                foreach (Profile p in profiles)
+                {
+                    TargetCustomizationInfo ci = custInfo[p];
+                    MrxX20Checker.CheckValues(ci, spkrList[p]);
+                    if (spkrInfo.ContainsKey(p))
+                    {
+                        foreach (KeyValuePair<SpeakerCombination, SpkrComboInfo> kv in spkrInfo[p])
+                        {
+                            bool comboEnable, checkEnable, orderEnable;
+                            MrxX20Checker.EnabledState(ci, kv.Key, &comboEnable, &checkEnable, &orderEnable);
+                            SpkrComboInfo info = kv.Value;
+                            if (!kv.Key.IsSub)
+                                info.isFullRange = ci.get_IsFullRange(kv.Key);
+                            info.updateComboValues(ci.get_Crossover(kv.Key));
+                            info.combo.Enabled = comboEnable;
+                            if (info.check != null)
+                            {
+                                info.check.Checked = info.isFullRange;
+                                info.check.Enabled = checkEnable;
+                            }
+                            if (info.order != null)
+                            {
+                                object entry = info.FindByValue(ci[kv.Key].hpOrder);
+                                if (entry != null)
+                                    info.order.SelectedIndex = ((SpkrHpOrderList.Entry)entry).index;
+                                info.order.Enabled = orderEnable;
+                            }
+                        }
+                    }
+                    SetSubInfo(p, GetSubwoofers1(p));
+                    SetSubInfo(p, GetSubwoofers2(p));
+                    name[p].Text = ci.Name;
+                    roomGain[p].Value = Math.Max(roomGain[p].Minimum, Math.Min(roomGain[p].Maximum, (decimal)ci.RoomGain));
+                    maximumEqFrequency[p].Value = Math.Max(maximumEqFrequency[p].Minimum, Math.Min(maximumEqFrequency[p].Maximum, ci.MaxEqFs));
+                    // Sub levels include the room gain, so they follow its changes.
+                    if (GetSubwoofer1(p) != null)
+                        SetText(p, GetSubwoofer1(p));
+                    if (GetSubwoofer2(p) != null)
+                        SetText(p, GetSubwoofer2(p));
+                }
+                SpeakerCombination cur = curCombination[curProfileView];
+                if (autoDetector != null && cur != null && custInfo[curProfileView].contains(cur))
+                {
+                    List<CGraph.CurveData> data = new List<CGraph.CurveData>();
+                    double level;
+                    refLevel.TryGetValue(curProfileView, out level);
+                    if (autoDetector.getCurveData(this, curProfileView, cur, custInfo[curProfileView], level, ref data))
+                    {
+                        graphCurveData = data;
+                        graph.SetData(graphCurveData, null);
+                    }
+                    lastCombination[curProfileView] = cur;
+                }
+            }
+            finally
+            {
+                firstTimeUpdate = false;
+            }
+        }
+
+        /// <summary>
+        /// The destructor's part of Dispose: the designer's components.
+        /// </summary>
+        private void my()
+        {
+            if (components != null)
+            {
+                components.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Picks the valid crossover list for a model. A soundbar always gets the single value 120
         /// whatever the model type, so a crossover control filled from this list offers no other
         /// choice.
@@ -494,21 +657,6 @@ namespace ProcessorLib
         public Dictionary<Profile, TargetCustomizationInfo> GetCustInfo()
         {
             return custInfo;
-        }
-
-        /// <summary>
-        /// Standard Windows Forms dispose pattern. The designer-owned components are released only
-        /// on an explicit dispose, not from the finalizer. base.Dispose must still run in every
-        /// case so the form's own handle is released.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            // components may be null when the designer added no non-visual components.
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
     } // partial class MrxX20TargetCustomizationPrompt
 } // namespace ProcessorLib
