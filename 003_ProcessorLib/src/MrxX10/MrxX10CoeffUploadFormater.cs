@@ -6,30 +6,6 @@ using System.Runtime.InteropServices;
 namespace MrxX10
 {
 	/// <summary>
-	/// Query-only command: setter returns null, and the value read back is whatever follows the
-	/// echoed prefix in the response.
-	/// </summary>
-	class GetRefLevelCommand : ProcessorLib.CommandWithResult
-	{
-		string @base;
-		string resultstr, description;
-		public override string setter() { return null; }
-		public override string getter() { return @base + "?"; }
-		public override ProcessorLib.Command.Result isRespOk(string response)
-		{
-			// A response without the expected prefix is treated as not yet answered and retried
-			// rather than failed.
-			if(response.StartsWith(@base))
-			{
-				resultstr = response.Substring(@base.Length, response.Length - @base.Length);
-				return ProcessorLib.Command.Result.OK;
-			}
-			return ProcessorLib.Command.Result.RETRY;
-		}
-		public override string userDescription() { return description; }
-		public override string result() { return resultstr; }
-	};
-	/// <summary>
 	/// Coefficients are stored pre-scaled: numerator by 0.25 and feedback terms by -0.5, so each
 	/// fits a signed 32-bit fraction when multiplied by 2147483647.
 	/// </summary>

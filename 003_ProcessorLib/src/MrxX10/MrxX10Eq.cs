@@ -37,10 +37,10 @@ namespace MrxX10
                     context = c;
                     // Order matters: the noise count packet is opened, a chirp is started and
                     // ended, then the packet is closed, bracketing the chirp.
-                    setupCommands.AddRange(All.beginArcNoiseCountPacket(true));
-                    setupCommands.AddRange(All.arcChirpBegin(2000));
-                    setupCommands.AddRange(All.arcChirpEnd(500));
-                    setupCommands.AddRange(All.beginArcNoiseCountPacket(false));                    
+                    setupCommands.AddRange(ProcessorHelpers.MakeX10MuteCommands(true));
+                    setupCommands.AddRange(ProcessorHelpers.MakeX10StartSweepCommands(2000));
+                    setupCommands.AddRange(ProcessorHelpers.MakeX10StopSweepCommands(500));
+                    setupCommands.AddRange(ProcessorHelpers.MakeX10MuteCommands(false));                    
                     return true;
                 }
             }
@@ -50,7 +50,21 @@ namespace MrxX10
         }
         public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<ProcessorLib.Profile, List<ProcessorLib.SpeakerCombination>> spkrList, ProcessorLib.AutoDetector autoDetector, ref Dictionary<ProcessorLib.Profile, ProcessorLib.TargetCustomizationInfo> custInfo, Dictionary<ProcessorLib.Profile, double> refLevel)
         {
-            All.PopupTargetCustomize(parent, spkrList, autoDetector, ref custInfo, refLevel);
+            ProcessorHelpers.AutoDetectX10Customizations(parent, spkrList, autoDetector, ref custInfo, refLevel);
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool getTargetCusomizationInfoFromUser(IWin32Window parent, Dictionary<ProcessorLib.Profile, List<ProcessorLib.SpeakerCombination>> spkrList, ProcessorLib.AutoDetector autoDetector, ref Dictionary<ProcessorLib.Profile, ProcessorLib.TargetCustomizationInfo> custInfo, Dictionary<ProcessorLib.Profile, double> refLevel, Dictionary<ProcessorLib.Profile, double> refLevelOffset, Dictionary<ProcessorLib.Profile, Dictionary<ProcessorLib.Speaker, double>> spkrLevels)
+        {
+            // The dialog edits copies; custInfo is replaced only when the user presses OK.
+            using (ProcessorLib.MrxX10TargetCustomizationPrompt dlg = new ProcessorLib.MrxX10TargetCustomizationPrompt(spkrList, custInfo))
+            {
+                if (DialogResult.OK == dlg.ShowDialog(parent))
+                {
+                    custInfo = dlg.GetCustInfo();
+                    return true;
+                }
+            }
+            return false;
         }
         public override ProcessorLib.ProcessorFirmware GetFirmwareReprogramer()
         {
@@ -70,29 +84,29 @@ namespace MrxX10
         }
         public override List<ProcessorLib.Command> getUploadCommands(ProcessorLib.SystemEq eq, ProcessorLib.SpeakerConfiguration spkrConfig, ProcessorLib.MeasurementContext context)
         {
-            return All.uploadMrxX10EqCommands(eq, spkrConfig, context);
+            return ProcessorHelpers.MakeX10UploadCommands(eq, spkrConfig, context);
         }
         public override List<ProcessorLib.Command> getEraseARCCommands()
         {
-            return All.eraseARC();
+            return ProcessorHelpers.MakeX10CoefficientsInvalidCommands();
         }
         public override List<ProcessorLib.Command> getArcModeEnterCommand([MarshalAs(UnmanagedType.U1)] bool measuring)
         {
             // The same enter command is used whether measuring or not.
-            return All.arcModeEnter();
+            return ProcessorHelpers.MakeX10EnterArcCommands();
         }
         public override List<ProcessorLib.Command> getArcModeExitCommand()
         {
-            return All.arcModeExit();
+            return ProcessorHelpers.MakeX10ExitArcCommands();
         }
         public override List<ProcessorLib.Command> getStopArcChirpCommand()
         {
             // Passing 0 stops the chirp; the measurement sequence passes 500 instead.
-            return All.arcChirpEnd(0);
+            return ProcessorHelpers.MakeX10StopSweepCommands(0);
         }
         public override List<ProcessorLib.Command> getArcChirpCommand(ProcessorLib.Speaker s)
         {
-            return All.x32MeasurementBegin(s);
+            return ProcessorHelpers.MakeX10SpeakerMeasurementCommands(s);
         }
         public override List<ProcessorLib.Profile> getSimilarProfiles(List<ProcessorLib.Profile> p)
         {
@@ -117,7 +131,7 @@ namespace MrxX10
         }
         public override ProcessorLib.Profile ReadXmlProfile(XmlReader reader)
         {
-            return MrxX10Profile.fromXml(reader, "P");
+            return ProcessorHelpers.ReadX10Profile(reader, "P");
         }
         public override void WriteXmlProfile(XmlWriter writer, ProcessorLib.Profile p)
         {
@@ -127,7 +141,7 @@ namespace MrxX10
         }
         public override ProcessorLib.Frequency ReadXmlFrequency(XmlReader reader)
         {
-            return MrxX10Frequency.fromXml(reader, "F");
+            return ProcessorHelpers.ReadBasicFrequency(reader, "F");
         }
         public override void WriteXmlFrequency(XmlWriter writer, ProcessorLib.Frequency p)
         {
@@ -138,9 +152,9 @@ namespace MrxX10
             ProcessorLib.Speaker rslt = null;
             // The name attribute "nS" is preferred; the numeric "S" attribute is only used when no
             // speaker is found by name.
-            rslt = MrxX10Speaker.fromXmlName(reader, "nS");
+            rslt = ProcessorHelpers.ReadX10SpeakerByName(reader, "nS");
             if (rslt == null)
-                rslt = MrxX10Speaker.fromXml(reader, "S");
+                rslt = ProcessorHelpers.ReadX10SpeakerByIndex(reader, "S");
             return rslt;
         }
         public override void WriteXmlSpeaker(XmlWriter writer, ProcessorLib.Speaker p)
@@ -155,9 +169,9 @@ namespace MrxX10
         {
             ProcessorLib.SpeakerCombination rslt = null;
             // Same lookup order as speakers: the name "nC" first, then the number "C".
-            rslt = MrxX10SpeakerCombination.fromXmlName(reader, "nC");
+            rslt = ProcessorHelpers.ReadX10SpeakerCombinationByName(reader, "nC");
             if (rslt == null)
-                rslt = MrxX10SpeakerCombination.fromXml(reader, "C");
+                rslt = ProcessorHelpers.ReadX10SpeakerCombinationByIndex(reader, "C");
             return rslt;
         }
         public override void WriteXmlSpeakerCombination(XmlWriter writer, ProcessorLib.SpeakerCombination p)
@@ -168,8 +182,8 @@ namespace MrxX10
         public override ProcessorLib.MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader)
         {
             uint position = 0;
-            // Position stays 0 when ReadPosition does not set it.
-            MrxX10MeasInfo.ReadPosition(reader, "Pos", ref position);
+            // A missing "Pos" attribute throws XmlException.
+            ProcessorHelpers.ReadUInt32Attribute(reader, "Pos", ref position);
             var prof = (MrxX10Profile)ReadXmlProfile(reader);
             return new MrxX10SpeakerMeasInfo((MrxX10Speaker)ReadXmlSpeaker(reader), prof, position);
         }
@@ -190,7 +204,7 @@ namespace MrxX10
             MrxX10MeasurementContext rslt;
             int depth = reader.Depth;
             rslt = new MrxX10MeasurementContext();
-            backAmpSelection = (BACK_AMP_SELECTION)ProcessorLib.EnumHelper.fromXml(reader, "BackAmpSelection");
+            backAmpSelection = (BACK_AMP_SELECTION)ProcessorHelpers.ReadIntAttribute(reader, "BackAmpSelection");
             // Only values from COMBINED through SPEAKER are accepted; anything else in the file
             // stops the load with an ArgumentException rather than keeping an unknown selection.
             if (backAmpSelection >= BACK_AMP_SELECTION.COMBINED &&
@@ -229,7 +243,7 @@ namespace MrxX10
         public static readonly Mrx710 singleton = new Mrx710();
         public sealed override ProcessorLib.EqCaps getCaps()
         {
-            return All.MrxX10GetCaps(false);
+            return ProcessorHelpers.MakeX10EqCaps(false);
         }
         public override String Name
         {
@@ -246,7 +260,7 @@ namespace MrxX10
         public static readonly Mrx510 singleton = new Mrx510();
         public sealed override ProcessorLib.EqCaps getCaps()
         {
-            return All.MrxX10GetCaps(false);
+            return ProcessorHelpers.MakeX10EqCaps(false);
         }
         public override String Name
         {
@@ -264,7 +278,7 @@ namespace MrxX10
         public sealed override ProcessorLib.EqCaps getCaps()
         {
             // Only the 310 passes true to MrxX10GetCaps; the 710 and 510 pass false.
-            return All.MrxX10GetCaps(true);
+            return ProcessorHelpers.MakeX10EqCaps(true);
         }
         public override String Name
         {

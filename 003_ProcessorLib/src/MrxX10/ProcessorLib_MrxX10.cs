@@ -41,6 +41,11 @@ class MrxX10SectionCoefCommand : Command
 {
     private string set;
 
+    public MrxX10SectionCoefCommand(string set)
+    {
+        this.set = set;
+    }
+
     override public string setter()
     {
         return set;
@@ -68,6 +73,13 @@ class MrxX10ArcBlockChecksumCommand : Command
     private String expectedResponse;
     private bool displayVerifying;
 
+    public MrxX10ArcBlockChecksumCommand(string get, String expectedResponse, bool displayVerifying)
+    {
+        this.get = get;
+        this.expectedResponse = expectedResponse;
+        this.displayVerifying = displayVerifying;
+    }
+
     override public string setter()
     {
         return null;
@@ -93,6 +105,18 @@ class MrxX10ArcBlockChecksumCommand : Command
     override public Result isRespOk(string response)
     {
         return response.Equals(expectedResponse) ? Command.Result.OK : Command.Result.FAIL;
+    }
+}
+
+/// <summary>
+/// Starts the ARC sweep on the speakers in mask (one bit per speaker, see MrxX10Speaker.Mask);
+/// mask 0 stops it.
+/// </summary>
+class MrxX10SpeakerMeasCommand : CommandHelper
+{
+    public MrxX10SpeakerMeasCommand(Int16 mask, string name)
+        : base(FormatHelper.Format("ARCCRP{0:X4}", mask), "ARCCRP?", FormatHelper.Format("ARC sweep: {0}", name))
+    {
     }
 }
 
@@ -380,6 +404,14 @@ partial class MrxX10SpeakerMeasInfo : MeasurementInfo
     private UInt32 posn;
     private MrxX10Speaker spkr;
     private MrxX10Profile profile;
+
+    public MrxX10SpeakerMeasInfo(MrxX10Speaker s, MrxX10Profile p, UInt32 position)
+    {
+        this.start = new MrxX10SpeakerMeasCommand(s.Mask, s.Name);
+        this.posn = position;
+        this.spkr = s;
+        this.profile = p;
+    }
 
     /// <summary>
     /// Each call builds a new list, so a caller can change it without affecting other callers.

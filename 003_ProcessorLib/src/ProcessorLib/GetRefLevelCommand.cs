@@ -5,6 +5,10 @@ namespace ProcessorLib {
 		string @base;
 		string resultstr;
 		string description;
+		public GetRefLevelCommand() {
+			@base = "ARCRLV";
+			description = "Reading the reference level";
+		}
 		public override String setter() {
 			return null;
 		}

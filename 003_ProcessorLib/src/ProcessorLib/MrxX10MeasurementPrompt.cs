@@ -91,7 +91,7 @@ namespace ProcessorLib
 		}
 		private void InitializeComponent()
 		{
-			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(MrxX10MeasurementPrompt));
+			ProcessorLib.Properties.MissingFormResources componentResourceManager = new ProcessorLib.Properties.MissingFormResources(typeof(MrxX10MeasurementPrompt));
 			this.okBtn = new Button();
 			this.tabControl1 = new TabControl();
 			this.tabPage1 = new TabPage();
