@@ -37,6 +37,45 @@ namespace ProcessorLib {
 			this.pwrOff = pwrOff;
 		}
 
+		/// <summary>
+		/// The update of a package is the file "{packageName}_{packageVer}.upd", described by the
+		/// info file "{packageName}_{packageVer}.txt" beside it.
+		/// </summary>
+		protected BaseProcessorFirmware(string name, uint prodCode, uint packageVer, string packageName, Command pwrOn, Command pwrOff)
+			: this(name, prodCode, packageVer, pwrOn, pwrOff, new ProcessorFirmware.FwInfo(FormatHelper.Format("{0}_{1}.upd", packageName, packageVer), FormatHelper.Format("{0}_{1}.txt", packageName, packageVer))) {
+		}
+
+		/// <summary>
+		/// The update file goes to flash segment 0 the way the coefficients go to segment 1: the
+		/// power off, the erase, the file BytesPerLine bytes a line at its own offsets, each line
+		/// with its checksum, and last the length and checksum of the whole file, after which the
+		/// unit restarts. Every command is prefixed with prepend.
+		/// </summary>
+		protected List<Command> getUpdateCommandsInternal(BinaryReader firmwareStream, String filename, String prepend) {
+			List<Command> commands = new List<Command>();
+			if (pwrOff != null)
+				commands.Add(pwrOff);
+			commands.Add(new CommandHelper(prepend + "PRGS01", prepend + "PRGS0?", "Erasing old firmware..."));
+			uint crc = StaticHelper.CalculateCrcCCITT();
+			uint address = 0;
+			byte[] line;
+			while ((line = firmwareStream.ReadBytes((int)BytesPerLine)).Length > 0) {
+				uint lineCrc = StaticHelper.CalculateCrcCCITT();
+				String hex = "";
+				foreach (byte b in line) {
+					crc = StaticHelper.CalculateCrcCCITT(b, crc);
+					lineCrc = StaticHelper.CalculateCrcCCITT(b, lineCrc);
+					hex += b.ToString("X2");
+				}
+				lineCrc = StaticHelper.FlipCrc(lineCrc);
+				commands.Add(new CommandHelper(FormatHelper.Format(prepend + "PRGB0{0:X8}{1:X4}{2}{3:X8}", address, line.Length, hex, lineCrc), null, FormatHelper.Format("Programming block {0}", address / BytesPerLine + 1)));
+				address += (uint)line.Length;
+			}
+			crc = StaticHelper.FlipCrc(crc);
+			commands.Add(new CommandHelper(FormatHelper.Format(prepend + "PRGF01{0:X8}{1:X8}", address, crc), null, "Setting startup information..."));
+			return commands;
+		}
+
 		public virtual List<Command> getUpdateCommands(BinaryReader firmwareStream, String filename) {
 			return getUpdateCommandsInternal(firmwareStream, filename, "");
 		}
@@ -66,6 +105,16 @@ namespace ProcessorLib {
 
 		protected partial class FwRevCheck : CommandWithSimpleResult {
 			private string expectedVersion;
+
+			/// <summary>
+			/// Reads the version (IDS) of the unit addressed by prepend.
+			/// </summary>
+			public FwRevCheck(string expectedVersion, string prepend) {
+				this.expectedVersion = expectedVersion;
+				this.@base = prepend + "IDS";
+				this.description = "Checking firmware version...";
+			}
+
 			public override string result() {
 				String retval = resultstr;
 				// A null result marks the version as rejected; the version is matched as a suffix
@@ -84,6 +133,13 @@ namespace ProcessorLib {
 			protected String cmd;
 			protected String description;
 			protected Int32 delay;
+
+			public DictUpdaterCommand(Dictionary<String, String> dict, String name, String cmd, String description) {
+				this.dict = dict;
+				this.name = name;
+				this.cmd = cmd;
+				this.description = description;
+			}
 
 			public override string setter() {
 				return null;

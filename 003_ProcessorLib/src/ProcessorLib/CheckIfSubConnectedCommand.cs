@@ -11,6 +11,11 @@ namespace ProcessorLib
     {
         private UniFiBasePreMeasurementInfo info;
 
+        public CheckIfSubConnectedCommand(UniFiBasePreMeasurementInfo info)
+        {
+            this.info = info;
+        }
+
         public override string setter()
         {
             return null;

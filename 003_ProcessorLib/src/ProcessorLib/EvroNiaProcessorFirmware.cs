@@ -9,6 +9,15 @@ namespace ProcessorLib
         private bool pair;
 
         /// <summary>
+        /// These woofers take no power commands.
+        /// </summary>
+        public EvroNiaProcessorFirmware(string name, uint prodCode, uint packageVer, string packageName, bool pair)
+            : base(name, prodCode, packageVer, packageName, null, null)
+        {
+            this.pair = pair;
+        }
+
+        /// <summary>
         /// The value sent appends the "60Hz" parameter to "UL", but the reply is checked against
         /// "PRUID0" plus UL alone.
         /// </summary>

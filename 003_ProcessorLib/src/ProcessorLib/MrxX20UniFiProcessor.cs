@@ -29,6 +29,25 @@ namespace ProcessorLib
 		/// </summary>
 		public static CommandHelper PwrOn = new RepeatedCommandHelper("Z1POW1", "Z1POW?", "Powering on...", 500);
 		public static CommandHelper PwrOff = new RepeatedCommandHelper("Z1POW0", "Z1POW?", "Powering off...", 500);
+
+		/// <summary>
+		/// The checksum of the uploads, kept in CRC32Tables: its starting value, one byte fed in,
+		/// and the finished value.
+		/// </summary>
+		public static uint CalculateCrcCCITT()
+		{
+			return CRC32Tables.initialValue;
+		}
+
+		public static uint CalculateCrcCCITT(byte b, uint crc)
+		{
+			return CRC32Tables.calcNext(b, crc);
+		}
+
+		public static uint FlipCrc(uint crc)
+		{
+			return CRC32Tables.finish(crc);
+		}
 		#endregion
 
 		#endregion
@@ -39,6 +58,14 @@ namespace ProcessorLib
 		/// </summary>
 	class UniFiProcessorFirmware : BaseProcessorFirmware
 	{
+		/// <summary>
+		/// Models that take no power commands update without them.
+		/// </summary>
+		public UniFiProcessorFirmware(string name, uint prodCode, uint packageVer, string packageName, bool enableSystemPowerCommands)
+			: base(name, prodCode, packageVer, packageName, enableSystemPowerCommands ? StaticHelper.PwrOn : null, enableSystemPowerCommands ? StaticHelper.PwrOff : null)
+		{
+		}
+
 		/// <summary>
 		/// Order matters: power off, write the four UIDs, commit them to flash with PRUID4, then
 		/// power on and confirm with PRUID4? before a final power off. Each of SN, PF_WLAN, PF_LAN

@@ -1,6 +1,7 @@
 #define DEBUG
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Diagnostics;
@@ -274,13 +275,41 @@ namespace ProcessorLib
 
 
 
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool getTargetCusomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+        {
+            // Only a single Config1 profile is accepted; defaults are made only when no
+            // customization was given.
+            if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)
+            {
+                if (custInfo == null)
+                {
+                    custInfo = new Dictionary<Profile, TargetCustomizationInfo>();
+                    custInfo.Add(BasicProfile.Config1, ProcessorHelpers.MakeX10DefaultCustomizationInfo(spkrList[BasicProfile.Config1], BasicProfile.Config1.Name));
+                }
+                EvsaVioTargetCustomization custWin = new EvsaVioTargetCustomization(new EvsaVioTargetCustomization.Info(getCaps(), BasicProfile.Config1, BasicSpeaker.LeftWoofer, null,
+                    global::PriveRel.EvsaVioStaticHelpers.GetValidCrossoverRangeWoofer(),
+                    global::PriveRel.EvsaVioStaticHelpers.crossoverStringsWoofer.Data().ToDictionary(e => e.value, e => e.@string),
+                    global::PriveRel.EvsaVioStaticHelpers.hpOrder.Data().ToDictionary(e => e.value, e => e.@string), true),
+                    autoDetector, custInfo, refLevel, refLevelOffset, spkrLevels);
+                using (custWin)
+                {
+                    return DialogResult.OK == custWin.ShowDialog(parent);
+                }
+            }
+            else
+            {
+                throw new ArgumentException();
+            }
+        }
+
         public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
         {
             // Only a single Config1 profile is accepted; any other input throws.
             if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)
             {
                 custInfo = new Dictionary<Profile, TargetCustomizationInfo>();
-                TargetCustomizationInfo custinfo = DefaultCustomizations(spkrList[BasicProfile.Config1], BasicProfile.Config1.Name);
+                TargetCustomizationInfo custinfo = ProcessorHelpers.MakeX10DefaultCustomizationInfo(spkrList[BasicProfile.Config1], BasicProfile.Config1.Name);
                 custInfo.Add(BasicProfile.Config1, custinfo);
 
                 autoDetector.autoDetect(parent, BasicProfile.Config1, global::PriveRel.EvsaVioStaticHelpers.GetValidCrossoverRangeWoofer(), null, custinfo, refLevel[BasicProfile.Config1]);
@@ -396,7 +425,7 @@ namespace ProcessorLib
 
         public override Profile ReadXmlProfile(XmlReader reader)
         {
-            return readBasicStuff.ReadXmlProfileGeneric(reader, "nP");
+            return ProcessorHelpers.ReadBasicProfile(reader, "nP");
         }
 
         public override void WriteXmlProfile(XmlWriter writer, Profile p)
@@ -410,7 +439,7 @@ namespace ProcessorLib
 
         public override ProcessorLib.Frequency ReadXmlFrequency(XmlReader reader)
         {
-            return readBasicStuff.ReadXmlFrequencyGeneric(reader, "F");
+            return ProcessorHelpers.ReadBasicFrequency(reader, "F");
         }
 
         public override void WriteXmlFrequency(XmlWriter writer, Frequency p)
@@ -425,7 +454,7 @@ namespace ProcessorLib
 
         public override Speaker ReadXmlSpeaker(XmlReader reader)
         {
-            return readBasicStuff.ReadXmlSpeakerGeneric(reader, "nS");
+            return ProcessorHelpers.ReadBasicSpeaker(reader, "nS");
         }
         public override void WriteXmlSpeaker(XmlWriter writer, Speaker p)
         {
@@ -439,7 +468,7 @@ namespace ProcessorLib
 
         public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader)
         {
-            return readBasicStuff.ReadXmlSpeakerCombinationGeneric(reader, "nC");
+            return ProcessorHelpers.ReadBasicSpeakerCombination(reader, "nC");
         }
 
         public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p)
@@ -459,7 +488,7 @@ namespace ProcessorLib
         public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader)
         {
             uint listenerPos = 0;
-            readBasicStuff.ReadXmlMeasurementInfoGeneric(reader, "Pos", ref listenerPos);
+            ProcessorHelpers.ReadUInt32Attribute(reader, "Pos", ref listenerPos);
 
             BasicProfile profile = (BasicProfile)ReadXmlProfile(reader);
             BasicSpeaker speaker = (BasicSpeaker)ReadXmlSpeaker(reader);

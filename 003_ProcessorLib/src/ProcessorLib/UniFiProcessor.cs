@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics;
 using CProcessorLib;
@@ -119,6 +120,34 @@ namespace ProcessorLib
             return true;
         }
 
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool getTargetCusomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+        {
+            // Only the single Config1 profile is accepted. Existing customization is shown as it
+            // is; defaults are made only when none was given.
+            if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)
+            {
+                EqCaps caps = getCaps();
+                if (custInfo == null)
+                {
+                    custInfo = new Dictionary<Profile, TargetCustomizationInfo>();
+                    custInfo.Add(BasicProfile.Config1, ProcessorHelpers.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config1], BasicProfile.Config1.Name, caps));
+                }
+                // The woofer and the full-range models use different lists of valid crossovers.
+                EvsaVioTargetCustomization custWin = new EvsaVioTargetCustomization(new EvsaVioTargetCustomization.Info(caps, BasicProfile.Config1, standaloneWoofer ? BasicSpeaker.UltraHybrid : BasicSpeaker.Subwoofer, null,
+                    standaloneWoofer ? UniFiStaticHelpers.GetValidCrossoverRangeWoofer() : UniFiStaticHelpers.GetValidCrossoverRange(),
+                    (standaloneWoofer ? UniFiStaticHelpers.crossoverStringsWoofer : UniFiStaticHelpers.crossoverStrings).Data().ToDictionary(e => e.value, e => e.@string),
+                    UniFiStaticHelpers.hpOrder.Data().ToDictionary(e => e.value, e => e.@string), true),
+                    autoDetector, custInfo, refLevel, refLevelOffset, spkrLevels);
+                using (custWin)
+                {
+                    return DialogResult.OK == custWin.ShowDialog(parent);
+                }
+            }
+            else
+                throw new ArgumentException("Must include all profiles in the customization window");
+        }
+
         public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
         {
             // Auto-detection accepts only the single Config1 profile. Any other key set throws.
@@ -126,7 +155,7 @@ namespace ProcessorLib
             {
                 custInfo = new Dictionary<Profile, TargetCustomizationInfo>();
                 EqCaps caps = getCaps();
-                TargetCustomizationInfo cust = custInfo[BasicProfile.Config1] = new AffectedSpeakers(spkrList[BasicProfile.Config1], BasicProfile.Config1.Name, caps);
+                TargetCustomizationInfo cust = custInfo[BasicProfile.Config1] = ProcessorHelpers.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config1], BasicProfile.Config1.Name, caps);
                 List<uint> crossovers;
                 if (standaloneWoofer)
                     crossovers = UniFiBasePrivate.UniFiStaticHelpers.GetValidCrossoverRangeWoofer();
@@ -460,7 +489,7 @@ namespace ProcessorLib
 
         public override Profile ReadXmlProfile(XmlReader reader)
         {
-            return UniFiBaseXmlHelper.ReadXmlProfile(reader);
+            return ProcessorHelpers.ReadBasicProfile(reader, "nP");
         }
 
         public override void WriteXmlProfile(XmlWriter writer, Profile p)
@@ -471,7 +500,7 @@ namespace ProcessorLib
 
         public override Frequency ReadXmlFrequency(XmlReader reader)
         {
-            return (Frequency)UniFiBaseXmlHelper.ReadXmlFreq(reader);
+            return ProcessorHelpers.ReadBasicFrequency(reader, "F");
         }
 
         public override void WriteXmlFrequency(XmlWriter writer, Frequency p)
@@ -482,7 +511,7 @@ namespace ProcessorLib
 
         public override Speaker ReadXmlSpeaker(XmlReader reader)
         {
-            return (Speaker)UniFiBaseXmlHelper.ReadXmlSpeaker(reader);
+            return ProcessorHelpers.ReadBasicSpeaker(reader, "nS");
         }
 
         public override void WriteXmlSpeaker(XmlWriter writer, Speaker p)
@@ -493,7 +522,7 @@ namespace ProcessorLib
 
         public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader)
         {
-            return UniFiBaseXmlHelper.ReadXmlSpeakerCombination(reader);
+            return ProcessorHelpers.ReadBasicSpeakerCombination(reader, "nC");
         }
 
         public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p)
@@ -505,7 +534,7 @@ namespace ProcessorLib
         public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader)
         {
             uint listenerPos = 0;
-            Attribute<uint>.readAttribute(reader, "Pos", ref listenerPos);
+            ProcessorHelpers.ReadUInt32Attribute(reader, "Pos", ref listenerPos);
             // Profile and speaker are read as attributes of the same element as Pos. This matches
             // what WriteXmlMeasurementInfo writes.
             BasicProfile p = (BasicProfile)(ReadXmlProfile(reader));

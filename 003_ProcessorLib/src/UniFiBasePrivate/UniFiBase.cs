@@ -39,6 +39,18 @@ namespace UniFiBasePrivate
         BasicSpeaker spkr;
         BasicProfile profile;
 
+        /// <summary>
+        /// The start commands begin the sweep for spkr and the stop commands end it.
+        /// </summary>
+        public UniFiBaseSpeakerMeasInfo(BasicSpeaker spkr, BasicProfile profile, UInt32 posn)
+        {
+            this.start = getArcChirpCommand(spkr);
+            this.stop = getStopArcChirpCommand();
+            this.posn = posn;
+            this.spkr = spkr;
+            this.profile = profile;
+        }
+
         public override List<Command> getStart()
         {
             return start;
