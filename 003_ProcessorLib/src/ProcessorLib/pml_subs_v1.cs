@@ -504,6 +504,10 @@ internal class StaticHelper_pml_subs_v1
 
 internal partial class pml_subs_processor_firmware : BaseProcessorFirmware
     {
+        public pml_subs_processor_firmware(string name, uint prodCode, uint packageVer, string packageName)
+            : base(name, prodCode, packageVer, packageName, StaticHelper_pml_subs_v1.PwrOn, StaticHelper_pml_subs_v1.PwrOff)
+        {
+        }
         public override List<Command> getSerializationQueries
             (Dictionary<string, string> @params) {
             List<Command> cmds = new List<Command>();
