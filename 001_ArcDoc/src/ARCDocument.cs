@@ -181,6 +181,62 @@ public partial class ArcDocument
     }
 
     /// <summary>
+    /// Recomputes the correction from eqResults: for each profile, speaker and sample rate the
+    /// response of its ChanEq on the frequencies of the speaker's post-bass-manager curve (of its
+    /// combined measurement when there is none), and, at the speaker's highest sample rate, that
+    /// curve with the response added. Speakers with no measured curve are left out.
+    /// </summary>
+    public unsafe void GenerateCorrection()
+    {
+        Correction c = new Correction();
+        c.CorrectedCurves = new Dictionary<Profile, Dictionary<Speaker, MeasurementCurve>>();
+        c.CorrectionCurves = new Dictionary<Profile, Dictionary<Speaker, MeasurementCurve>>();
+        c.AllCorrectionCurves = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, MeasurementCurve>>>();
+
+        if (this.eqResults != null && this.eqResults.Data != null)
+            foreach (KeyValuePair<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> byP in this.eqResults.Data)
+                foreach (KeyValuePair<Speaker, Dictionary<Frequency, ChanEq>> byS in byP.Value)
+                {
+                    MeasurementCurve measured = this.GetMeasuredCurvePostBm(byP.Key, byS.Key);
+                    if (measured == null)
+                        measured = this.GetMeasuredCurve(byP.Key, byS.Key);
+                    if (measured == null || measured.GetCurve() == null)
+                        continue;
+
+                    Dictionary<Frequency, MeasurementCurve> byF = new Dictionary<Frequency, MeasurementCurve>();
+                    MeasurementCurve main = null;
+                    uint mainFs = 0;
+                    foreach (KeyValuePair<Frequency, ChanEq> kvp in byS.Value)
+                    {
+                        MeasurementCurve response = Correction.Response(kvp.Value, kvp.Key.Hertz, measured.GetCurve());
+                        byF.Add(kvp.Key, response);
+                        if (main == null || kvp.Key.Hertz > mainFs)
+                        {
+                            main = response;
+                            mainFs = kvp.Key.Hertz;
+                        }
+                    }
+                    if (main == null)
+                        continue;
+
+                    CCurve* corrected = CCurve.Copy(measured.GetCurve());
+                    for (int i = 0; i < corrected->mags.count; i++)
+                        corrected->mags.data[i] += main.GetCurve()->mags.data[i];
+
+                    if (!c.AllCorrectionCurves.ContainsKey(byP.Key))
+                    {
+                        c.AllCorrectionCurves.Add(byP.Key, new Dictionary<Speaker, Dictionary<Frequency, MeasurementCurve>>());
+                        c.CorrectionCurves.Add(byP.Key, new Dictionary<Speaker, MeasurementCurve>());
+                        c.CorrectedCurves.Add(byP.Key, new Dictionary<Speaker, MeasurementCurve>());
+                    }
+                    c.AllCorrectionCurves[byP.Key].Add(byS.Key, byF);
+                    c.CorrectionCurves[byP.Key].Add(byS.Key, main);
+                    c.CorrectedCurves[byP.Key].Add(byS.Key, new MeasurementCurve(corrected));
+                }
+        this.correction = c;
+    }
+
+    /// <summary>
     /// Does nothing. Callers get no checking from it.
     /// </summary>
     public void Validate()

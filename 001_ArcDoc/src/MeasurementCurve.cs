@@ -36,6 +36,29 @@ public sealed unsafe partial class MeasurementCurve : ICloneable, IDisposable
         return ptr;
     }
 
+    /// <summary>
+    /// A copy that owns its own curve; a curve with nothing attached copies as one with nothing
+    /// attached.
+    /// </summary>
+    public MeasurementCurve Clone()
+    {
+        if (ptr == null)
+            return new MeasurementCurve();
+        return new MeasurementCurve(CCurve.Copy(ptr));
+    }
+
+    /// <summary>
+    /// Attaches nptr, which the curve owns from now on, and frees the curve attached before.
+    /// </summary>
+    public void reset(CCurve* nptr)
+    {
+        if (ptr != nptr)
+        {
+            CCurve.Destroy(ptr);
+            ptr = nptr;
+        }
+    }
+
     public object CloneObject()
     {
         return Clone();
@@ -56,6 +79,11 @@ public sealed unsafe partial class MeasurementCurve : ICloneable, IDisposable
     protected void Dispose(bool disposing)
     {
         reset(null);
+    }
+
+    ~MeasurementCurve()
+    {
+        Dispose(false);
     }
 
     public void Dispose()

@@ -9,37 +9,50 @@ using System.Xml;
 
 internal partial class Module1
 {
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void DestroyNativeString(std.NativeString* p0);
+    /// <summary>
+    /// The curve engine: the vectors of a CCurve and the items of a vector, as pointers into the
+    /// memory the curve owns.
+    /// </summary>
+    internal static unsafe DbleVect* GetCurveFrequencies(CCurve* p0)
+    {
+        return &p0->freqs;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe DbleVect* GetCurveFrequencies(CCurve* p0);
+    internal static unsafe DbleVect* GetCurveMagnitudes(CCurve* p0)
+    {
+        return &p0->mags;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe DbleVect* GetCurveMagnitudes(CCurve* p0);
+    internal static unsafe int GetCurveSize(CCurve* p0)
+    {
+        return p0->freqs.count;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int GetCurveSize(CCurve* p0);
+    /// <summary>
+    /// Every writer of a CCurve keeps its vectors current, so there is nothing left to refresh.
+    /// </summary>
+    internal static unsafe void UpdateCurve(CCurve* p0)
+    {
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void UpdateCurve(CCurve* p0);
+    internal static unsafe double* GetVectorItem(DbleVect* p0, int p1)
+    {
+        if (p1 < 0 || p1 >= p0->count)
+            throw new IndexOutOfRangeException();
+        return p0->data + p1;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void DestroyHookTable(std.NativeHookTable* p0);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe double* GetVectorItem(DbleVect* p0, int p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern double PowInt(double p0, short p1);
+    /// <summary>
+    /// p0 raised to the whole power p1; a negative p1 gives the reciprocal.
+    /// </summary>
+    internal static double PowInt(double p0, short p1)
+    {
+        double result = 1.0;
+        int n = Math.Abs((int)p1);
+        for (int i = 0; i < n; i++)
+            result *= p0;
+        return (p1 < 0) ? 1.0 / result : result;
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -59,24 +72,6 @@ internal partial class Module1
         dr = 20.0 / Math.Log(10.0);
     }
     
-    internal static unsafe void DisposeLocalStream(LocalStream* e)
-    {
-        // The native string sits 4 bytes into LocalStream. The offset is computed from an int cast
-        // of the pointer, so it assumes 32-bit addresses.
-        DestroyNativeString((std.NativeString*)((int)e + 4));
-    }
-
-    internal static unsafe void WriteCurve(CurveWriter* e, CCurve* curve)
-    {
-    }
-    
-    internal static unsafe void ReleaseChirpBuffer(AudioSampler.CChirpProc* e)
-    {
-        // The hook table sits 16 bytes into the chirp processor. The same int pointer cast means
-        // this only holds in a 32-bit process.
-        DestroyHookTable((std.NativeHookTable*)((int)e + 16));
-    }
-
     internal static void InitDbToNepersFactorAlt()
     {
         fn = Math.Log(10.0) * 0.05;

@@ -53,6 +53,14 @@ public sealed partial class h : ICloneable, IDisposable
         }
     }
 
+    /// <summary>
+    /// Holds p from now on. Nothing in the program creates a manager, so there is none to free.
+    /// </summary>
+    public unsafe void reset(IManager* p)
+    {
+        this.ptr = p;
+    }
+
     public unsafe IManager* get()
     {
         return this.ptr;

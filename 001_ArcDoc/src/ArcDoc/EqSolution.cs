@@ -67,7 +67,7 @@ namespace ArcDoc
                         throw new XmlException("Unexpected element: " + reader.Name);
                     ChanEq c = proc.ReadXmlChanEq(reader);
                     // Stores by profile, speaker and frequency through the base setter.
-                    this.set_ChanEqData(p, s, f, c);
+                    this[p, s, f] = c;
 
                     if (reader.NodeType == XmlNodeType.EndElement && innerStartDepth <= reader.Depth)
                         reader.ReadEndElement();
@@ -83,6 +83,27 @@ namespace ArcDoc
             // depth.
             if (reader.NodeType == XmlNodeType.EndElement && startDepth <= reader.Depth)
                 reader.ReadEndElement();
+        }
+        /// <summary>
+        /// The mirror of ReadXml, into the Solution element the caller opened and closes: one Data
+        /// per profile, speaker and sample rate, holding its ChanEq in an Info element.
+        /// </summary>
+        public virtual void WriteXml(XmlWriter writer, Processor proc)
+        {
+            if (data != null)
+                foreach (KeyValuePair<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> byP in data)
+                    foreach (KeyValuePair<Speaker, Dictionary<Frequency, ChanEq>> byS in byP.Value)
+                        foreach (KeyValuePair<Frequency, ChanEq> kvp in byS.Value)
+                        {
+                            writer.WriteStartElement("Data");
+                            proc.WriteXmlProfile(writer, byP.Key);
+                            proc.WriteXmlSpeaker(writer, byS.Key);
+                            proc.WriteXmlFrequency(writer, kvp.Key);
+                            writer.WriteStartElement("Info");
+                            proc.WriteXmlChanEq(writer, kvp.Value);
+                            writer.WriteEndElement();
+                            writer.WriteEndElement();
+                        }
         }
 
         private static int CUR_VERSION = 1;

@@ -30,7 +30,7 @@ namespace ArcDoc
                 if (t == new DateTime())
                     t = DateTime.Now;
                 else
-                    t.ToLocalTime();
+                    t = t.ToLocalTime();
             }
 
             measurementDate = t;
@@ -127,6 +127,63 @@ namespace ArcDoc
             originalSpeakerMeasurements = results;
         }
 
+        /// <summary>
+        /// The mirror of ReadXml, into the Measurements element the caller opened and closes: the
+        /// date (UTC, no zone, as ReadXml takes it), one Original per measurement holding its curve,
+        /// the level trims, reference levels and their offsets, and the context.
+        /// </summary>
+        public virtual void WriteXml(XmlWriter writer, Processor proc)
+        {
+            writer.WriteAttributeString("Version", CUR_VERSION.ToString());
+            writer.WriteAttributeString("MeasurementDate", measurementDate.ToUniversalTime().ToString("s", System.Globalization.CultureInfo.InvariantCulture));
+
+            if (originalSpeakerMeasurements != null)
+                foreach (KeyValuePair<MeasurementInfo, MeasurementCurve> kvp in originalSpeakerMeasurements)
+                {
+                    writer.WriteStartElement("Original");
+                    proc.WriteXmlMeasurementInfo(writer, kvp.Key);
+                    writer.WriteStartElement("Curve");
+                    Module1.WriteXml(kvp.Value, writer);
+                    writer.WriteEndElement();
+                    writer.WriteEndElement();
+                }
+
+            if (spkrLevels != null)
+                foreach (KeyValuePair<Profile, Dictionary<Speaker, double>> byP in spkrLevels)
+                    foreach (KeyValuePair<Speaker, double> kvp in byP.Value)
+                    {
+                        writer.WriteStartElement("LevelTrim");
+                        proc.WriteXmlProfile(writer, byP.Key);
+                        proc.WriteXmlSpeaker(writer, kvp.Key);
+                        writer.WriteAttributeString("Val", XmlConvert.ToString(kvp.Value));
+                        writer.WriteEndElement();
+                    }
+
+            if (refLevel != null)
+                foreach (KeyValuePair<Profile, double> kvp in refLevel)
+                {
+                    writer.WriteStartElement("RefLevel");
+                    proc.WriteXmlProfile(writer, kvp.Key);
+                    writer.WriteAttributeString("Val", XmlConvert.ToString(kvp.Value));
+                    writer.WriteEndElement();
+                }
+
+            if (refLevelOffset != null)
+                foreach (KeyValuePair<Profile, double> kvp in refLevelOffset)
+                {
+                    writer.WriteStartElement("RefLevelOffset");
+                    proc.WriteXmlProfile(writer, kvp.Key);
+                    writer.WriteAttributeString("Val", XmlConvert.ToString(kvp.Value));
+                    writer.WriteEndElement();
+                }
+
+            if (context != null)
+            {
+                writer.WriteStartElement("Context");
+                proc.WriteXmlMeasurementContext(writer, context);
+                writer.WriteEndElement();
+            }
+        }
 
         private static int CUR_VERSION = 2;
     }

@@ -61,6 +61,23 @@ namespace ArcDoc
 
             reader.ReadEndElement();
         }
+        /// <summary>
+        /// The mirror of ReadXml, into the Targets element the caller opened and closes: one Cust
+        /// per profile, holding its customisation in an Info element.
+        /// </summary>
+        public virtual void WriteXml(XmlWriter writer, Processor proc)
+        {
+            if (targetCustomizations != null)
+                foreach (KeyValuePair<Profile, TargetCustomizationInfo> kvp in targetCustomizations)
+                {
+                    writer.WriteStartElement("Cust");
+                    proc.WriteXmlProfile(writer, kvp.Key);
+                    writer.WriteStartElement("Info");
+                    proc.WriteXmlTargetCust(writer, kvp.Value);
+                    writer.WriteEndElement();
+                    writer.WriteEndElement();
+                }
+        }
 
         private static int CUR_VERSION = 1;
     }

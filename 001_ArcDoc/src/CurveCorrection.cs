@@ -1,0 +1,9 @@
+namespace CurveCorrection
+{
+    /// <summary>
+    /// The correction manager that h holds by pointer; it carries no data of its own here.
+    /// </summary>
+    public struct IManager
+    {
+    }
+}
