@@ -41,10 +41,6 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern double PowInt(double p0, short p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void SetNativeLogFile(char* p0);
-
     internal static void InitDbToNepersFactor()
     {
         // ln(10)/20 is about 0.1151. Multiplying a dB value by it gives nepers: for example 20 dB
@@ -495,7 +491,7 @@ internal partial class Module1
     }
 
     [STAThread]
-    internal static unsafe int main(string[] args)
+    internal static unsafe int Main(string[] args)
     {
         string logFilename = Path.GetTempPath() + "arclog.txt";
         bool isAutoMode = false;
@@ -540,6 +536,9 @@ internal partial class Module1
         {
             MessageBox.Show(Exception.ToString(), "Uncaught exception!");
         }
+
+        // Closes the log file that SetNativeLogFile opened, so it can be deleted.
+        System.Diagnostics.Trace.Close();
 
         try
         {

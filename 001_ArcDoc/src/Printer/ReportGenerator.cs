@@ -17,6 +17,11 @@ namespace Printer
         private PrintInfo printInfo;
         private global::Controller.ArcController controller;
 
+        public ReportGenerator(PrintInfo printInfo, global::Controller.ArcController controller)
+        {
+            this.printInfo = printInfo;
+            this.controller = controller;
+        }
 
         public void PrintPage(object sender, global::System.Drawing.Printing.PrintPageEventArgs e)
         {
@@ -203,9 +208,10 @@ namespace Printer
                                                 rect.Height = rect.Height / 2 - padding;
 
                                             // The reference level plus 15 is passed with the
-                                            // curves, so each graph is set relative to its
-                                            // profile's reference level.
-                                            g1.SetData(c1, controller.GetRefLevel(s) + 15);
+                                            // curves as the graph's maximum, so each graph is set
+                                            // relative to its profile's reference level; the
+                                            // right-hand axis has no curves.
+                                            g1.SetData(c1, controller.GetRefLevel(s) + 15, null, 0);
                                             g1.Caption.Name = controller[s] + " " + sp.Name;
                                             g1.printTo(e, rect);
 
@@ -226,7 +232,7 @@ namespace Printer
                                                 else
                                                     rect.Offset(0, padding * 2 + rect.Height);
 
-                                                g2.SetData(c2, controller.GetRefLevel(s) + 15);
+                                                g2.SetData(c2, controller.GetRefLevel(s) + 15, null, 0);
                                                 g2.Caption.Name = controller[s] + " " + sp.Name;
                                                 g2.printTo(e, rect);
                                             }

@@ -1,0 +1,13 @@
+namespace Printer
+{
+    /// <summary>
+    /// The report's sections in print order; ReportGenerator advances with state++.
+    /// </summary>
+    internal enum PrintState
+    {
+        TitlePage,
+        GraphPage,
+        LevelPage,
+        Done
+    }
+}
