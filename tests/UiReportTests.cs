@@ -37,8 +37,8 @@ namespace Tests
                 CGraphControl graph = (CGraphControl)Field(w, "graph");
                 List<CurveData> shown = (List<CurveData>)typeof(CGraphControl).GetField("xydata", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(graph);
                 Assert.Equal(Color.Blue, shown[0].color);
-                Assert.Equal(Module1.GetCurveSize(measured), shown[0].cnt);
-                Assert.True(Module1.GetVectorItem(Module1.GetCurveMagnitudes(measured), 0) == shown[0].ydata);
+                Assert.Equal(measured->freqs.count, shown[0].cnt);
+                Assert.True(measured->mags.data == shown[0].ydata);
                 Assert.Contains(shown, d => d.color == Color.Green);
                 Assert.Equal(p.Name + " " + s.Name, graph.Caption.Name);
             }

@@ -1,8 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
-
-[assembly: InternalsVisibleTo("Tests")]
 
 internal partial class Module1
 {

@@ -14,7 +14,7 @@ namespace Controller
     /// Holds the open document (and the file it came from) and answers the windows and the report:
     /// its profiles and speakers, their curves for the graph, levels and names.
     /// </summary>
-    internal class ArcController
+    public class ArcController
     {
         private ArcDocument doc;
         private string fileName;
@@ -45,7 +45,11 @@ namespace Controller
         public static ArcController Open(string path, IWin32Window parent)
         {
             ArcDoc.File file = new ArcDoc.File();
-            using (XmlReader reader = XmlReader.Create(path))
+            // The section readers step from element to element, so whitespace between them is
+            // skipped.
+            XmlReaderSettings settings = new XmlReaderSettings();
+            settings.IgnoreWhitespace = true;
+            using (XmlReader reader = XmlReader.Create(path, settings))
             {
                 reader.MoveToContent();
                 file.ReadXml(reader);
@@ -57,9 +61,7 @@ namespace Controller
         {
             ArcDoc.File file = ArcDoc.File.Create(doc.Proc, doc.Name, doc.ProductName, doc.Measurements.Base,
                 doc.Targets.Base, doc.EqResults, doc.PrintInfo);
-            XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Indent = true;
-            using (XmlWriter writer = XmlWriter.Create(path, settings))
+            using (XmlWriter writer = XmlWriter.Create(path))
             {
                 writer.WriteStartElement("ArcDocument");
                 file.WriteXml(writer);

@@ -12,7 +12,7 @@ namespace Printer
     /// draws them only when set), the section being printed, the title page texts, the two graphs
     /// of a graph page, and the cursor over every profile's speakers.
     /// </summary>
-    internal class PrintInfo : IDisposable
+    public class PrintInfo : IDisposable
     {
         public Image arc1mLogo;
         public Image renlanoLogo;

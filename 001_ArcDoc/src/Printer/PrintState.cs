@@ -3,7 +3,7 @@ namespace Printer
     /// <summary>
     /// The report's sections in print order; ReportGenerator advances with state++.
     /// </summary>
-    internal enum PrintState
+    public enum PrintState
     {
         TitlePage,
         GraphPage,

@@ -12,7 +12,7 @@ using ProcessorLib;
 /// </summary>
 namespace Printer
 {
-    internal class ReportGenerator
+    public class ReportGenerator
     {
         private PrintInfo printInfo;
         private global::Controller.ArcController controller;
