@@ -63,7 +63,7 @@ namespace ProcessorLib
 				table.Controls.Add(new Label { Text = p.Name, AutoSize = true, Font = new Font(Font, FontStyle.Bold) });
 				if (profiles.IndexOf(p) > 0)
 				{
-					ComboBox same = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+					ComboBox same = new ComboBox { Name = "sameAs" + profiles.IndexOf(p), DropDownStyle = ComboBoxStyle.DropDownList };
 					same.Items.Add("Measure this profile");
 					for (int i = 0; i < profiles.IndexOf(p); i++)
 						same.Items.Add("Same as " + profiles[i].Name);
@@ -86,7 +86,7 @@ namespace ProcessorLib
 				speakers[p] = boxes;
 				table.Controls.Add(new Label { Text = "Speakers", AutoSize = true });
 				table.Controls.Add(flow);
-				NumericUpDown count = new NumericUpDown { Minimum = 5, Maximum = 10 };
+				NumericUpDown count = new NumericUpDown { Name = "positions" + profiles.IndexOf(p), Minimum = 5, Maximum = 10 };
 				count.Value = Math.Max(5, Math.Min(10, pf.numberOfPositions));
 				positions[p] = count;
 				table.Controls.Add(new Label { Text = "Positions", AutoSize = true });
@@ -102,9 +102,9 @@ namespace ProcessorLib
 					table.Controls.Add(mode);
 				}
 			}
-			okBtn = new Button { Text = "OK" };
+			okBtn = new Button { Name = "okBtn", Text = "OK" };
 			okBtn.Click += okBtn_Click;
-			cancelBtn = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+			cancelBtn = new Button { Name = "cancelBtn", Text = "Cancel", DialogResult = DialogResult.Cancel };
 			FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 36 };
 			buttons.Controls.Add(cancelBtn);
 			buttons.Controls.Add(okBtn);

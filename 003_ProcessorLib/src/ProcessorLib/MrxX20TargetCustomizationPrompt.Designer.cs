@@ -92,10 +92,13 @@ namespace ProcessorLib
             tabPage1 = tabControl.TabPages[0];
             tabControl.SelectedIndexChanged += tabControl_SelectedIndexChanged;
             graph.Dock = DockStyle.Fill;
+            okBtn.Name = "okBtn";
             okBtn.Text = "OK";
             okBtn.Click += okBtn_Click;
+            cancelBtn.Name = "cancelBtn";
             cancelBtn.Text = "Cancel";
             cancelBtn.Click += cancelBtn_Click;
+            autoDetectButton.Name = "autoDetectButton";
             autoDetectButton.Text = "Auto Detect";
             autoDetectButton.AutoSize = true;
             autoDetectButton.Click += autoDetectButton_Click;

@@ -149,7 +149,16 @@ namespace ProcessorLib
             setupCommands = new List<Command>();
             // The context and setup list are always replaced, so whatever the caller passed in is
             // discarded.
-            context = new base_measurmeent_context();               
+            // The family's context (no amp or height selections, each profile its own), which
+            // the X20 XML, similar-profile and upload code read.
+            MrxX20MeasurementContext strContext = new MrxX20MeasurementContext();
+            strContext.BackAmpSelection = X20BackAmpSelection.NA;
+            strContext.Height2AmpSelection = X20Height2AmpSelection.NA;
+            strContext.Height1Selection = X20Height1Selection.NA;
+            strContext.Height2Selection = X20Height2Selection.NA;
+            foreach (Profile p in getCaps().profiles)
+                strContext[p] = null;
+            context = strContext;
 
             return true;
         }

@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using CGraph;
+using ProcessorLib;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The X20 processors, soundbars and STR models, and their dialogs.</summary>
+    [Collection("WinForms")]
+    public class X20Tests
+    {
+        class Eq : SystemEq
+        {
+            public Eq() { Data = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>(); }
+        }
+
+        class Detector : AutoDetector
+        {
+            public int curves;
+            public bool getCurveData(IWin32Window parent, Profile profile, SpeakerCombination speaker, TargetCustomizationInfo cust, double refLevel, ref List<CurveData> data)
+            {
+                curves++;
+                data = new List<CurveData>();
+                return true;
+            }
+            public bool autoDetect(IWin32Window parent, Profile profile, List<uint> validCrossoverRange, List<uint> extendedFullRangeValues, TargetCustomizationInfo dest, double refLevel)
+            {
+                return true;
+            }
+        }
+
+        static string[] Setters(List<Command> cmds)
+        {
+            return cmds.Select(c => c.setter()).ToArray();
+        }
+
+        [Fact]
+        public void ArcModeIsEnteredAndLeft()
+        {
+            Processor mrx = Processor.Lookup("MRX 1120");
+            List<Command> enter = mrx.getArcModeEnterCommand(true);
+            Assert.Equal(new[] { "Z1POW?", "Z1POW?", "Z1MUT?", "ARCREQ?" }, enter.Select(c => c.getter()).ToArray());
+            Assert.Equal(new[] { "Z1MUT1", "ARCREQ1" }, Setters(enter).Skip(2).ToArray());
+            Assert.Equal(new[] { "ARCREQ0", "Z1MUT0" }, Setters(mrx.getArcModeExitCommand()));
+            Processor str = Processor.Lookup("SA141117");
+            Assert.Equal(new[] { "CTRL1", "Z1POW1", "ARCMEN0", "ARCPRC0" }, Setters(str.getArcModeEnterCommand(true)));
+            Assert.Equal(new[] { "CTRL0" }, Setters(str.getArcModeExitCommand()));
+        }
+
+        [Fact]
+        public void ChirpStartsAndStopsForASpeaker()
+        {
+            Processor mrx = Processor.Lookup("MRX 720");
+            Assert.Equal(new[] { "ARCCRP0010" }, Setters(mrx.getArcChirpCommand(BasicSpeaker.SurroundRight)));
+            Assert.Equal(new[] { "ARCCRP0000" }, Setters(mrx.getStopArcChirpCommand()));
+            Assert.Equal(new[] { "ARCCRP0004" }, Setters(Processor.Lookup("SP141117").getArcChirpCommand(BasicSpeaker.Subwoofer1)));
+        }
+
+        [Fact]
+        public void MeasurementListFollowsTheMeasInfo()
+        {
+            Processor mrx = Processor.Lookup("MRX 1120");
+            MrxX20MeasInfo info = new MrxX20MeasInfo(X20ModelType.MRX1120, mrx.getCaps().profiles);
+            info.get_PF(BasicProfile.Config1).heights2 = false;
+            info[BasicProfile.Config2] = null;
+            info.get_PF(BasicProfile.Config2).surrounds = false;
+            info.get_PF(BasicProfile.Config2).numberOfPositions = 6;
+            List<Command> setup = null;
+            List<MeasurementInfo> list = MrxX20SpeakerMeasInfo.FromMrxX20MeasInfo(info, ref setup, mrx);
+            // Config1: 5 positions of 10 speakers; Config2 measures itself without surrounds or
+            // backs: 6 positions of 8; Config3 and 4 are the same as Config1.
+            Assert.Equal(5 * 10 + 6 * 8, list.Count);
+            Assert.Equal(new[] { "Front Left", "Center", "Front Right", "Surround Right", "Back Right", "Back Left", "Surround Left", "Subwoofer", "Height 1 Left", "Height 1 Right" },
+                list.Take(10).Select(m => m.getSpeaker().Name).ToArray());
+            Assert.Equal(BasicProfile.Config2, list[50].getProfile());
+            Assert.Equal(5u, list.Last().getListenerPosition());
+            Assert.Equal(Setters(mrx.getArcChirpCommand(BasicSpeaker.Subwoofer)), Setters(list[7].getStart()));
+            Assert.Equal(new[] { "ARCBAS0", "ARCH2A0", "ARCH1S0", "ARCH2S3" }, Setters(setup));
+        }
+
+        static void WhenDialogShows(string type, Action<Form> act)
+        {
+            Timer t = new Timer();
+            t.Interval = 50;
+            t.Tick += (o, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f.GetType().Name == type && f.Visible && !f.IsDisposed)
+                    {
+                        t.Stop();
+                        act(f);
+                        return;
+                    }
+                }
+            };
+            t.Start();
+        }
+
+        static Control Find(Form f, string name)
+        {
+            return f.Controls.Find(name, true)[0];
+        }
+
+        [Fact]
+        public void MeasurementPromptEditsTheMeasInfo()
+        {
+            Processor avm = Processor.Lookup("AVM 60");
+            MrxX20MeasInfo info = new MrxX20MeasInfo(X20ModelType.AVM60, avm.getCaps().profiles);
+            using (MrxX20MeasurementPrompt f = new MrxX20MeasurementPrompt(info))
+            {
+                f.Show();
+                ((ComboBox)Find(f, "sameAs3")).SelectedIndex = 0;
+                ((NumericUpDown)Find(f, "positions3")).Value = 7;
+                ((Button)Find(f, "okBtn")).PerformClick();
+                Assert.Equal(DialogResult.OK, f.DialogResult);
+            }
+            List<Command> setup = null;
+            List<MeasurementInfo> list = MrxX20SpeakerMeasInfo.FromMrxX20MeasInfo(info, ref setup, avm);
+            // Backs, both heights and the sub: 12 speakers, 5 positions in Config1, 7 in Config4.
+            Assert.Equal(12 * 5 + 12 * 7, list.Count);
+            Assert.Null(info[BasicProfile.Config4]);
+            Assert.Equal(BasicProfile.Config1, info[BasicProfile.Config2]);
+            Assert.Equal(new[] { "ARCH1S0", "ARCH2S3" }, Setters(setup));
+        }
+
+        static Dictionary<Profile, List<SpeakerCombination>> SpeakerLists(Processor proc)
+        {
+            EqCaps caps = proc.getCaps();
+            return caps.profiles.ToDictionary(p => p, p => caps.combinations.ToList());
+        }
+
+        [Fact]
+        public void TargetDialogReturnsWhatTheUserPicked()
+        {
+            Processor mrx = Processor.Lookup("MRX 520");
+            Detector detector = new Detector();
+            Dictionary<Profile, TargetCustomizationInfo> custInfo = null;
+            WhenDialogShows("MrxX20TargetCustomizationPrompt", f =>
+            {
+                ComboBox center = (ComboBox)Find(f, "pf1CenterCrossover");
+                center.SelectedIndex = center.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("90 Hz");
+                ((Button)Find(f, "okBtn")).PerformClick();
+            });
+            Assert.True(mrx.getTargetCusomizationInfoFromUser(null, SpeakerLists(mrx), detector, ref custInfo,
+                new Dictionary<Profile, double> { { BasicProfile.Config1, 75.0 } }, null, null));
+            Assert.Equal(4, custInfo.Count);
+            Assert.Equal(90u, custInfo[BasicProfile.Config1].get_Crossover(BasicSpeakerCombination.Center));
+            Assert.Equal(120u, custInfo[BasicProfile.Config2].get_Crossover(BasicSpeakerCombination.Center));
+            Assert.True(detector.curves > 0);
+        }
+
+        [Fact]
+        public void SoundbarTargetDialogOpensWithItsOnlyCrossover()
+        {
+            // The sub makes the speakers bass-managed, so they use the soundbar's one crossover.
+            Processor bar = Processor.Lookup("Cadence");
+            using (MrxX20TargetCustomizationPrompt f = new MrxX20TargetCustomizationPrompt(X20ModelType.MRX520, true, SpeakerLists(bar), new Detector(), null, null, null, null))
+            {
+                Assert.Equal("120 Hz", ((ComboBox)Find(f, "pf1CenterCrossover")).SelectedItem.ToString());
+                TargetCustomizationInfo tci = f.GetCustInfo()[BasicProfile.Config1];
+                Assert.Equal(120u, tci.get_Crossover(BasicSpeakerCombination.Center));
+                Assert.False(tci.get_IsFullRange(BasicSpeakerCombination.Center));
+            }
+        }
+
+        [Fact]
+        public void MeasurementContextAndTargetRoundTripThroughXml()
+        {
+            Processor mrx = Processor.Lookup("MRX 1120");
+            MrxX20MeasurementContext ctx = new MrxX20MeasurementContext();
+            ctx.BackAmpSelection = X20BackAmpSelection.Zone2;
+            ctx.Height2AmpSelection = X20Height2AmpSelection.Height2;
+            ctx.Height1Selection = X20Height1Selection.FrontDolby;
+            ctx.Height2Selection = X20Height2Selection.BackDolby;
+            foreach (Profile p in mrx.getCaps().profiles)
+                ctx[p] = null;
+            ctx[BasicProfile.Config3] = BasicProfile.Config1;
+            TargetCustomizationInfo tci = MrxX20Helper.MakeDefaultCustomizationInfo(mrx.getCaps().combinations, "Den", false);
+            tci.set_Crossover(BasicSpeakerCombination.Center, 90);
+            StringBuilder sb = new StringBuilder();
+            using (XmlWriter w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("Doc");
+                w.WriteStartElement("Context");
+                mrx.WriteXmlMeasurementContext(w, ctx);
+                w.WriteEndElement();
+                w.WriteStartElement("Target");
+                mrx.WriteXmlTargetCust(w, tci);
+                w.WriteEndElement();
+                w.WriteEndElement();
+            }
+            using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
+            {
+                r.MoveToContent();
+                r.ReadStartElement("Doc");
+                MrxX20MeasurementContext back = (MrxX20MeasurementContext)mrx.ReadXmlMeasurementContext(r);
+                Assert.Equal(X20BackAmpSelection.Zone2, back.BackAmpSelection);
+                Assert.Equal(X20Height1Selection.FrontDolby, back.Height1Selection);
+                Assert.Equal(X20Height2Selection.BackDolby, back.Height2Selection);
+                Assert.Equal(BasicProfile.Config1, back[BasicProfile.Config3]);
+                Assert.Null(back[BasicProfile.Config2]);
+                TargetCustomizationInfo t = mrx.ReadXmlTargetCust(r);
+                Assert.Equal("Den", t.Name);
+                Assert.Equal(90u, t.get_Crossover(BasicSpeakerCombination.Center));
+                Assert.Equal(SubInfo.ORDER.O_2ND, t.get_SubInfo(BasicSpeakerCombination.Subwoofer).Order);
+            }
+        }
+
+        static SpeakerConfiguration Config(Processor proc)
+        {
+            Dictionary<Profile, TargetCustomizationInfo> tc = new Dictionary<Profile, TargetCustomizationInfo>();
+            foreach (Profile p in proc.getCaps().profiles)
+                tc[p] = MrxX20Helper.MakeDefaultCustomizationInfo(proc.getCaps().combinations, "Room" + p.Name, false);
+            return new SpeakerConfiguration(tc, new Dictionary<Profile, Dictionary<Speaker, double>>(), new Dictionary<Profile, double>(), "Den");
+        }
+
+        /// <summary>
+        /// Each block's checksum, worked out again from the words its ARCBLK segments carry, is the
+        /// one the block check and the later flash check expect; every block is then written.
+        /// </summary>
+        static void AssertBlocks(List<Command> cmds, int blocks)
+        {
+            Assert.Equal("ARCVAL0", cmds[0].setter());
+            List<string> words = new List<string>();
+            int block = 0;
+            foreach (Command c in cmds)
+            {
+                string s = c.setter();
+                if (s != null && s.StartsWith("ARCBLK"))
+                    for (int i = 10; i < s.Length; i += 8)
+                        words.Add(s.Substring(i, 8));
+                if (c.getter() == "ARCBCK?")
+                {
+                    Assert.Equal(32 * 32, words.Count);
+                    uint sum = Module1.kr();
+                    foreach (string w in words)
+                        sum = Module1.ks(Convert.ToUInt32(w, 16), sum);
+                    sum = Module1.kp(sum);
+                    Assert.Equal(Command.Result.OK, c.isRespOk("ARCBCK" + sum.ToString("X8")));
+                    Assert.Contains(cmds, v => v.getter() == "ARCFCK" + block.ToString("X8") + "?" && v.isRespOk("ARCFCK" + block.ToString("X8") + sum.ToString("X8")) == Command.Result.OK);
+                    words.Clear();
+                    block++;
+                }
+            }
+            Assert.Equal(blocks, block);
+            Assert.Equal(blocks, cmds.Count(c => c.setter() != null && c.setter().StartsWith("ARCBWR")));
+            Assert.Equal(new[] { "ARCENS991", "ARCVAL1" }, Setters(cmds).Skip(cmds.Count - 2).ToArray());
+        }
+
+        [Fact]
+        public void Mrx520UploadSendsBlocksSettingsAndEnd()
+        {
+            Processor mrx = Processor.Lookup("MRX 520");
+            Eq eq = new Eq();
+            eq[BasicProfile.Config1, BasicSpeaker.FrontLeft, BasicFrequency.Fs48000] = new ChanEq(8);
+            MrxX20MeasurementContext context = new MrxX20MeasurementContext();
+            context.BackAmpSelection = X20BackAmpSelection.NA;
+            context.Height2AmpSelection = X20Height2AmpSelection.NA;
+            context.Height1Selection = X20Height1Selection.NA;
+            context.Height2Selection = X20Height2Selection.NA;
+            List<Command> cmds = mrx.getUploadCommands(eq, Config(mrx), context);
+            // 9 rates x 8 speakers x 8 biquads x 5 words and their headers: 3 blocks per profile.
+            AssertBlocks(cmds, 12);
+            string[] s = Setters(cmds);
+            Assert.Contains("ARCPNM0RoomProf", s);
+            Assert.Contains("ARCXOS01120", s);
+            Assert.Contains("ARCSLS000", s);
+            Assert.Equal("ARCNAMDen", s[s.Length - 3]);
+            Assert.StartsWith("ARCTIM", s[s.Length - 4]);
+        }
+
+        [Fact]
+        public void SoundbarUploadSendsOnlyBlocksAndEnd()
+        {
+            Processor bar = Processor.Lookup("Verse");
+            Eq eq = new Eq();
+            eq[BasicProfile.Config1, BasicSpeaker.Center, BasicFrequency.Fs44100] = new ChanEq(8);
+            List<Command> cmds = bar.getUploadCommands(eq, Config(bar), null);
+            // 2 rates x 6 speakers x 8 biquads x 5 words fit in one block.
+            AssertBlocks(cmds, 1);
+            Assert.DoesNotContain(cmds, c => c.setter() != null && (c.setter().StartsWith("ARCNAM") || c.setter().StartsWith("ARCXOS")));
+        }
+
+        [Fact]
+        public void StrMeasuresTheCapsProfilesWithAnX20Context()
+        {
+            Processor str = Processor.Lookup("SP141117");
+            List<MeasurementInfo> list = null;
+            List<Command> setup = null;
+            MeasurementContext context = null;
+            Assert.True(str.getMeasurementInfoFromUser(null, ref list, ref setup, ref context, null));
+            Assert.Equal(40, list.Count);
+            Assert.All(list, m => Assert.Contains(m.getProfile(), str.getCaps().profiles));
+            Assert.Equal(BasicProfile.Config3, str.getSimilarProfile(BasicProfile.Config3, context) ?? BasicProfile.Config3);
+            StringBuilder sb = new StringBuilder();
+            using (XmlWriter w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("Context");
+                str.WriteXmlMeasurementContext(w, context);
+                w.WriteEndElement();
+            }
+            Assert.Equal(new[] { "ARCPRC2" }, Setters(str.getArcChirpModeCommand(false, true, BasicProfile.Config2)).Skip(1).ToArray());
+        }
+    }
+}
