@@ -68,9 +68,7 @@ namespace ProcessorLib
 		/// </summary>
 		Command FormUploadTimeCommand(DateTime time)
 		{
-			return new CommandHelper(FormatHelper.Format("ARCTIM{0:yyyyMMddHHmmss}", time),
-				FormatHelper.Format("ARCTIM?"),
-				FormatHelper.Format(@"Setting the upload time to {0:yyyy-MM-dd HH:mm:ss}", time));
+			return UploadTimeCommand.FormUploadTimeCommand(time);
 		}
 
 		Command FormArcNameCommand(string arcName)
