@@ -15,7 +15,7 @@ namespace ArcApp
     /// The program's main window: the File menu, a choice of profile and speaker, and the graph of
     /// that speaker's measured, target and corrected curves.
     /// </summary>
-    public class MainWindow : Form
+    public partial class MainWindow : Form
     {
         private ArcController controller;
         private string logFilename;
@@ -26,6 +26,7 @@ namespace ArcApp
 
         protected MenuStrip menuStrip;
         protected ToolStripMenuItem fileMenu;
+        protected ToolStripMenuItem deviceMenu;
         private ToolStripMenuItem saveAsItem;
         private ToolStripMenuItem printPreviewItem;
         private ToolStripMenuItem printItem;
@@ -59,6 +60,8 @@ namespace ArcApp
             this.fileMenu.DropDownItems.Add(new ToolStripSeparator());
             this.fileMenu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, new EventHandler(this.exit_Click)));
             this.menuStrip.Items.Add(this.fileMenu);
+            this.deviceMenu = new ToolStripMenuItem("&Device");
+            this.menuStrip.Items.Add(this.deviceMenu);
 
             FlowLayoutPanel choices = new FlowLayoutPanel();
             choices.Dock = DockStyle.Top;
