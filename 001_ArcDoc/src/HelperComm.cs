@@ -116,4 +116,66 @@ internal sealed partial class Helper
             return false;
         }
     }
+
+    /// <summary>Sample rate of the measurement sweep, in Hz.</summary>
+    const uint SweepFs = 48000;
+
+    /// <summary>
+    /// One sweep through the microphone while the device plays it: the captured signal's spectrum
+    /// divided by the sweep's gives the room's magnitude response, which becomes a curve.
+    /// </summary>
+    public static unsafe MeasurementCurve CaptureCurve(AudioStreamer audioRec)
+    {
+        const int n = 1 << 16;
+        double[] sweep = new double[n];
+        double f0 = 10.0, f1 = SweepFs / 2.0, T = (double)n / SweepFs, k = Math.Log(f1 / f0);
+        for (int i = 0; i < n; i++)
+            sweep[i] = Math.Sin(2.0 * Math.PI * f0 * T / k * (Math.Exp(k * i / n) - 1.0));
+        double[] heard = audioRec.Capture(sweep, SweepFs);
+        double[] xr = (double[])sweep.Clone(), xi = new double[n], yr = (double[])heard.Clone(), yi = new double[n];
+        Fft(xr, xi);
+        Fft(yr, yi);
+        double[] mag = new double[n / 2 + 1];
+        for (int i = 0; i < mag.Length; i++)
+            mag[i] = Math.Sqrt((yr[i] * yr[i] + yi[i] * yi[i]) / Math.Max(xr[i] * xr[i] + xi[i] * xi[i], 1e-12));
+        fixed (double* data = mag)
+        {
+            std.NativeBuffer buf;
+            buf.data = data;
+            buf.count = mag.Length;
+            buf.sampleRate = SweepFs;
+            return new MeasurementCurve(&buf);
+        }
+    }
+
+    /// <summary>In-place radix-2 FFT; the length is a power of two.</summary>
+    static void Fft(double[] re, double[] im)
+    {
+        int n = re.Length;
+        for (int i = 1, j = 0; i < n; i++)
+        {
+            int bit = n >> 1;
+            for (; (j & bit) != 0; bit >>= 1)
+                j ^= bit;
+            j ^= bit;
+            if (i < j)
+            {
+                double t = re[i]; re[i] = re[j]; re[j] = t;
+                t = im[i]; im[i] = im[j]; im[j] = t;
+            }
+        }
+        for (int len = 2; len <= n; len <<= 1)
+        {
+            double a = -2.0 * Math.PI / len;
+            for (int i = 0; i < n; i += len)
+                for (int j = 0; j < len / 2; j++)
+                {
+                    double wr = Math.Cos(a * j), wi = Math.Sin(a * j);
+                    int u = i + j, v = i + j + len / 2;
+                    double tr = re[v] * wr - im[v] * wi, ti = re[v] * wi + im[v] * wr;
+                    re[v] = re[u] - tr; im[v] = im[u] - ti;
+                    re[u] += tr; im[u] += ti;
+                }
+        }
+    }
 }
