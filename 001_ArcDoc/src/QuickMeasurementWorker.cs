@@ -29,6 +29,12 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
 
     #endregion
 
+    public QuickMeasurementWorker(ICorrectionFileManager correctionManager, bool allowAutoUpdates)
+    {
+        this.correctionManager = correctionManager;
+        this.allowAutoUpdates = allowAutoUpdates;
+    }
+
     #region | Methods / private |
 
     bool TrySet(List<ProcessorLib.Command> command)
@@ -152,6 +158,15 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
         // Any result other than OK from the prompt ends the connection attempt as Cancel, before
         // caps are read.
         if (DialogResult.OK != Module1.ShowFirmwareUpdatePrompt(allowAutoUpdates, wind, ref proc, ref dev, ref override_type)) return DialogResult.Cancel;
+        try
+        {
+            comm = new Comm.Dev(dev);
+        }
+        catch (CommException ex)
+        {
+            MessageBox(window, string.Format("Could not connect to target device: {0}\r\n{1}\r\n{2}", dev.Name, ex.Message, ex.Details), Caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return DialogResult.Cancel;
+        }
         caps = proc.getCaps();
         canMeasureWithArcOn = caps.canMeasureWithArcOn;
         canSubMeasure = caps.canMeasureWithBassManagementOn;
@@ -175,6 +190,7 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
     /// </summary>
     public override void Disconnect(IBaseWorkerWindow A_0, BackgroundWorker A_1, DoWorkEventArgs A_2)
     {
+        worker = A_1;
         if (comm != null)
         {
             Processor p = proc;
@@ -192,6 +208,17 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
         proc = null;
 
         correctionManager.reset();
+    }
+
+    /// <summary>
+    /// Enters ARC mode, reads the reference level and connects the microphone, then measures
+    /// speaker s until bw is cancelled.
+    /// </summary>
+    public override void Measure(IBaseWorkerWindow A_0, BackgroundWorker bw, DoWorkEventArgs A_2, Profile p, Speaker s, bool arcOn, bool bassManagementOn)
+    {
+        worker = bw;
+        if (SetWithLog(proc.getArcModeEnterCommand(true)) && GetCurrentRefLevel() && ConnectToMic())
+            MeasureContinuously(proc.getArcChirpCommand(s), p, s, arcOn, bassManagementOn);
     }
 
     /// <summary>

@@ -17,6 +17,12 @@ namespace ArcApp
         void SetProgress(int permille);
     }
 
+    /// <summary>The quick measurement's window: shows each new curve (called from the worker's thread).</summary>
+    public interface IQuickMeasurementWindow : IBaseWorkerWindow
+    {
+        void ShowCurve(MeasurementCurve curve, string speakerName, double refLevelOffset);
+    }
+
     /// <summary>What the workers share: talking to their window from the worker thread.</summary>
     public abstract class IBaseWorker
     {
@@ -52,6 +58,9 @@ namespace ArcApp
         public abstract DialogResult Connect(IWin32Window wind, ref List<Profile> profileList, ref List<Speaker> spkrList, ref bool canMeasureWithArcOn, ref bool canMeasureWithBassManagementOn);
 
         public abstract void Disconnect(IBaseWorkerWindow wind, BackgroundWorker bw, DoWorkEventArgs args);
+
+        /// <summary>Measures speaker s continuously, until bw is cancelled.</summary>
+        public abstract void Measure(IBaseWorkerWindow wind, BackgroundWorker bw, DoWorkEventArgs args, Profile p, Speaker s, bool arcOn, bool bassManagementOn);
     }
 
     /// <summary>

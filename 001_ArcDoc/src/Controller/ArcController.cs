@@ -136,7 +136,7 @@ namespace Controller
             return curves;
         }
 
-        private static unsafe void AddCurve(List<CurveData> curves, MeasurementCurve curve, Color color)
+        internal static unsafe void AddCurve(List<CurveData> curves, MeasurementCurve curve, Color color)
         {
             if (curve == null)
                 return;
