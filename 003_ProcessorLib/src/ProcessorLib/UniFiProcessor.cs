@@ -201,8 +201,6 @@ namespace ProcessorLib
             // Must be called while the processor lock is held.
             Debug.Assert(FentetiaProc.isLocked());
 
-            const int MEMORY_BLOCK_WRITE_SIZE = 128;
-
             List<Command> uploadCmds = new List<Command>();
 
             EqCaps caps = getCaps();
@@ -333,6 +331,17 @@ namespace ProcessorLib
                 }
             }
 
+
+            return AddImageCommands(uploadCmds, progSuccessCommandIndex, data, chanCount, crc);
+        }
+
+        /// <summary>
+        /// Sends a coefficient image: its 128-byte PRGB1 blocks, the PRGF11 startup record, and the
+        /// header (CRC, length, channel count) inserted at progSuccessCommandIndex.
+        /// </summary>
+        internal static List<Command> AddImageCommands(List<Command> uploadCmds, int progSuccessCommandIndex, byte[] data, uint chanCount, uint crc)
+        {
+            const int MEMORY_BLOCK_WRITE_SIZE = 128;
 
             // The single-channel woofer header omits the 4-byte channel count. Its 8 bytes hold
             // only the CRC and the total length.

@@ -360,6 +360,37 @@ namespace ProcessorLib
             return bqsUsed;
         }
 
+        /// <summary>
+        /// The coefficient image, as add_eq_helper lays it out: every profile, rate and speaker of
+        /// the caps in that order, each with its filterBiquadCount biquads, sent as the stereo
+        /// UniFi image; then each profile's name and the ARC name, in the STR's own numbering.
+        /// </summary>
+        public override List<Command> getUploadCommands(SystemEq eq, SpeakerConfiguration spkrConfig, MeasurementContext context)
+        {
+            EqCaps caps = getCaps();
+            uint words = 0;
+            foreach (Profile p in caps.profiles)
+                foreach (Frequency f in caps.sampleFs)
+                    foreach (Speaker s in caps.speakers)
+                        words += filterBiquadCount(p, s, null) * 6;
+            byte[] data = new byte[words << 2];
+            add_eq_helper helper = new add_eq_helper(this, eq, data);
+            foreach (Profile p in caps.profiles)
+                foreach (Frequency f in caps.sampleFs)
+                    foreach (Speaker s in caps.speakers)
+                        helper.add_eq(p, s, f);
+            List<Command> uploadCmds = new List<Command>();
+            uploadCmds.Add(new CommandHelper("PRGS11", "PRGS1?", "Erasing old coefficients..."));
+            UniFiBase.AddImageCommands(uploadCmds, uploadCmds.Count, data, 2, StaticHelper.CalculateCrcCCITT());
+            foreach (Profile p in caps.profiles)
+            {
+                TargetCustomizationInfo custInfo = spkrConfig.GetCustInfo(p);
+                uploadCmds.Add(ProcessorHelpers.MakeProfileNameCommand(p, custInfo != null ? custInfo.Name : p.Name));
+            }
+            uploadCmds.Add(ProcessorHelpers.MakeArcNameCommand(spkrConfig.ArcName));
+            return uploadCmds;
+        }
+
 
         public override CommandWithResult getRefLevelQuery()
         {
