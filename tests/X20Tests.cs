@@ -288,6 +288,46 @@ namespace Tests
             Assert.DoesNotContain(cmds, c => c.setter() != null && (c.setter().StartsWith("ARCNAM") || c.setter().StartsWith("ARCXOS")));
         }
 
+        /// <summary>
+        /// Fronts, a sub and a front+sub: one image of 4 profiles x 13 speakers (15 biquads, 10 for
+        /// subs) x 6 words, whose blocks, startup record and header carry its CRCs and length.
+        /// </summary>
+        [Fact]
+        public void StrUploadSendsItsImageAndNames()
+        {
+            Processor str = Processor.Lookup("SA141117");
+            Eq eq = new Eq();
+            eq[BasicProfile.Config1, BasicSpeaker.FrontLeft, BasicFrequency.Fs192000] = new ChanEq(15);
+            eq[BasicProfile.Config2, BasicSpeaker.Subwoofer1, BasicFrequency.Fs192000] = new ChanEq(10);
+            eq[BasicProfile.Config3, BasicSpeaker.FrontRightSub, BasicFrequency.Fs192000] = new ChanEq(15);
+            string[] s = Setters(str.getUploadCommands(eq, Config(str), null));
+            Assert.Equal("PRGS11", s[0]);
+            List<byte> image = new List<byte>();
+            foreach (string b in s.Where(c => c.StartsWith("PRGB1")).Skip(1))
+            {
+                Assert.Equal(12 + image.Count, Convert.ToInt32(b.Substring(5, 8), 16));
+                int n = Convert.ToInt32(b.Substring(13, 4), 16);
+                uint crc = StaticHelper.CalculateCrcCCITT();
+                for (int i = 0; i < n; i++)
+                {
+                    byte d = Convert.ToByte(b.Substring(17 + 2 * i, 2), 16);
+                    crc = StaticHelper.CalculateCrcCCITT(d, crc);
+                    image.Add(d);
+                }
+                Assert.Equal(StaticHelper.FlipCrc(crc).ToString("X8"), b.Substring(17 + 2 * n));
+            }
+            Assert.Equal(4 * (8 * 15 + 5 * 10) * 6 * 4, image.Count);
+            uint all = StaticHelper.CalculateCrcCCITT();
+            foreach (byte d in image)
+                all = StaticHelper.CalculateCrcCCITT(d, all);
+            all = StaticHelper.FlipCrc(all);
+            uint length = (uint)image.Count + 12;
+            Assert.Contains("PRGF11" + length.ToString("X8") + all.ToString("X8"), s);
+            byte[] header = BitConverter.GetBytes(all).Concat(BitConverter.GetBytes(length)).Concat(BitConverter.GetBytes(2)).ToArray();
+            Assert.StartsWith("PRGB100000000000C" + BitConverter.ToString(header).Replace("-", ""), s[1]);
+            Assert.Equal(new[] { "ARCPNM0RoomProf", "ARCPNM1RoomProf", "ARCPNM2RoomProf", "ARCPNM3RoomProf", "ARCNAMDen" }, s.Skip(s.Length - 5).ToArray());
+        }
+
         [Fact]
         public void StrMeasuresTheCapsProfilesWithAnX20Context()
         {
