@@ -394,7 +394,7 @@ namespace ProcessorLib
 
         public override CommandWithResult getRefLevelQuery()
         {
-            return new STR_GetRefLevelCommand();
+            return new GetRefLevelCommand();
         }
     }
 }
