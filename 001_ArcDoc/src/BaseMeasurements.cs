@@ -45,9 +45,17 @@ public class BaseMeasurements
     /// </summary>
     public unsafe void Add(MeasurementInfo info, CCurve* nptr)
     {
+        Add(info, new MeasurementCurve(nptr));
+    }
+
+    /// <summary>
+    /// Keeps the curve itself (which owns its native curve).
+    /// </summary>
+    public void Add(MeasurementInfo info, MeasurementCurve curve)
+    {
         if (originalSpeakerMeasurements == null)
             originalSpeakerMeasurements = new Dictionary<MeasurementInfo, MeasurementCurve>();
-        originalSpeakerMeasurements.Add(info, new MeasurementCurve(nptr));
+        originalSpeakerMeasurements.Add(info, curve);
     }
 
     public DateTime MeasurementDate
@@ -203,6 +211,11 @@ public sealed partial class MeasResults
     public unsafe void Add(MeasurementInfo info, CCurve* nptr)
     {
         b.Add(info, nptr);
+    }
+
+    public void Add(MeasurementInfo info, MeasurementCurve curve)
+    {
+        b.Add(info, curve);
     }
 
     public Dictionary<Profile, Dictionary<Speaker, MeasurementCurve>> GetCombinedResults()

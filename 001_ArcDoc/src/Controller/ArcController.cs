@@ -57,6 +57,16 @@ namespace Controller
             return new ArcController(new ArcDocument(file, parent), path);
         }
 
+        /// <summary>
+        /// New measurements from proc become the document's, combined and balanced.
+        /// </summary>
+        public void AcceptMeasurements(MeasResults results, Processor proc, IWin32Window parent)
+        {
+            doc.Proc = proc;
+            doc.AcceptNewMeasurements(results, proc.Model, proc.Name);
+            results.CombineAndBalance(parent, proc);
+        }
+
         public void SaveAs(string path)
         {
             ArcDoc.File file = ArcDoc.File.Create(doc.Proc, doc.Name, doc.ProductName, doc.Measurements.Base,
