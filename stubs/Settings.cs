@@ -19,8 +19,8 @@ namespace Stubs
         /// <summary>
         /// Stand-in for the update server's address: the file:// URI (ending in '/') of the folder
         /// named by the setting "StubUpdateServer" (relative to the program's folder; "UpdateServer"
-        /// when unset). It holds firmware/&lt;package&gt;.txt (the newest version, "X.Y.Z"),
-        /// firmware/&lt;package&gt;.upd (its update file), program/version.txt (the program's newest
+        /// when unset). It holds firmware/&lt;package&gt;_&lt;version&gt;.txt (the newest version, "X.Y.Z"),
+        /// firmware/&lt;package&gt;_&lt;version&gt;.upd (its update file), program/version.txt (the program's newest
         /// version) and program/setup.exe (its installer).
         /// </summary>
         public static string UpdateServerUri

@@ -61,6 +61,7 @@ namespace ArcApp
             this.fileMenu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, new EventHandler(this.exit_Click)));
             this.menuStrip.Items.Add(this.fileMenu);
             this.deviceMenu = new ToolStripMenuItem("&Device");
+            this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Firmware Update...", null, new EventHandler(this.firmwareUpdate_Click)));
             this.menuStrip.Items.Add(this.deviceMenu);
 
             FlowLayoutPanel choices = new FlowLayoutPanel();
