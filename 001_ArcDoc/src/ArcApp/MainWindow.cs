@@ -63,6 +63,7 @@ namespace ArcApp
             this.deviceMenu = new ToolStripMenuItem("&Device");
             this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Firmware Update...", null, new EventHandler(this.firmwareUpdate_Click)));
             this.menuStrip.Items.Add(this.deviceMenu);
+            this.menuStrip.Items.Add(new ToolStripMenuItem("&Help", null, this.CreateUpdateItem()));
 
             FlowLayoutPanel choices = new FlowLayoutPanel();
             choices.Dock = DockStyle.Top;
