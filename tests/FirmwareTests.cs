@@ -98,7 +98,7 @@ namespace Tests
         [Fact]
         public void UpdateFromALocalFileTakesItsVersionFromTheFileName()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "fwtest" + Guid.NewGuid().ToString("N").Replace("v", ""));
+            string dir = Path.Combine(Path.GetTempPath(), "fwtest" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string file = Path.Combine(dir, Model + "_v1.2.3.upd");
             File.WriteAllBytes(file, Enumerable.Range(0, 300).Select(i => (byte)i).ToArray());

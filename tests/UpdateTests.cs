@@ -16,8 +16,8 @@ namespace Tests
     {
         /// <summary>
         /// Clicks Help > Check for updates with the update server at server (null: the stand-in
-        /// beside the tests) and waits for the check to settle; returns the item's text, the
-        /// manager and the main window.
+        /// beside the tests) and waits for the check to settle; after is given the window and its
+        /// UpdateManager, and the item's text is returned.
         /// </summary>
         static string Check(string server, Action<ArcApp.MainWindow, object> after)
         {
