@@ -63,7 +63,9 @@ namespace ArcApp
             this.deviceMenu = new ToolStripMenuItem("&Device");
             this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Measure...", null, new EventHandler(this.measure_Click)));
             this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Quick Measurement...", null, new EventHandler(this.quickMeasurement_Click)));
+            this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Firmware Update...", null, new EventHandler(this.firmwareUpdate_Click)));
             this.menuStrip.Items.Add(this.deviceMenu);
+            this.menuStrip.Items.Add(new ToolStripMenuItem("&Help", null, this.CreateUpdateItem()));
 
             FlowLayoutPanel choices = new FlowLayoutPanel();
             choices.Dock = DockStyle.Top;
