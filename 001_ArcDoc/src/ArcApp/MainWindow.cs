@@ -62,6 +62,9 @@ namespace ArcApp
             this.menuStrip.Items.Add(this.fileMenu);
             this.deviceMenu = new ToolStripMenuItem("&Device");
             this.menuStrip.Items.Add(this.deviceMenu);
+            this.uploadItem = new ToolStripMenuItem("&Upload EQ...", null, new EventHandler(this.upload_Click));
+            this.deviceMenu.DropDownItems.Add(this.uploadItem);
+            this.deviceMenu.DropDownOpening += delegate { this.uploadItem.Enabled = this.controller.Document.HasValidEqResults(); };
 
             FlowLayoutPanel choices = new FlowLayoutPanel();
             choices.Dock = DockStyle.Top;
