@@ -62,6 +62,9 @@ namespace ArcApp
             this.menuStrip.Items.Add(this.fileMenu);
             this.deviceMenu = new ToolStripMenuItem("&Device");
             this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Measure...", null, new EventHandler(this.measure_Click)));
+            this.uploadItem = new ToolStripMenuItem("&Upload EQ...", null, new EventHandler(this.upload_Click));
+            this.deviceMenu.DropDownItems.Add(this.uploadItem);
+            this.deviceMenu.DropDownOpening += delegate { this.uploadItem.Enabled = this.controller.Document.HasValidEqResults(); };
             this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Quick Measurement...", null, new EventHandler(this.quickMeasurement_Click)));
             this.deviceMenu.DropDownItems.Add(new ToolStripMenuItem("&Firmware Update...", null, new EventHandler(this.firmwareUpdate_Click)));
             this.menuStrip.Items.Add(this.deviceMenu);
