@@ -54,6 +54,9 @@ namespace ArcApp
             this.fileMenu.DropDownItems.Add(new ToolStripMenuItem("&Open...", null, new EventHandler(this.open_Click)));
             this.fileMenu.DropDownItems.Add(this.saveAsItem);
             this.fileMenu.DropDownItems.Add(new ToolStripSeparator());
+            this.customiseItem = new ToolStripMenuItem("&Customise Targets...", null, new EventHandler(this.customise_Click));
+            this.fileMenu.DropDownItems.Add(this.customiseItem);
+            this.fileMenu.DropDownOpening += new EventHandler(this.fileMenu_DropDownOpening);
             this.fileMenu.DropDownItems.Add(new ToolStripMenuItem("&Info...", null, new EventHandler(this.info_Click)));
             this.fileMenu.DropDownItems.Add(this.printPreviewItem);
             this.fileMenu.DropDownItems.Add(this.printItem);

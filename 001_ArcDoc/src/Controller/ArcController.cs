@@ -71,6 +71,37 @@ namespace Controller
         }
 
         /// <summary>
+        /// Customises the targets with the model's dialog (its automatic values when auto) for the
+        /// speaker combinations measured per profile; a profile of the model with none measured
+        /// takes the first one's, and its reference level. On OK the customisations become the
+        /// document's and its targets are regenerated; returns whether they were.
+        /// </summary>
+        public bool CustomizeTargets(IWin32Window owner, bool auto)
+        {
+            if (doc.Proc == null || !doc.HasValidMeasurements())
+                return false;
+            MeasResults m = doc.Measurements;
+            AutoCrossover ac = new AutoCrossover(doc.GetMeasuredCurves(), doc.Proc.getCaps());
+            Dictionary<Profile, double> refLevels = new Dictionary<Profile, double>(m.GetRefLevel());
+            Profile first = GetProfiles()[0];
+            foreach (Profile p in doc.Proc.getCaps().profiles)
+                if (!ac.SpkrList.ContainsKey(p))
+                {
+                    ac.SpkrList.Add(p, new List<SpeakerCombination>(ac.SpkrList[first]));
+                    refLevels[p] = refLevels[first];
+                }
+            // The automatic path makes the customisations anew (some models add to the ones given).
+            Dictionary<Profile, TargetCustomizationInfo> custInfo = auto ? null : doc.Targets.Base.TargetCustomizations;
+            if (auto)
+                doc.Proc.getAutoTargetCusomizationInfo(owner, ac.SpkrList, ac, ref custInfo, refLevels);
+            else if (!doc.Proc.getTargetCusomizationInfoFromUser(owner, ac.SpkrList, ac, ref custInfo, refLevels, m.GetRefLevelOffset(), m.GetSpkrLevels()))
+                return false;
+            doc.Targets.Base.TargetCustomizations = custInfo;
+            doc.GenerateTargets();
+            return true;
+        }
+
+        /// <summary>
         /// The profiles that have measured curves, in the document's order.
         /// </summary>
         public List<Profile> GetProfiles()
@@ -136,7 +167,7 @@ namespace Controller
             return curves;
         }
 
-        private static unsafe void AddCurve(List<CurveData> curves, MeasurementCurve curve, Color color)
+        internal static unsafe void AddCurve(List<CurveData> curves, MeasurementCurve curve, Color color)
         {
             if (curve == null)
                 return;
