@@ -9,7 +9,7 @@ namespace ArcApp
     {
         /// <summary>
         /// Measures the selected device; the new measurements become the document's, then its
-        /// targets are generated again and the graph shows them.
+        /// targets are customised and generated again and the graph shows them.
         /// </summary>
         private void measure_Click(object sender, EventArgs e)
         {
@@ -29,8 +29,8 @@ namespace ArcApp
                 dev.disconnect();
             }
             this.controller.AcceptMeasurements(worker.Results, proc, this);
-            // coordinator: CustomizeTargets here
-            this.controller.Document.GenerateTargets();
+            if (!this.controller.CustomizeTargets(this, this.autoMode))
+                this.controller.Document.GenerateTargets();
             this.controller.Document.GenerateCorrection();
             this.UpdateView();
         }
