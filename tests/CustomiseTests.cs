@@ -81,6 +81,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ClosingTheDialogValidatesNoHiddenSubControl()
+        {
+            Controller.ArcController c = OpenDoc();
+            Exception error = null;
+            Timer t = new Timer();
+            t.Interval = 50;
+            t.Tick += (o, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.GetType().Name == "MrxX20TargetCustomizationPrompt" && f.Visible)
+                    {
+                        t.Stop();
+                        // What Mono's WM_CLOSE does before the dialog closes; the document's profiles have no sub.
+                        try { f.ValidateChildren(); } catch (Exception ex) { error = ex; }
+                        ((Button)f.Controls.Find("okBtn", true)[0]).PerformClick();
+                        return;
+                    }
+            };
+            t.Start();
+            Assert.True(c.CustomizeTargets(null, false));
+            Assert.Null(error);
+        }
+
+        [Fact]
         public void AutomaticCustomisationTakesTheMeasuredRollOff()
         {
             Controller.ArcController c = OpenDoc();

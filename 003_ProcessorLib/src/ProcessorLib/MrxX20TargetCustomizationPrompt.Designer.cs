@@ -119,6 +119,15 @@ namespace ProcessorLib
             ResumeLayout(false);
         }
 
+        /// <summary>
+        /// Mono's WM_CLOSE validates every selectable control, also those hidden for a profile
+        /// without that sub (whose handlers then find no sub); as on Windows only shown ones are.
+        /// </summary>
+        public override bool ValidateChildren()
+        {
+            return ValidateChildren(ValidationConstraints.Selectable | ValidationConstraints.Visible);
+        }
+
         private T MakeControl<T>(string field, TableLayoutPanel table, int col, int row) where T : Control, new()
         {
             T c = new T();
