@@ -40,14 +40,14 @@ namespace Tests
             return CCurve.MagnitudeAt(doc.GetTargetCurve(p, s).GetCurve(), f);
         }
 
-        static unsafe double PeakHz(MeasurementCurve curve)
+        static unsafe double Peak(MeasurementCurve curve)
         {
             CCurve* c = curve.GetCurve();
             int peak = 0;
             for (int i = 0; i < c->mags.count; i++)
                 if (c->mags.data[i] > c->mags.data[peak])
                     peak = i;
-            return c->freqs.data[peak];
+            return c->mags.data[peak];
         }
 
         [Fact]
@@ -115,8 +115,8 @@ namespace Tests
             TargetCustomizationInfo tci = doc.Targets.Base.TargetCustomizations[BasicProfile.Config1];
             Assert.Equal(100u, tci.get_Crossover(BasicSpeakerCombination.Center));
             Assert.False(tci.get_IsFullRange(BasicSpeakerCombination.Center));
-            // The model's default high-pass (Q 30) peaks at the crossover.
-            Assert.InRange(PeakHz(doc.GetTargetCurve(BasicProfile.Config1, BasicSpeaker.Center)), 97, 103);
+            // The model's default speaker Q (30) is the low-pass's: the high-pass does not peak.
+            Assert.InRange(Peak(doc.GetTargetCurve(BasicProfile.Config1, BasicSpeaker.Center)) - level, -0.5, 0.5);
         }
 
         [Fact]

@@ -8,8 +8,9 @@ namespace ARC2
     /// Makes, from the combined (balanced) measurements and each profile's target customisation,
     /// two curves per speaker on the frequencies of its measurement:
     /// - the post-bass-manager curve: the measurement through the bass manager's filter for the
-    ///   speaker (none for a full-range speaker; a high-pass at the crossover of the order and Q
-    ///   customised, 2nd order when AUTO, for a crossed-over speaker; a 4th-order Linkwitz-Riley
+    ///   speaker (none for a full-range speaker; a Butterworth high-pass at the crossover of the
+    ///   order customised, 2nd order when AUTO, for a crossed-over speaker (SpkrInfo.Q is the
+    ///   bass manager's low-pass Q, written as LPQ, not the high-pass's); a 4th-order Linkwitz-Riley
     ///   low-pass at the crossover, and the sub's own high-pass when it has an order, for a sub);
     /// - the target: the profile's reference level through the same filter, plus the room gain
     ///   (a low shelf of RoomGain dB, half of it at RoomGainCornerHz) for subs and full-range
@@ -123,8 +124,6 @@ namespace ARC2
                         }
                         hpOrder = (info.hpOrder == SpkrInfo.ORDER.AUTO || info.hpOrder >= SpkrInfo.ORDER.LAST) ? 2 : (int)info.hpOrder;
                         hpFreq = xo;
-                        if (info.Q > 0)
-                            hpQ = info.Q;
                         lo = Math.Max(lo, xo * 0.5);
                         roomGain = 0;
                     }
