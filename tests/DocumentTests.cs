@@ -25,18 +25,7 @@ namespace Tests
         /// <summary>A measurement of s at position pos, made by the model's own reader.</summary>
         static MeasurementInfo Info(Speaker s, uint pos)
         {
-            StringBuilder sb = new StringBuilder();
-            using (XmlWriter w = XmlWriter.Create(sb))
-            {
-                w.WriteStartElement("Original");
-                w.WriteAttributeString("Pos", pos.ToString());
-                proc.WriteXmlProfile(w, p);
-                proc.WriteXmlSpeaker(w, s);
-                w.WriteEndElement();
-            }
-            XmlReader r = XmlReader.Create(new StringReader(sb.ToString()));
-            r.MoveToContent();
-            return proc.ReadXmlMeasurementInfo(r);
+            return TestDocs.Info(proc, p, s, pos);
         }
 
         /// <summary>A curve on 20 Hz .. 20 kHz, six points to the octave (20, 40, 80, 160 ... are points).</summary>

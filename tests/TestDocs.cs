@@ -57,7 +57,7 @@ namespace Tests
         /// The model's own measurement info for a profile, speaker and position, read from the
         /// attributes the model writes for them.
         /// </summary>
-        static MeasurementInfo Info(Processor proc, Profile p, Speaker s, uint pos)
+        internal static MeasurementInfo Info(Processor proc, Profile p, Speaker s, uint pos)
         {
             StringBuilder sb = new StringBuilder();
             using (XmlWriter w = XmlWriter.Create(sb))

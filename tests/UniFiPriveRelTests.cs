@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Xml;
 using ProcessorLib;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
@@ -14,16 +15,6 @@ namespace Tests
     [Collection("WinForms")]
     public class UniFiPriveRelTests
     {
-        class Eq : SystemEq
-        {
-            public Eq() { Data = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>(); }
-        }
-
-        static string[] Setters(List<Command> cmds)
-        {
-            return cmds.Select(c => c.setter()).ToArray();
-        }
-
         static uint Crc(IEnumerable<byte> bytes)
         {
             uint crc = CRC32Tables.initialValue;

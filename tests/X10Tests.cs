@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Xml;
 using ProcessorLib;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
@@ -14,11 +15,6 @@ namespace Tests
     public class X10Tests
     {
         static Processor Mrx710 { get { return Processor.Lookup("MRX 710"); } }
-
-        static string[] Setters(IEnumerable<Command> cmds)
-        {
-            return cmds.Select(c => c.setter()).ToArray();
-        }
 
         static T Caps<T>(IEnumerable<T> items, string name)
         {

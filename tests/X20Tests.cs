@@ -8,6 +8,7 @@ using System.Xml;
 using CGraph;
 using ProcessorLib;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
@@ -15,31 +16,6 @@ namespace Tests
     [Collection("WinForms")]
     public class X20Tests
     {
-        class Eq : SystemEq
-        {
-            public Eq() { Data = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>(); }
-        }
-
-        class Detector : AutoDetector
-        {
-            public int curves;
-            public bool getCurveData(IWin32Window parent, Profile profile, SpeakerCombination speaker, TargetCustomizationInfo cust, double refLevel, ref List<CurveData> data)
-            {
-                curves++;
-                data = new List<CurveData>();
-                return true;
-            }
-            public bool autoDetect(IWin32Window parent, Profile profile, List<uint> validCrossoverRange, List<uint> extendedFullRangeValues, TargetCustomizationInfo dest, double refLevel)
-            {
-                return true;
-            }
-        }
-
-        static string[] Setters(List<Command> cmds)
-        {
-            return cmds.Select(c => c.setter()).ToArray();
-        }
-
         [Fact]
         public void ArcModeIsEnteredAndLeft()
         {
