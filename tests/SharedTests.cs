@@ -4,6 +4,7 @@ using System.Text;
 using System.Xml;
 using ProcessorLib;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
@@ -31,27 +32,6 @@ namespace Tests
             }
             sub = null; spkrs = null;
             return null;
-        }
-
-        static string WriteTargetCust(Processor proc, TargetCustomizationInfo tci)
-        {
-            var sb = new StringBuilder();
-            using (var w = XmlWriter.Create(sb, new XmlWriterSettings { OmitXmlDeclaration = true }))
-            {
-                w.WriteStartElement("Target");
-                proc.WriteXmlTargetCust(w, tci);
-                w.WriteEndElement();
-            }
-            return sb.ToString();
-        }
-
-        static TargetCustomizationInfo ReadTargetCust(Processor proc, string xml)
-        {
-            using (var r = XmlReader.Create(new StringReader(xml)))
-            {
-                r.MoveToContent();
-                return proc.ReadXmlTargetCust(r);
-            }
         }
 
         static TargetCustomizationInfo MakeCust(SpeakerCombination sub, SpeakerCombination[] spkrs)

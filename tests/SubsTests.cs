@@ -76,24 +76,13 @@ namespace Tests
             si.HpFreq = 25;
             tci.set_SubInfo(sub, si);
 
-            StringBuilder sb = new StringBuilder();
-            using (XmlWriter w = XmlWriter.Create(sb))
-            {
-                w.WriteStartElement("Target");
-                usb.WriteXmlTargetCust(w, tci);
-                w.WriteEndElement();
-            }
-            using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
-            {
-                r.MoveToContent();
-                TargetCustomizationInfo back = usb.ReadXmlTargetCust(r);
-                Assert.Equal("Den", back.Name);
-                Assert.Equal(2.5, back.RoomGain);
-                Assert.Equal(300u, back.MaxEqFs);
-                Assert.Equal(150u, back.get_Crossover(sub));
-                Assert.Equal(SubInfo.ORDER.O_4TH, back.get_SubInfo(sub).Order);
-                Assert.Equal(25u, back.get_SubInfo(sub).HpFreq);
-            }
+            TargetCustomizationInfo back = ReadTargetCust(usb, WriteTargetCust(usb, tci));
+            Assert.Equal("Den", back.Name);
+            Assert.Equal(2.5, back.RoomGain);
+            Assert.Equal(300u, back.MaxEqFs);
+            Assert.Equal(150u, back.get_Crossover(sub));
+            Assert.Equal(SubInfo.ORDER.O_4TH, back.get_SubInfo(sub).Order);
+            Assert.Equal(25u, back.get_SubInfo(sub).HpFreq);
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
+using System.Xml;
 using CGraph;
 using ProcessorLib;
 
@@ -12,6 +15,29 @@ namespace Tests
         public static string[] Setters(IEnumerable<Command> cmds)
         {
             return cmds.Select(c => c.setter()).ToArray();
+        }
+
+        /// <summary>The model's target customisation XML, inside a Target element.</summary>
+        public static string WriteTargetCust(Processor proc, TargetCustomizationInfo tci)
+        {
+            var sb = new StringBuilder();
+            using (var w = XmlWriter.Create(sb, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                w.WriteStartElement("Target");
+                proc.WriteXmlTargetCust(w, tci);
+                w.WriteEndElement();
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>The customisation the model reads back from that XML.</summary>
+        public static TargetCustomizationInfo ReadTargetCust(Processor proc, string xml)
+        {
+            using (var r = XmlReader.Create(new StringReader(xml)))
+            {
+                r.MoveToContent();
+                return proc.ReadXmlTargetCust(r);
+            }
         }
     }
 

@@ -110,23 +110,12 @@ namespace Tests
             Assert.Equal(181, d.offered.Count);
             TargetCustomizationInfo tci = cust[BasicProfile.Config1];
 
-            StringBuilder sb = new StringBuilder();
-            using (XmlWriter w = XmlWriter.Create(sb))
-            {
-                w.WriteStartElement("Target");
-                pw.WriteXmlTargetCust(w, tci);
-                w.WriteEndElement();
-            }
-            using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
-            {
-                r.MoveToContent();
-                TargetCustomizationInfo back = pw.ReadXmlTargetCust(r);
-                Assert.Equal("Profile1", back.Name);
-                Assert.Equal(4.0, back.RoomGain);
-                Assert.Equal(110u, back.get_Crossover(BasicSpeakerCombination.Fronts));
-                Assert.Equal(80u, back.get_Crossover(BasicSpeakerCombination.Subwoofer));
-                Assert.Equal(SubInfo.ORDER.O_2ND, back.get_SubInfo(BasicSpeakerCombination.Subwoofer).Order);
-            }
+            TargetCustomizationInfo back = ReadTargetCust(pw, WriteTargetCust(pw, tci));
+            Assert.Equal("Profile1", back.Name);
+            Assert.Equal(4.0, back.RoomGain);
+            Assert.Equal(110u, back.get_Crossover(BasicSpeakerCombination.Fronts));
+            Assert.Equal(80u, back.get_Crossover(BasicSpeakerCombination.Subwoofer));
+            Assert.Equal(SubInfo.ORDER.O_2ND, back.get_SubInfo(BasicSpeakerCombination.Subwoofer).Order);
         }
 
         [Fact]

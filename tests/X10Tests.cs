@@ -147,25 +147,14 @@ namespace Tests
             SpeakerCombination fronts = Caps(caps.combinations, "Fronts"), backs = Caps(caps.combinations, "Backs"), sub = Caps(caps.combinations, "Subwoofer");
             TargetCustomizationInfo tci = MrxX10.MrxX10Helper.MakeDefaultCustomizationInfo(new List<SpeakerCombination> { fronts, backs, sub }, "Cfg");
             tci.set_Crossover(backs, 110);
-            var sb = new StringBuilder();
-            using (var w = XmlWriter.Create(sb, new XmlWriterSettings { OmitXmlDeclaration = true }))
-            {
-                w.WriteStartElement("Target");
-                Mrx710.WriteXmlTargetCust(w, tci);
-                w.WriteEndElement();
-            }
-            string xml = sb.ToString();
+            string xml = WriteTargetCust(Mrx710, tci);
             Assert.Contains("nC=\"Backs\" C=\"3\" XOver=\"110\"", xml);
             // Without its name a channel is found by its number.
-            using (var r = XmlReader.Create(new StringReader(xml.Replace("nC=\"Backs\" ", ""))))
-            {
-                r.MoveToContent();
-                TargetCustomizationInfo back = Mrx710.ReadXmlTargetCust(r);
-                Assert.Equal("Cfg", back.Name);
-                Assert.Equal(110u, back.get_Crossover(backs));
-                Assert.False(back.get_IsFullRange(fronts));
-                Assert.Equal(20u, back.get_SubInfo(sub).HpFreq);
-            }
+            TargetCustomizationInfo back = ReadTargetCust(Mrx710, xml.Replace("nC=\"Backs\" ", ""));
+            Assert.Equal("Cfg", back.Name);
+            Assert.Equal(110u, back.get_Crossover(backs));
+            Assert.False(back.get_IsFullRange(fronts));
+            Assert.Equal(20u, back.get_SubInfo(sub).HpFreq);
         }
 
         class SmallEq : SystemEq
