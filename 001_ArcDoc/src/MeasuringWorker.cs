@@ -58,18 +58,9 @@ class MeasuringWorker : IWorker
         this.window = wind;
         this.worker = bw;
 
-        try
-        {
-            UserAppendToLog(window, String.Format("Connecting to device: {0} ...", dev.Name));
-            comm = new Comm.Dev(dev);
-        }
-        catch (CommException ex)
-        {
-            String msg = string.Format("Could not connect to target device: {0}\r\n{1}\r\n{2}", dev.Name, ex.Message, ex.Details);
-            UserAppendToLog(window, msg);
-            MessageBox(window, msg, "Room Correction 2", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        comm = ConnectToDevice(window, dev);
+        if (comm == null)
             return DialogResult.Cancel;
-        }
         try
         {
             if (!Set(proc.getArcModeEnterCommand(true)))

@@ -28,19 +28,9 @@ class UploadWorker : IWorker
 
     public override DialogResult DoWork(IBaseWorkerWindow window, BackgroundWorker bw, DoWorkEventArgs args)
     {
-        Comm.Dev comm;
-        try
-        {
-            UserAppendToLog(window, string.Format("Connecting to device: {0} ...", dev.Name));
-            comm = new Comm.Dev(dev);
-        }
-        catch (CommException ex)
-        {
-            string msg = string.Format("Could not connect to target device: {0}\r\n{1}\r\n{2}", dev.Name, ex.Message, ex.Details);
-            UserAppendToLog(window, msg);
-            MessageBox(window, msg, "Room Correction 2", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        Comm.Dev comm = ConnectToDevice(window, dev);
+        if (comm == null)
             return DialogResult.Cancel;
-        }
         // the models build their upload commands only while the processor lock is held
         lock (FentetiaProc.Lock)
         {

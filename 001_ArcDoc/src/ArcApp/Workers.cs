@@ -41,6 +41,26 @@ namespace ArcApp
             window.SetProgress(permille);
         }
 
+        /// <summary>
+        /// Connects to dev; a device that can't be reached is logged and told to the user, and
+        /// gives null.
+        /// </summary>
+        protected Comm.Dev ConnectToDevice(IBaseWorkerWindow window, DeviceComm.IDevice dev)
+        {
+            try
+            {
+                UserAppendToLog(window, String.Format("Connecting to device: {0} ...", dev.Name));
+                return new Comm.Dev(dev);
+            }
+            catch (DeviceComm.CommException ex)
+            {
+                String msg = string.Format("Could not connect to target device: {0}\r\n{1}\r\n{2}", dev.Name, ex.Message, ex.Details);
+                UserAppendToLog(window, msg);
+                MessageBox(window, msg, "Room Correction 2", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return null;
+            }
+        }
+
         public abstract string Caption { get; }
 
         public abstract DialogResult InitialSetup(IWin32Window window);
