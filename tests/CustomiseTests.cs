@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using ProcessorLib;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
@@ -56,21 +57,11 @@ namespace Tests
             Controller.ArcController c = OpenDoc();
             ArcDocument doc = c.Document;
             var before = doc.Targets.TargetCurves;
-            Timer t = new Timer();
-            t.Interval = 50;
-            t.Tick += (o, e) =>
+            WhenDialogShows("MrxX20TargetCustomizationPrompt", f =>
             {
-                foreach (Form f in Application.OpenForms)
-                    if (f.GetType().Name == "MrxX20TargetCustomizationPrompt" && f.Visible)
-                    {
-                        t.Stop();
-                        ComboBox center = (ComboBox)f.Controls.Find("pf1CenterCrossover", true)[0];
-                        center.SelectedIndex = center.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("120 Hz");
-                        ((Button)f.Controls.Find("okBtn", true)[0]).PerformClick();
-                        return;
-                    }
-            };
-            t.Start();
+                Pick((ComboBox)Find(f, "pf1CenterCrossover"), "120 Hz");
+                ((Button)Find(f, "okBtn")).PerformClick();
+            });
             Assert.True(c.CustomizeTargets(null, false));
             // The document's two profiles and the two the model has besides them.
             Assert.Equal(4, doc.Targets.Base.TargetCustomizations.Count);
@@ -85,21 +76,12 @@ namespace Tests
         {
             Controller.ArcController c = OpenDoc();
             Exception error = null;
-            Timer t = new Timer();
-            t.Interval = 50;
-            t.Tick += (o, e) =>
+            WhenDialogShows("MrxX20TargetCustomizationPrompt", f =>
             {
-                foreach (Form f in Application.OpenForms)
-                    if (f.GetType().Name == "MrxX20TargetCustomizationPrompt" && f.Visible)
-                    {
-                        t.Stop();
-                        // What Mono's WM_CLOSE does before the dialog closes; the document's profiles have no sub.
-                        try { f.ValidateChildren(); } catch (Exception ex) { error = ex; }
-                        ((Button)f.Controls.Find("okBtn", true)[0]).PerformClick();
-                        return;
-                    }
-            };
-            t.Start();
+                // What Mono's WM_CLOSE does before the dialog closes; the document's profiles have no sub.
+                try { f.ValidateChildren(); } catch (Exception ex) { error = ex; }
+                ((Button)Find(f, "okBtn")).PerformClick();
+            });
             Assert.True(c.CustomizeTargets(null, false));
             Assert.Null(error);
         }

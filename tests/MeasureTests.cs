@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DeviceComm;
 using ProcessorLib;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
@@ -91,20 +92,13 @@ namespace Tests
             Processor proc = Processor.Lookup(dev.Model);
             ArcApp.IWorker worker = Worker(proc, dev);
             // The prompt: every other profile the same as the first, five positions.
-            Timer t = new Timer { Interval = 50 };
-            t.Tick += (o, e) =>
+            WhenDialogShows("MrxX20MeasurementPrompt", f =>
             {
-                Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "MrxX20MeasurementPrompt" && x.Visible);
-                if (f == null)
-                    return;
-                t.Stop();
                 for (int i = 1; f.Controls.Find("sameAs" + i, true).Length > 0; i++)
-                    ((ComboBox)f.Controls.Find("sameAs" + i, true)[0]).SelectedIndex = 1;
-                ((Button)f.Controls.Find("okBtn", true)[0]).PerformClick();
-            };
-            t.Start();
+                    ((ComboBox)Find(f, "sameAs" + i)).SelectedIndex = 1;
+                ((Button)Find(f, "okBtn")).PerformClick();
+            });
             Assert.Equal(DialogResult.OK, ArcApp.IWorkerWindow.Create(worker).RunModal(null));
-            t.Dispose();
 
             MeasResults m = Results(worker);
             Assert.Equal(new[] { BasicProfile.Config1 }, m.Base.GetOriginalSpeakerMeasurements().Keys.Select(i => i.getProfile()).Distinct());

@@ -156,35 +156,6 @@ namespace Tests
             }
         }
 
-        static void WhenDialogShows(Action<Form> act)
-        {
-            Timer t = new Timer();
-            t.Interval = 50;
-            t.Tick += (o, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f.GetType().Name == "EvsaVioTargetCustomization" && f.Visible)
-                    {
-                        t.Stop();
-                        act(f);
-                        return;
-                    }
-                }
-            };
-            t.Start();
-        }
-
-        static Control Find(Form f, string name)
-        {
-            return f.Controls.Find(name, true)[0];
-        }
-
-        static void Pick(ComboBox box, string text)
-        {
-            box.SelectedIndex = box.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(text);
-        }
-
         [Fact]
         public void DialogReturnsWhatTheUserPicked()
         {
@@ -194,7 +165,7 @@ namespace Tests
             SpeakerCombination sub = caps.combinations[0];
             Detector detector = new Detector();
             Dictionary<Profile, TargetCustomizationInfo> custInfo = null;
-            WhenDialogShows(f =>
+            WhenDialogShows("EvsaVioTargetCustomization", f =>
             {
                 Pick((ComboBox)Find(f, "crossover0"), "150 Hz");
                 Pick((ComboBox)Find(f, "order0"), "4th Order");
@@ -229,7 +200,7 @@ namespace Tests
             tci.set_Crossover(sub, 200);
             tci.set_SubInfo(sub, new SubInfo());
             Dictionary<Profile, TargetCustomizationInfo> custInfo = new Dictionary<Profile, TargetCustomizationInfo> { { p, tci } };
-            WhenDialogShows(f =>
+            WhenDialogShows("EvsaVioTargetCustomization", f =>
             {
                 Pick((ComboBox)Find(f, "crossover0"), "120 Hz");
                 ((Button)Find(f, "cancelBtn")).PerformClick();

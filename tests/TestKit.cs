@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -38,6 +39,36 @@ namespace Tests
                 r.MoveToContent();
                 return proc.ReadXmlTargetCust(r);
             }
+        }
+
+        /// <summary>Once a shown dialog of the given type is open, act on it (from a timer on the UI thread).</summary>
+        public static void WhenDialogShows(string type, Action<Form> act)
+        {
+            Timer t = new Timer();
+            t.Interval = 50;
+            t.Tick += (o, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f.GetType().Name == type && f.Visible && !f.IsDisposed)
+                    {
+                        t.Stop();
+                        act(f);
+                        return;
+                    }
+                }
+            };
+            t.Start();
+        }
+
+        public static Control Find(Form f, string name)
+        {
+            return f.Controls.Find(name, true)[0];
+        }
+
+        public static void Pick(ComboBox box, string text)
+        {
+            box.SelectedIndex = box.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(text);
         }
     }
 

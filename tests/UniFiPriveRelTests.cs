@@ -125,20 +125,13 @@ namespace Tests
             var spkrs = new Dictionary<Profile, List<SpeakerCombination>> { { BasicProfile.Config1, pw.getCaps().combinations } };
             Dictionary<Profile, TargetCustomizationInfo> cust = null;
             int items = 0;
-            Timer t = new Timer();
-            t.Interval = 50;
-            t.Tick += (o, e) =>
+            WhenDialogShows("EvsaVioTargetCustomization", f =>
             {
-                Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == "EvsaVioTargetCustomization");
-                if (f == null)
-                    return;
-                t.Stop();
-                ComboBox fronts = (ComboBox)f.Controls.Find("crossover1", true)[0];
+                ComboBox fronts = (ComboBox)Find(f, "crossover1");
                 items = fronts.Items.Count;
                 fronts.SelectedIndex = 100 - 20;
-                ((Button)f.Controls.Find("okBtn", true)[0]).PerformClick();
-            };
-            t.Start();
+                ((Button)Find(f, "okBtn")).PerformClick();
+            });
             Assert.True(pw.getTargetCusomizationInfoFromUser(null, spkrs, null, ref cust, null, null, null));
             // 20 to 200 Hz; the default 80 Hz became 100 Hz.
             Assert.Equal(181, items);

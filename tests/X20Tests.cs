@@ -60,30 +60,6 @@ namespace Tests
             Assert.Equal(new[] { "ARCBAS0", "ARCH2A0", "ARCH1S0", "ARCH2S3" }, Setters(setup));
         }
 
-        static void WhenDialogShows(string type, Action<Form> act)
-        {
-            Timer t = new Timer();
-            t.Interval = 50;
-            t.Tick += (o, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f.GetType().Name == type && f.Visible && !f.IsDisposed)
-                    {
-                        t.Stop();
-                        act(f);
-                        return;
-                    }
-                }
-            };
-            t.Start();
-        }
-
-        static Control Find(Form f, string name)
-        {
-            return f.Controls.Find(name, true)[0];
-        }
-
         [Fact]
         public void MeasurementPromptEditsTheMeasInfo()
         {
@@ -120,8 +96,7 @@ namespace Tests
             Dictionary<Profile, TargetCustomizationInfo> custInfo = null;
             WhenDialogShows("MrxX20TargetCustomizationPrompt", f =>
             {
-                ComboBox center = (ComboBox)Find(f, "pf1CenterCrossover");
-                center.SelectedIndex = center.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("90 Hz");
+                Pick((ComboBox)Find(f, "pf1CenterCrossover"), "90 Hz");
                 ((Button)Find(f, "okBtn")).PerformClick();
             });
             Assert.True(mrx.getTargetCusomizationInfoFromUser(null, SpeakerLists(mrx), detector, ref custInfo,
