@@ -191,19 +191,12 @@ namespace ArcApp
 
         public DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            if (InvokeRequired)
-                return (DialogResult)Invoke(new Func<DialogResult>(() => ShowMessage(text, caption, buttons, icon)));
-            return MessageBox.Show(this, text, caption, buttons, icon);
+            return WorkerWindow.ShowMessage(this, text, caption, buttons, icon);
         }
 
         public void AppendToLog(string text)
         {
-            if (InvokeRequired)
-            {
-                BeginInvoke(new Action<string>(AppendToLog), text);
-                return;
-            }
-            log.AppendText(text.EndsWith("\n") ? text : text + Environment.NewLine);
+            WorkerWindow.AppendToLog(log, text);
         }
 
         /// <summary>A continuous measurement has no end to show.</summary>

@@ -155,16 +155,28 @@ namespace ArcApp
 
         public override DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            if (InvokeRequired)
-                return (DialogResult)Invoke(new Func<DialogResult>(() => ShowMessage(text, caption, buttons, icon)));
-            return System.Windows.Forms.MessageBox.Show(this, text, caption, buttons, icon);
+            return ShowMessage(this, text, caption, buttons, icon);
         }
 
         public override void AppendToLog(string text)
         {
-            if (InvokeRequired)
+            AppendToLog(log, text);
+        }
+
+        /// <summary>A message box over owner, shown on owner's thread.</summary>
+        internal static DialogResult ShowMessage(Control owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            if (owner.InvokeRequired)
+                return (DialogResult)owner.Invoke(new Func<DialogResult>(() => ShowMessage(owner, text, caption, buttons, icon)));
+            return System.Windows.Forms.MessageBox.Show(owner, text, caption, buttons, icon);
+        }
+
+        /// <summary>Adds text to the log as a line, on the log's thread.</summary>
+        internal static void AppendToLog(TextBox log, string text)
+        {
+            if (log.InvokeRequired)
             {
-                BeginInvoke(new Action<string>(AppendToLog), text);
+                log.BeginInvoke(new Action<TextBox, string>(AppendToLog), log, text);
                 return;
             }
             log.AppendText(text.EndsWith("\n") ? text : text + Environment.NewLine);
