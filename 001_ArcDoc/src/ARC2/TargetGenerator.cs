@@ -90,10 +90,10 @@ namespace ARC2
                         hi = Math.Min(hi, tci.MaxEqFs);
                     double roomGain = (tci != null) ? tci.RoomGain : 0;
 
-                    // the filter: order and Q of a high-pass and of a low-pass (0 = none), and their
+                    // the filter: order of a high-pass and of a low-pass (0 = none), and their
                     // frequencies
                     int hpOrder = 0, lpOrder = 0;
-                    double hpFreq = 0, lpFreq = 0, hpQ = Module1.jj;
+                    double hpFreq = 0, lpFreq = 0;
                     if (s.IsSub)
                     {
                         if (named)
@@ -134,9 +134,9 @@ namespace ARC2
                         double f = c->freqs.data[i];
                         double filter = 0;
                         if (hpOrder > 0)
-                            filter += HighPassDb(f, hpFreq, hpOrder, hpQ);
+                            filter += HighPassDb(f, hpFreq, hpOrder);
                         if (lpOrder > 0)
-                            filter += HighPassDb(lpFreq * lpFreq / f, lpFreq, lpOrder, Module1.jj);
+                            filter += HighPassDb(lpFreq * lpFreq / f, lpFreq, lpOrder);
                         double postBm = m->mags.data[i] + filter;
                         if (target && f >= lo && f <= hi)
                             c->mags.data[i] = level + filter + roomGain / (1.0 + (f / RoomGainCornerHz) * (f / RoomGainCornerHz));
@@ -151,10 +151,10 @@ namespace ARC2
 
         /// <summary>
         /// The magnitude, in dB, at f of a high-pass at fc of the given order: a first-order
-        /// section when the order is odd, then second-order sections, the first of Q q and the
-        /// others Butterworth. At fc / f it is the matching low-pass.
+        /// section when the order is odd, then second-order sections of Q 1/sqrt(2). At fc / f it
+        /// is the matching low-pass.
         /// </summary>
-        static double HighPassDb(double f, double fc, int order, double q)
+        static double HighPassDb(double f, double fc, int order)
         {
             double x = f / fc;
             double x2 = x * x;
@@ -162,10 +162,7 @@ namespace ARC2
             if (order % 2 == 1)
                 db += 10.0 * Math.Log10(x2 / (1.0 + x2));
             for (int k = 0; k < order / 2; k++)
-            {
-                double qk = (k == 0) ? q : Module1.jj;
-                db += 10.0 * Math.Log10(x2 * x2 / ((1.0 - x2) * (1.0 - x2) + x2 / (qk * qk)));
-            }
+                db += 10.0 * Math.Log10(x2 * x2 / ((1.0 - x2) * (1.0 - x2) + x2 / (Module1.jj * Module1.jj)));
             return db;
         }
 
