@@ -22,7 +22,7 @@ partial class ProgrammingWorker
 
     void UpdateLocalUpdatePathRegistry(string path)
     {
-        Registry.SetValue(@"HKEY_CURRENT_USER\Software\Paradigm\ARC2\Settings", "LocalUpdatePath", path);
+        Registry.SetValue(UpdateManager.SettingsKey, "LocalUpdatePath", path);
     }
 
     /// <summary>The update server's folder of firmware for this model's package.</summary>

@@ -13,7 +13,8 @@ using Microsoft.Win32;
 /// </summary>
 partial class UpdateManager
 {
-    const string SettingsKey = @"HKEY_CURRENT_USER\Software\Paradigm\ARC2\Settings";
+    /// <summary>The program's settings in the registry (also the firmware update's local path).</summary>
+    internal const string SettingsKey = @"HKEY_CURRENT_USER\Software\Paradigm\ARC2\Settings";
 
     public UpdateManager()
     {
