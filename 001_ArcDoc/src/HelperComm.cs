@@ -120,24 +120,43 @@ internal sealed partial class Helper
     /// <summary>Sample rate of the measurement sweep, in Hz.</summary>
     const uint SweepFs = 48000;
 
-    /// <summary>
-    /// One sweep through the microphone while the device plays it: the captured signal's spectrum
-    /// divided by the sweep's gives the room's magnitude response, which becomes a curve.
-    /// </summary>
-    public static unsafe MeasurementCurve CaptureCurve(AudioStreamer audioRec)
+    /// <summary>The measurement sweep: a log sweep from 10 Hz to SweepFs / 2, 2^16 samples.</summary>
+    static readonly double[] Sweep = MakeSweep();
+
+    /// <summary>The sweep's power spectrum, |X|^2 per bin, made once.</summary>
+    static readonly double[] SweepPower = PowerSpectrum(Sweep);
+
+    static double[] MakeSweep()
     {
         const int n = 1 << 16;
         double[] sweep = new double[n];
         double f0 = 10.0, f1 = SweepFs / 2.0, T = (double)n / SweepFs, k = Math.Log(f1 / f0);
         for (int i = 0; i < n; i++)
             sweep[i] = Math.Sin(2.0 * Math.PI * f0 * T / k * (Math.Exp(k * i / n) - 1.0));
-        double[] heard = audioRec.Capture(sweep, SweepFs);
-        double[] xr = (double[])sweep.Clone(), xi = new double[n], yr = (double[])heard.Clone(), yi = new double[n];
-        Fft(xr, xi);
-        Fft(yr, yi);
-        double[] mag = new double[n / 2 + 1];
+        return sweep;
+    }
+
+    /// <summary>|X|^2 of the signal's bins 0 .. n / 2.</summary>
+    static double[] PowerSpectrum(double[] signal)
+    {
+        double[] re = (double[])signal.Clone(), im = new double[signal.Length];
+        Fft(re, im);
+        double[] power = new double[signal.Length / 2 + 1];
+        for (int i = 0; i < power.Length; i++)
+            power[i] = re[i] * re[i] + im[i] * im[i];
+        return power;
+    }
+
+    /// <summary>
+    /// One sweep through the microphone while the device plays it: the captured signal's spectrum
+    /// divided by the sweep's gives the room's magnitude response, which becomes a curve.
+    /// </summary>
+    public static unsafe MeasurementCurve CaptureCurve(AudioStreamer audioRec)
+    {
+        double[] heard = PowerSpectrum(audioRec.Capture(Sweep, SweepFs));
+        double[] mag = new double[heard.Length];
         for (int i = 0; i < mag.Length; i++)
-            mag[i] = Math.Sqrt((yr[i] * yr[i] + yi[i] * yi[i]) / Math.Max(xr[i] * xr[i] + xi[i] * xi[i], 1e-12));
+            mag[i] = Math.Sqrt(heard[i] / Math.Max(SweepPower[i], 1e-12));
         fixed (double* data = mag)
         {
             std.NativeBuffer buf;
