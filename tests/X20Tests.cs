@@ -299,5 +299,37 @@ namespace Tests
             }
             Assert.Equal(new[] { "ARCPRC2" }, Setters(str.getArcChirpModeCommand(false, true, BasicProfile.Config2)).Skip(1).ToArray());
         }
+
+        static string Describe(MeasurementInfo m)
+        {
+            return m.GetType().Name + " " + m.getListenerPosition() + " " + m.getProfile() + " " + m.getSpeaker() + " " + string.Join(",", Setters(m.getStart()));
+        }
+
+        /// <summary>The STR's 40 measurements come back from the program's save and open as they were measured.</summary>
+        [Fact]
+        public unsafe void StrMeasurementsSaveAndOpenInTheProgram()
+        {
+            Processor str = Processor.Lookup("SA141117");
+            List<MeasurementInfo> list = null;
+            List<Command> setup = null;
+            MeasurementContext context = null;
+            str.getMeasurementInfoFromUser(null, ref list, ref setup, ref context, null);
+            ArcDoc.Measurements m = new ArcDoc.Measurements();
+            foreach (MeasurementInfo i in list)
+                m.Add(i, CCurve.Create(new[] { 20.0, 200.0, 2000.0, 20000.0 }, new[] { 70.0, 72.0, 70.0, 68.0 + i.getListenerPosition() }));
+            m.Context = context;
+            string path = Path.GetTempFileName();
+            try
+            {
+                new Controller.ArcController(new ArcDocument(ArcDoc.File.Create(str, str.Name, str.Model, m, null, null, null), null), null).SaveAs(path);
+                BaseMeasurements back = Controller.ArcController.Open(path, null).Document.Measurements.Base;
+                Assert.Equal(list.Select(Describe), back.GetOriginalSpeakerMeasurements().Keys.Select(Describe));
+                Assert.IsType<MrxX20MeasurementContext>(back.Context);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -36,15 +36,24 @@ namespace ProcessorLib {
 		}
 
 		public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader) {
-			// The position defaults to 0 when the attribute is absent.
-			uint pos = 0;
-			if (reader.GetAttribute("Pos") != null) ProcessorHelpers.ReadUInt32Attribute(reader, "Pos", ref pos);
-			BasicProfile profile = (BasicProfile)ReadXmlProfile(reader);
-			BasicSpeaker spkr = (BasicSpeaker)ReadXmlSpeaker(reader);
-			return new base_measurement_info(this, spkr, profile, pos);
+			return ReadXmlMeasurementInfo(this, reader);
 		}
 
 		public override void WriteXmlMeasurementInfo(XmlWriter writer, MeasurementInfo p) {
+			WriteXmlMeasurementInfo(this, writer, p);
+		}
+
+		// Shared with the STR models, which measure with base_measurement_info too.
+		internal static MeasurementInfo ReadXmlMeasurementInfo(Processor proc, XmlReader reader) {
+			// The position defaults to 0 when the attribute is absent.
+			uint pos = 0;
+			if (reader.GetAttribute("Pos") != null) ProcessorHelpers.ReadUInt32Attribute(reader, "Pos", ref pos);
+			BasicProfile profile = (BasicProfile)proc.ReadXmlProfile(reader);
+			BasicSpeaker spkr = (BasicSpeaker)proc.ReadXmlSpeaker(reader);
+			return new base_measurement_info(proc, spkr, profile, pos);
+		}
+
+		internal static void WriteXmlMeasurementInfo(Processor proc, XmlWriter writer, MeasurementInfo p) {
 			base_measurement_info info = (base_measurement_info)p;
 			// The stored position is zero-based; the description shows it one-based, e.g. 0
 			// appears as "Position #1".
@@ -52,8 +61,8 @@ namespace ProcessorLib {
 			// Desc is only written for readers of the file; ReadXmlMeasurementInfo ignores it.
 			writer.WriteAttributeString("Desc", "Position #" + displayPos.ToString() + " " + info.getProfile().ToString() + " " + info.getSpeaker().ToString());
 			writer.WriteAttributeString("Pos", XmlConvert.ToString(info.getListenerPosition()));
-			WriteXmlProfile(writer, info.getProfile());
-			WriteXmlSpeaker(writer, info.getSpeaker());
+			proc.WriteXmlProfile(writer, info.getProfile());
+			proc.WriteXmlSpeaker(writer, info.getSpeaker());
 		}
 
 		public override MeasurementContext ReadXmlMeasurementContext(XmlReader reader) {

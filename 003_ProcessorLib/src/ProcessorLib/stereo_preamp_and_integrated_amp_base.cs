@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Security;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using System.Xml;
 
 namespace ProcessorLib
 {
@@ -395,6 +396,16 @@ namespace ProcessorLib
         public override CommandWithResult getRefLevelQuery()
         {
             return new GetRefLevelCommand();
+        }
+
+        public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader)
+        {
+            return base_profile.ReadXmlMeasurementInfo(this, reader);
+        }
+
+        public override void WriteXmlMeasurementInfo(XmlWriter writer, MeasurementInfo p)
+        {
+            base_profile.WriteXmlMeasurementInfo(this, writer, p);
         }
     }
 }
