@@ -86,6 +86,36 @@ namespace Tests
         }
 
         [Fact]
+        public unsafe void AnAutoHighPassTargetIsTheSameAfterSaveAndOpen()
+        {
+            Processor usb = Processor.Lookup("X850");
+            Profile p = usb.getCaps().profiles[0];
+            Speaker sub = usb.getCaps().speakers[0];
+            double[] f = Enumerable.Range(0, 31).Select(i => 20 * Math.Pow(2, i / 3.0)).ToArray();
+            ArcDoc.Measurements m = new ArcDoc.Measurements();
+            m.Add(TestDocs.Info(usb, p, sub, 0), CCurve.Create(f, f.Select(x => 80.0).ToArray()));
+            TargetCustomizationInfo tci = new TargetCustomizationInfo();
+            tci.MaxEqFs = 400;
+            tci.set_Crossover(sub.Combination, 120);
+            tci.set_SubInfo(sub.Combination, new SubInfo());
+            ArcDoc.TargetInfo t = new ArcDoc.TargetInfo();
+            t.TargetCustomizations = new Dictionary<Profile, TargetCustomizationInfo> { { p, tci } };
+            ArcDocument doc = new ArcDocument(ArcDoc.File.Create(usb, usb.Name, usb.Model, m, t, null, new ArcDoc.PrintInfoFromUser()), null);
+            string path = Path.GetTempFileName();
+            try
+            {
+                new Controller.ArcController(doc, null).SaveAs(path);
+                ArcDocument opened = Controller.ArcController.Open(path, null).Document;
+                foreach (double x in f)
+                    Assert.Equal(CCurve.MagnitudeAt(doc.GetTargetCurve(p, sub).GetCurve(), x), CCurve.MagnitudeAt(opened.GetTargetCurve(p, sub).GetCurve(), x), 6);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void UsbSubUploadWritesTheEqIntoTheRoomEqSegment()
         {
             Processor usb = Processor.Lookup("X850");

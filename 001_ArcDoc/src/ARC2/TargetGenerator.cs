@@ -11,7 +11,8 @@ namespace ARC2
     ///   speaker (none for a full-range speaker; a Butterworth high-pass at the crossover of the
     ///   order customised, 2nd order when AUTO, for a crossed-over speaker (SpkrInfo.Q is the
     ///   bass manager's low-pass Q, written as LPQ, not the high-pass's); a 4th-order Linkwitz-Riley
-    ///   low-pass at the crossover, and the sub's own high-pass when it has an order, for a sub);
+    ///   low-pass at the crossover, and the sub's own high-pass when it has an order (AUTO: 2nd
+    ///   order at 40 Hz, as ReadSubInfo reads it back), for a sub);
     /// - the target: the profile's reference level through the same filter, plus the room gain
     ///   (a low shelf of RoomGain dB, half of it at RoomGainCornerHz) for subs and full-range
     ///   speakers, inside the EQ range; outside it the target is the post-bass-manager curve, so
@@ -103,6 +104,12 @@ namespace ARC2
                             SubInfo si;
                             if (TryGetSubInfo(tci, comb, out si))
                             {
+                                // AUTO is the 2nd-order high-pass at 40 Hz that ReadSubInfo reads it as.
+                                if (si.Order == SubInfo.ORDER.AUTO)
+                                {
+                                    si.Order = SubInfo.ORDER.O_2ND;
+                                    si.HpFreq = 40;
+                                }
                                 if (si.Order > SubInfo.ORDER.FLAT && si.Order < SubInfo.ORDER.LAST && si.HpFreq > 0)
                                 {
                                     hpOrder = (int)(si.Order - SubInfo.ORDER.FLAT);
