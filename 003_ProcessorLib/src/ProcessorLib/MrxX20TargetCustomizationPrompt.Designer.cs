@@ -12,9 +12,9 @@ namespace ProcessorLib
     internal partial class MrxX20TargetCustomizationPrompt : Form
     {
         /// <summary>
-        /// One row per line of a profile page: the row's label (a Label field, or "=text" for a
-        /// fixed caption) followed by the fields of its controls, all named without the "pfN"
-        /// prefix.
+        /// One row per line of a profile page: the row's label (a Label field, "=text" for a
+        /// fixed caption, or "field=text" for a Label field with a fixed caption) followed by the
+        /// fields of its controls, all named without the "pfN" prefix.
         /// </summary>
         private static readonly string[][] profileRows = new string[][]
         {
@@ -30,12 +30,12 @@ namespace ProcessorLib
             new string[] { "Subwoofer1Label", "Subwoofer1Crossover" },
             new string[] { "Subwoofer2Label", "Subwoofer2Crossover" },
             new string[] { "Sub1Label" },
-            new string[] { "Sub1HighPassLabel", "Subwoofer1HighPassFrequency", "Subwoofer1HighPassOrder" },
-            new string[] { "Sub1MinEqLabel", "Subwoofer1MinimumEqFrequency" },
+            new string[] { "Sub1HighPassLabel=High-pass", "Subwoofer1HighPassFrequency", "Subwoofer1HighPassOrder" },
+            new string[] { "Sub1MinEqLabel=Min. EQ frequency", "Subwoofer1MinimumEqFrequency" },
             new string[] { "Sub2Label" },
-            new string[] { "Sub2HighPassLabel", "Subwoofer2HighPassFrequency", "Subwoofer2HighPassOrder" },
-            new string[] { "Sub2MinEqLabel", "Subwoofer2MinimumEqFrequency" },
-            new string[] { "CalLevelLabel", "CalLevel" },
+            new string[] { "Sub2HighPassLabel=High-pass", "Subwoofer2HighPassFrequency", "Subwoofer2HighPassOrder" },
+            new string[] { "Sub2MinEqLabel=Min. EQ frequency", "Subwoofer2MinimumEqFrequency" },
+            new string[] { "CalLevelLabel=Calibration level", "CalLevel" },
             new string[] { "FlLevelLabel", "FlLevel" },
             new string[] { "FrLevelLabel", "FrLevel" },
             new string[] { "CLevelLabel", "CLevel" },
@@ -78,10 +78,16 @@ namespace ProcessorLib
                 for (int row = 0; row < profileRows.Length; row++)
                 {
                     string[] spec = profileRows[row];
+                    string[] label = spec[0].Split('=');
                     if (spec[0].StartsWith("="))
                         table.Controls.Add(new Label { Text = spec[0].Substring(1), AutoSize = true }, 0, row);
                     else
-                        MakeControl<Label>("pf" + n + spec[0], table, 0, row).AutoSize = true;
+                    {
+                        Label l = MakeControl<Label>("pf" + n + label[0], table, 0, row);
+                        l.AutoSize = true;
+                        if (label.Length > 1)
+                            l.Text = label[1];
+                    }
                     for (int col = 1; col < spec.Length; col++)
                         MakeProfileControl("pf" + n + spec[col], spec[col], table, col, row);
                 }
@@ -174,8 +180,9 @@ namespace ProcessorLib
             else if (kind.EndsWith("Frequency") || kind == "RoomGain")
             {
                 NumericUpDown number = MakeControl<NumericUpDown>(field, table, col, row);
-                number.Minimum = kind == "RoomGain" ? -20 : 0;
-                number.Maximum = 20000;
+                EqCaps caps = ProcessorHelpers.MakeX20EqCaps(type == X20ModelType.MRX520, soundbar, false);
+                number.Minimum = kind == "RoomGain" ? -20 : kind.EndsWith("EqFrequency") ? caps.absMinEqFreq : 0;
+                number.Maximum = kind == "RoomGain" ? 20 : kind.EndsWith("EqFrequency") ? caps.absMaxEqFreq : 20000;
                 if (kind == "RoomGain")
                 {
                     number.DecimalPlaces = 3;
