@@ -124,6 +124,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AUniFiModelTurnsItsProcessingOffAndMeasuresLeftRightAndSub()
+        {
+            StubDevice dev = Device("Uni-Fi AMP-EV");
+            Processor proc = Processor.Lookup(dev.Model);
+            ArcApp.IWorker worker = Worker(proc, dev);
+            LogWindow log = new LogWindow();
+            DialogResult r = worker.DoWork(log, null, null);
+            Assert.True(r == DialogResult.OK, string.Join("|", log.Log.Concat(log.Messages)));
+            Assert.Contains("ARCEN0", dev.Received);
+            MeasResults m = Results(worker);
+            Assert.Equal(new[] { BasicSpeaker.FrontLeft, BasicSpeaker.FrontRight, BasicSpeaker.Subwoofer },
+                m.Base.GetOriginalSpeakerMeasurements().Keys.Select(i => i.getSpeaker()).Distinct());
+            CheckAndReopen(m, proc, 5);
+        }
+
+        [Fact]
         public void ADeviceThatStopsAnsweringEndsTheMeasurementWithAMessage()
         {
             StubDevice dev = Device("SW112");

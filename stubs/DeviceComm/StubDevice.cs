@@ -1,15 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
 
 // Stand-in for the processor itself (namespace DeviceComm): it answers text commands as a device
 // does. A set is echoed and remembered; a query "X?" answers the last set that starts with X
 // ("ARCCRP1" then "ARCCRP?" gives "ARCCRP1"), or X followed by the device's own value (the firmware
 // version for "IDS", "1" for "Z1POW" and "SUB", "0" otherwise); a single capital letter ("H", "S",
 // "A") answers the value of the last set of its small letter ("h1f" then "H" gives "1f"), and is
-// echoed as a set when there is none ("B"). The
+// echoed as a set when there is none ("B"). The ARC switch "ARCEN<state>" is answered, set or
+// queried, in its short form "ARC<state>" ("ARCEN0" gives "ARC0"), the form the commands expect. The
 // coefficient blocks ("ARCBLK...") are summed with CRC-32 as they come, and "ARCBCK?" and
 // "ARCFCK<block>?" answer the sums of the current and of each written ("ARCBWR<block>") block.
+// The firmware blocks ("PRGB0...") are kept as text, and the startup record ("PRGF01...") that
+// ends an update makes the first version "N.N.N" in that text the device's firmware version.
 // "F1" before a command addresses the second unit of a pair and is kept as part of the text.
 namespace DeviceComm
 {
@@ -21,6 +26,7 @@ namespace DeviceComm
         private readonly List<string> received = new List<string>();
         private readonly Dictionary<string, uint> blockSums = new Dictionary<string, uint>();
         private readonly Dictionary<string, uint> writtenSums = new Dictionary<string, uint>();
+        private readonly Dictionary<string, StringBuilder> images = new Dictionary<string, StringBuilder>();
 
         internal StubDevice(string model, string name)
         {
@@ -51,7 +57,7 @@ namespace DeviceComm
         public string Refuse { get; set; }
 
         /// <summary>
-        /// What the firmware version query "IDS?" answers after "IDS".
+        /// What the firmware version query "IDS?" answers after "IDS"; a firmware update sets it.
         /// </summary>
         public string FirmwareVersion { get; set; }
 
@@ -88,7 +94,7 @@ namespace DeviceComm
                 if (value != null)
                     return value;
                 Set(command);
-                return command;
+                return Reply(command);
             }
         }
 
@@ -103,13 +109,26 @@ namespace DeviceComm
             for (int i = sets.Count - 1; i >= 0; --i)
             {
                 if (sets[i].Length > key.Length && sets[i].StartsWith(key, StringComparison.Ordinal))
-                    return sets[i];
+                    return Reply(sets[i]);
             }
             if (bare == "IDS")
                 return key + FirmwareVersion;
             if (bare == "Z1POW" || bare == "SUB")
                 return key + "1";
-            return key + "0";
+            return Reply(key + "0");
+        }
+
+        /// <summary>
+        /// The form in which the device answers a set: the set itself, but "ARC" and the state for the
+        /// ARC switch ("ARCEN0" gives "ARC0").
+        /// </summary>
+        private static string Reply(string set)
+        {
+            string unit = set.StartsWith("F1") ? "F1" : "";
+            string bare = set.Substring(unit.Length);
+            if (bare.Length == 6 && bare.StartsWith("ARCEN"))
+                return unit + "ARC" + bare.Substring(5);
+            return set;
         }
 
         private string LetterQuery(string letter)
@@ -138,6 +157,25 @@ namespace DeviceComm
                 }
                 blockSums[unit] = sum;
                 return;
+            }
+            if (bare == "PRGS01")
+                images.Remove(unit);
+            if (bare.StartsWith("PRGB0"))
+            {
+                // "PRGB0" + 8 hex digits of address, 4 of length, the bytes in hex, then the CRC.
+                if (!images.ContainsKey(unit))
+                    images[unit] = new StringBuilder();
+                int length = int.Parse(bare.Substring(13, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                for (int i = 0; i < length; i++)
+                    images[unit].Append((char)byte.Parse(bare.Substring(17 + 2 * i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
+                return;
+            }
+            if (bare.StartsWith("PRGF01"))
+            {
+                Match version = Regex.Match(images.ContainsKey(unit) ? images[unit].ToString() : "", @"\d+\.\d+\.\d+");
+                if (version.Success)
+                    FirmwareVersion = version.Value;
+                images.Remove(unit);
             }
             if (bare.StartsWith("ARCBWR"))
             {
