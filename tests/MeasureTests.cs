@@ -85,6 +85,20 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Runs the measuring worker of a model that asks nothing, without its window: it must end
+        /// OK with no message.
+        /// </summary>
+        static MeasResults MeasureWithoutPrompt(Processor proc, StubDevice dev)
+        {
+            ArcApp.IWorker worker = Worker(proc, dev);
+            LogWindow log = new LogWindow();
+            DialogResult r = worker.DoWork(log, null, null);
+            Assert.True(r == DialogResult.OK, string.Join("|", log.Log.Concat(log.Messages)));
+            Assert.Empty(log.Messages);
+            return Results(worker);
+        }
+
         [Fact]
         public void AnX20ModelMeasuresWhatItsPromptAsksInTheWorkerWindow()
         {
@@ -112,12 +126,7 @@ namespace Tests
         {
             StubDevice dev = Device("SW112");
             Processor proc = Processor.Lookup(dev.Model);
-            ArcApp.IWorker worker = Worker(proc, dev);
-            LogWindow log = new LogWindow();
-            DialogResult r = worker.DoWork(log, null, null);
-            Assert.True(r == DialogResult.OK, string.Join("|", log.Log.Concat(log.Messages)));
-            Assert.Empty(log.Messages);
-            MeasResults m = Results(worker);
+            MeasResults m = MeasureWithoutPrompt(proc, dev);
             Assert.Equal(5, dev.Received.Count(r => r == "ARCCRP1"));
             CheckAndReopen(m, proc, 5);
             Assert.Equal(0.0, m[BasicProfile.Config1, BasicSpeaker.Subwoofer], 6);
@@ -128,12 +137,8 @@ namespace Tests
         {
             StubDevice dev = Device("Uni-Fi AMP-EV");
             Processor proc = Processor.Lookup(dev.Model);
-            ArcApp.IWorker worker = Worker(proc, dev);
-            LogWindow log = new LogWindow();
-            DialogResult r = worker.DoWork(log, null, null);
-            Assert.True(r == DialogResult.OK, string.Join("|", log.Log.Concat(log.Messages)));
+            MeasResults m = MeasureWithoutPrompt(proc, dev);
             Assert.Contains("ARCEN0", dev.Received);
-            MeasResults m = Results(worker);
             Assert.Equal(new[] { BasicSpeaker.FrontLeft, BasicSpeaker.FrontRight, BasicSpeaker.Subwoofer },
                 m.Base.GetOriginalSpeakerMeasurements().Keys.Select(i => i.getSpeaker()).Distinct());
             CheckAndReopen(m, proc, 5);
