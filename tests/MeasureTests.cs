@@ -69,20 +69,11 @@ namespace Tests
                 foreach (var byS in byP.Value.Where(kvp => !kvp.Key.IsSub))
                     Assert.InRange(MeasResults.BandLevel(byS.Value, false) - m.get_RefLevel(byP.Key), -0.01, 0.01);
 
-            string path = Path.GetTempFileName();
-            try
-            {
-                c.SaveAs(path);
-                ArcDocument opened = Controller.ArcController.Open(path, null).Document;
-                Assert.Equal(originals.Count, opened.Measurements.Base.GetOriginalSpeakerMeasurements().Count);
-                Assert.Equal(m.GetSpkrLevels().Values.Sum(l => l.Values.Sum()), opened.Measurements.GetSpkrLevels().Values.Sum(l => l.Values.Sum()), 6);
-                Assert.NotNull(opened.Measurements.Base.Context);
-                return opened.Measurements.Base.Context;
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            ArcDocument opened = SaveAndOpen(c);
+            Assert.Equal(originals.Count, opened.Measurements.Base.GetOriginalSpeakerMeasurements().Count);
+            Assert.Equal(m.GetSpkrLevels().Values.Sum(l => l.Values.Sum()), opened.Measurements.GetSpkrLevels().Values.Sum(l => l.Values.Sum()), 6);
+            Assert.NotNull(opened.Measurements.Base.Context);
+            return opened.Measurements.Base.Context;
         }
 
         /// <summary>

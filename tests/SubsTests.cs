@@ -101,18 +101,9 @@ namespace Tests
             ArcDoc.TargetInfo t = new ArcDoc.TargetInfo();
             t.TargetCustomizations = new Dictionary<Profile, TargetCustomizationInfo> { { p, tci } };
             ArcDocument doc = new ArcDocument(ArcDoc.File.Create(usb, usb.Name, usb.Model, m, t, null, new ArcDoc.PrintInfoFromUser()), null);
-            string path = Path.GetTempFileName();
-            try
-            {
-                new Controller.ArcController(doc, null).SaveAs(path);
-                ArcDocument opened = Controller.ArcController.Open(path, null).Document;
-                foreach (double x in f)
-                    Assert.Equal(CCurve.MagnitudeAt(doc.GetTargetCurve(p, sub).GetCurve(), x), CCurve.MagnitudeAt(opened.GetTargetCurve(p, sub).GetCurve(), x), 6);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            ArcDocument opened = SaveAndOpen(new Controller.ArcController(doc, null));
+            foreach (double x in f)
+                Assert.Equal(CCurve.MagnitudeAt(doc.GetTargetCurve(p, sub).GetCurve(), x), CCurve.MagnitudeAt(opened.GetTargetCurve(p, sub).GetCurve(), x), 6);
         }
 
         [Fact]

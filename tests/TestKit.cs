@@ -13,6 +13,23 @@ namespace Tests
     /// <summary>What the model families' tests share.</summary>
     static class TestKit
     {
+        /// <summary>
+        /// The document as it comes back after the program's own Save As and open.
+        /// </summary>
+        public static ArcDocument SaveAndOpen(Controller.ArcController c)
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                c.SaveAs(path);
+                return Controller.ArcController.Open(path, null).Document;
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         public static string[] Setters(IEnumerable<Command> cmds)
         {
             return cmds.Select(c => c.setter()).ToArray();

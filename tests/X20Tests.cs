@@ -318,18 +318,9 @@ namespace Tests
             foreach (MeasurementInfo i in list)
                 m.Add(i, CCurve.Create(new[] { 20.0, 200.0, 2000.0, 20000.0 }, new[] { 70.0, 72.0, 70.0, 68.0 + i.getListenerPosition() }));
             m.Context = context;
-            string path = Path.GetTempFileName();
-            try
-            {
-                new Controller.ArcController(new ArcDocument(ArcDoc.File.Create(str, str.Name, str.Model, m, null, null, null), null), null).SaveAs(path);
-                BaseMeasurements back = Controller.ArcController.Open(path, null).Document.Measurements.Base;
-                Assert.Equal(list.Select(Describe), back.GetOriginalSpeakerMeasurements().Keys.Select(Describe));
-                Assert.IsType<MrxX20MeasurementContext>(back.Context);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            BaseMeasurements back = SaveAndOpen(new Controller.ArcController(new ArcDocument(ArcDoc.File.Create(str, str.Name, str.Model, m, null, null, null), null), null)).Measurements.Base;
+            Assert.Equal(list.Select(Describe), back.GetOriginalSpeakerMeasurements().Keys.Select(Describe));
+            Assert.IsType<MrxX20MeasurementContext>(back.Context);
         }
     }
 }
