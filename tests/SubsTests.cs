@@ -104,6 +104,25 @@ namespace Tests
             ArcDocument opened = SaveAndOpen(new Controller.ArcController(doc, null));
             foreach (double x in f)
                 Assert.Equal(CCurve.MagnitudeAt(doc.GetTargetCurve(p, sub).GetCurve(), x), CCurve.MagnitudeAt(opened.GetTargetCurve(p, sub).GetCurve(), x), 6);
+
+            // Without a crossover no SubInfo is saved, so the dialog leaves AUTO as it is: order box empty.
+            TargetCustomizationInfo none = new TargetCustomizationInfo();
+            none.set_SubInfo(sub.Combination, new SubInfo());
+            Dictionary<Profile, TargetCustomizationInfo> custInfo = new Dictionary<Profile, TargetCustomizationInfo> { { p, none } };
+            int shown = 0;
+            WhenDialogShows("EvsaVioTargetCustomization", d =>
+            {
+                shown = ((ComboBox)Find(d, "order0")).SelectedIndex;
+                ((Button)Find(d, "okBtn")).PerformClick();
+            });
+            Assert.True(usb.getTargetCusomizationInfoFromUser(null,
+                new Dictionary<Profile, List<SpeakerCombination>> { { p, new List<SpeakerCombination> { sub.Combination } } },
+                new Detector(), ref custInfo,
+                new Dictionary<Profile, double> { { p, 75.0 } },
+                new Dictionary<Profile, double>(),
+                new Dictionary<Profile, Dictionary<Speaker, double>>()));
+            Assert.Equal(-1, shown);
+            Assert.Equal(SubInfo.ORDER.AUTO, custInfo[p].get_SubInfo(sub.Combination).Order);
         }
 
         [Fact]
