@@ -78,6 +78,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ACombinationWithACrossoverButNoFullRangeFlagIsNotFullRange()
+        {
+            var tci = new TargetCustomizationInfo();
+            tci.set_Crossover(BasicSpeakerCombination.Center, 80);
+            var cfg = new SpeakerConfiguration(new System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> { { BasicProfile.Config1, tci } }, null, null, "Den");
+            Assert.False(cfg.isFullRange(BasicProfile.Config1, BasicSpeakerCombination.Center));
+        }
+
+        [Fact]
         public void Version2FileClampsLpqAndDefaultsHighPassOrderToAuto()
         {
             SpeakerCombination sub; SpeakerCombination[] spkrs;

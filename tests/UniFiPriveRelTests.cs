@@ -146,6 +146,9 @@ namespace Tests
             Profile p = caps.profiles[0];
             Eq eq = new Eq();
             eq[p, BasicSpeaker.FrontLeft, BasicFrequency.Fs48000] = new ChanEq(10);
+            // A muted channel: its first biquad passes nothing, every word zero (after the three
+            // speakers at 44.1 kHz).
+            eq[p, BasicSpeaker.FrontLeft, BasicFrequency.Fs48000].gain = 0;
             List<Command> cmds;
             lock (CProcessorLib.FentetiaProc.Lock)
             {
@@ -166,6 +169,7 @@ namespace Tests
                 data.AddRange(line);
             }
             uint crc = Crc(data);
+            Assert.Equal(new byte[24], data.Skip(3 * 10 * 24).Take(24).ToArray());
             Assert.Equal(FormatHelper.Format("PRGF11{0:X8}{1:X8}", 1644, crc), s[15]);
             byte[] header = Hex(s[1].Substring(17, 24));
             Assert.Equal(new uint[] { crc, 1644, 2 }, new[] { 0, 4, 8 }.Select(i => BitConverter.ToUInt32(header, i)).ToArray());

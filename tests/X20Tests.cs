@@ -108,6 +108,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AutoTargetsGiveEveryProfileTheDefaultsOfAReceiver()
+        {
+            // Without a sub only the fronts of a receiver are full range, in every profile.
+            Processor mrx = Processor.Lookup("MRX 1120");
+            Dictionary<Profile, List<SpeakerCombination>> spkrs = SpeakerLists(mrx);
+            foreach (List<SpeakerCombination> l in spkrs.Values)
+                l.RemoveAll(c => c.IsSub);
+            Dictionary<Profile, TargetCustomizationInfo> custInfo = null;
+            mrx.getAutoTargetCusomizationInfo(null, spkrs, new Detector(), ref custInfo, spkrs.Keys.ToDictionary(p => p, p => 75.0));
+            Assert.Equal(4, custInfo.Count);
+            Assert.All(custInfo.Values, t => Assert.False(t.get_IsFullRange(BasicSpeakerCombination.Center)));
+            Assert.All(custInfo.Values, t => Assert.True(t.get_IsFullRange(BasicSpeakerCombination.Fronts)));
+        }
+
+        [Fact]
         public void SoundbarTargetDialogOpensWithItsOnlyCrossover()
         {
             // The sub makes the speakers bass-managed, so they use the soundbar's one crossover.
@@ -132,35 +147,39 @@ namespace Tests
             ctx.Height2Selection = X20Height2Selection.BackDolby;
             foreach (Profile p in mrx.getCaps().profiles)
                 ctx[p] = null;
-            ctx[BasicProfile.Config3] = BasicProfile.Config1;
             TargetCustomizationInfo tci = MrxX20Helper.MakeDefaultCustomizationInfo(mrx.getCaps().combinations, "Den", false);
             tci.set_Crossover(BasicSpeakerCombination.Center, 90);
-            StringBuilder sb = new StringBuilder();
-            using (XmlWriter w = XmlWriter.Create(sb))
+            // A context with no profile mapped is an empty element; the target after it still reads.
+            foreach (Profile sameAs in new[] { BasicProfile.Config1, null })
             {
-                w.WriteStartElement("Doc");
-                w.WriteStartElement("Context");
-                mrx.WriteXmlMeasurementContext(w, ctx);
-                w.WriteEndElement();
-                w.WriteStartElement("Target");
-                mrx.WriteXmlTargetCust(w, tci);
-                w.WriteEndElement();
-                w.WriteEndElement();
-            }
-            using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
-            {
-                r.MoveToContent();
-                r.ReadStartElement("Doc");
-                MrxX20MeasurementContext back = (MrxX20MeasurementContext)mrx.ReadXmlMeasurementContext(r);
-                Assert.Equal(X20BackAmpSelection.Zone2, back.BackAmpSelection);
-                Assert.Equal(X20Height1Selection.FrontDolby, back.Height1Selection);
-                Assert.Equal(X20Height2Selection.BackDolby, back.Height2Selection);
-                Assert.Equal(BasicProfile.Config1, back[BasicProfile.Config3]);
-                Assert.Null(back[BasicProfile.Config2]);
-                TargetCustomizationInfo t = mrx.ReadXmlTargetCust(r);
-                Assert.Equal("Den", t.Name);
-                Assert.Equal(90u, t.get_Crossover(BasicSpeakerCombination.Center));
-                Assert.Equal(SubInfo.ORDER.O_2ND, t.get_SubInfo(BasicSpeakerCombination.Subwoofer).Order);
+                ctx[BasicProfile.Config3] = sameAs;
+                StringBuilder sb = new StringBuilder();
+                using (XmlWriter w = XmlWriter.Create(sb))
+                {
+                    w.WriteStartElement("Doc");
+                    w.WriteStartElement("Context");
+                    mrx.WriteXmlMeasurementContext(w, ctx);
+                    w.WriteEndElement();
+                    w.WriteStartElement("Target");
+                    mrx.WriteXmlTargetCust(w, tci);
+                    w.WriteEndElement();
+                    w.WriteEndElement();
+                }
+                using (XmlReader r = XmlReader.Create(new StringReader(sb.ToString())))
+                {
+                    r.MoveToContent();
+                    r.ReadStartElement("Doc");
+                    MrxX20MeasurementContext back = (MrxX20MeasurementContext)mrx.ReadXmlMeasurementContext(r);
+                    Assert.Equal(X20BackAmpSelection.Zone2, back.BackAmpSelection);
+                    Assert.Equal(X20Height1Selection.FrontDolby, back.Height1Selection);
+                    Assert.Equal(X20Height2Selection.BackDolby, back.Height2Selection);
+                    Assert.Equal(sameAs, back[BasicProfile.Config3]);
+                    Assert.Null(back[BasicProfile.Config2]);
+                    TargetCustomizationInfo t = mrx.ReadXmlTargetCust(r);
+                    Assert.Equal("Den", t.Name);
+                    Assert.Equal(90u, t.get_Crossover(BasicSpeakerCombination.Center));
+                    Assert.Equal(SubInfo.ORDER.O_2ND, t.get_SubInfo(BasicSpeakerCombination.Subwoofer).Order);
+                }
             }
         }
 
@@ -305,7 +324,7 @@ namespace Tests
             return m.GetType().Name + " " + m.getListenerPosition() + " " + m.getProfile() + " " + m.getSpeaker() + " " + string.Join(",", Setters(m.getStart()));
         }
 
-        /// <summary>The STR's 40 measurements come back from the program's save and open as they were measured.</summary>
+        /// <summary>The STR's 40 measurements and its EQ come back from the program's save and open as they were.</summary>
         [Fact]
         public unsafe void StrMeasurementsSaveAndOpenInTheProgram()
         {
@@ -318,9 +337,15 @@ namespace Tests
             foreach (MeasurementInfo i in list)
                 m.Add(i, CCurve.Create(new[] { 20.0, 200.0, 2000.0, 20000.0 }, new[] { 70.0, 72.0, 70.0, 68.0 + i.getListenerPosition() }));
             m.Context = context;
-            BaseMeasurements back = SaveAndOpen(new Controller.ArcController(new ArcDocument(ArcDoc.File.Create(str, str.Name, str.Model, m, null, null, null), null), null)).Measurements.Base;
+            ArcDoc.TargetInfo t = new ArcDoc.TargetInfo();
+            t.TargetCustomizations = Config(str).TargetCustomizations;
+            ArcDoc.EqSolution eq = new ArcDoc.EqSolution();
+            eq.AddGain(BasicProfile.Config3, BasicSpeaker.FrontRightSub, BasicFrequency.Fs192000, 2.0, 15);
+            ArcDocument doc = SaveAndOpen(new Controller.ArcController(new ArcDocument(ArcDoc.File.Create(str, str.Name, str.Model, m, t, eq, null), null), null));
+            BaseMeasurements back = doc.Measurements.Base;
             Assert.Equal(list.Select(Describe), back.GetOriginalSpeakerMeasurements().Keys.Select(Describe));
             Assert.IsType<MrxX20MeasurementContext>(back.Context);
+            Assert.Equal(2.0, doc.EqResults.TryGetChanEq(BasicProfile.Config3, BasicSpeaker.FrontRightSub, BasicFrequency.Fs192000).gain);
         }
     }
 }

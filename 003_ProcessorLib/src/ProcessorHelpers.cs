@@ -890,15 +890,15 @@ internal class ProcessorHelpers
 			autoDetector.autoDetect(parent, BasicProfile.Config1, MrxX20TargetCustomizationPrompt.GetMrxX20ValidCrossoverRange(type, pwReducedCommands), MrxX20TargetCustomizationPrompt.GetMrxX20ExtendedCrossoverRange(pwReducedCommands), targetCustomizationInfo, refLevels[BasicProfile.Config1]);
 			if (!pwReducedCommands)
 			{
-				// Config2 to Config4 are only built in full mode, yet they pass true for the
-				// reduced flag and use the crossover range overloads without it.
-				TargetCustomizationInfo targetCustomizationInfo2 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config2], BasicProfile.Config2.Name, true);
+				// Config2 to Config4 are only built in full mode, so they take the full-mode
+				// defaults and the crossover range overloads without the reduced flag.
+				TargetCustomizationInfo targetCustomizationInfo2 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config2], BasicProfile.Config2.Name, false);
 				custInfo.Add(BasicProfile.Config2, targetCustomizationInfo2);
 				autoDetector.autoDetect(parent, BasicProfile.Config2, MrxX20TargetCustomizationPrompt.GetMrxX20ValidCrossoverRange(type), MrxX20TargetCustomizationPrompt.GetMrxX20ExtendedCrossoverRange(), targetCustomizationInfo2, refLevels[BasicProfile.Config2]);
-				TargetCustomizationInfo targetCustomizationInfo3 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config3], BasicProfile.Config3.Name, true);
+				TargetCustomizationInfo targetCustomizationInfo3 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config3], BasicProfile.Config3.Name, false);
 				custInfo.Add(BasicProfile.Config3, targetCustomizationInfo3);
 				autoDetector.autoDetect(parent, BasicProfile.Config3, MrxX20TargetCustomizationPrompt.GetMrxX20ValidCrossoverRange(type), MrxX20TargetCustomizationPrompt.GetMrxX20ExtendedCrossoverRange(), targetCustomizationInfo3, refLevels[BasicProfile.Config3]);
-				TargetCustomizationInfo targetCustomizationInfo4 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config4], BasicProfile.Config4.Name, true);
+				TargetCustomizationInfo targetCustomizationInfo4 = MrxX20Helper.MakeDefaultCustomizationInfo(spkrList[BasicProfile.Config4], BasicProfile.Config4.Name, false);
 				custInfo.Add(BasicProfile.Config4, targetCustomizationInfo4);
 				autoDetector.autoDetect(parent, BasicProfile.Config4, MrxX20TargetCustomizationPrompt.GetMrxX20ValidCrossoverRange(type), MrxX20TargetCustomizationPrompt.GetMrxX20ExtendedCrossoverRange(), targetCustomizationInfo4, refLevels[BasicProfile.Config4]);
 			}

@@ -54,10 +54,10 @@ internal class usb_subs_biquad
     int shift = 0;
     double largest_coeff = Math.Max(Math.Max(Math.Abs(a0), Math.Abs(a1)), Math.Abs(a2));
     // The shift brings the largest numerator coefficient into [1, 2). For example, 3.0 gives shift
-    // -1 and scale 4, so 3.0 packs as 0.75 * 32767. All-zero numerators make Log return -infinity.
+    // -1 and scale 4, so 3.0 packs as 0.75 * 32767. All-zero numerators keep shift 0.
     if (largest_coeff >= 2.0) //overflow
       shift = (int)(-Math.Ceiling(Math.Log(largest_coeff / 2.0) / Math.Log(2.0)));
-    else if (largest_coeff < 1.0) //underflow
+    else if (largest_coeff < 1.0 && largest_coeff > 0.0) //underflow
       shift = (int)Math.Floor(-(Math.Log(largest_coeff / 2.0) / Math.Log(2.0)));
     double scale = Math.Pow(2.0, 1 - shift);
     offset = FormatHelper.FillBytesLE(dest, offset, (ushort)(short)(int)(a2 / scale * 32767.0));

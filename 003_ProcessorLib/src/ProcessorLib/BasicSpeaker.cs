@@ -79,8 +79,6 @@ namespace ProcessorLib {
 			Subwoofer2 = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Subwoofer2, "Subwoofer 2", "Subwoofer 2", Color.Red, Speaker.ExtraOptConfig.Sub, 30.0, 120.0);
 			SubwooferL = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Subwoofer, "Subwoofer Left", "Subwoofer Left", Color.Blue, Speaker.ExtraOptConfig.Sub, 30.0, 120.0);
 			SubwooferR = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Subwoofer, "Subwoofer Right", "Subwoofer Right", Color.Red, Speaker.ExtraOptConfig.Sub, 30.0, 120.0);
-			// The front-plus-sub entries are not matched in Lookup, so a saved file naming one of
-			// them fails to load.
 			FrontLeftSub = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Fronts, "Front Left + Sub(s)", "Front Left + Sub(s)", Color.Blue, Speaker.ExtraOptConfig.Sub, 30.0, 120.0);
 			FrontLeftSub1 = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Fronts, "Front Left + Sub 1/L", "Front Left + Sub 1/L", Color.Blue, Speaker.ExtraOptConfig.Sub, 30.0, 120.0);
 			FrontLeftSub2 = new BasicSpeaker(ProcessorLib.BasicSpeakerCombination.Fronts, "Front Left + Sub 2/R", "Front Left + Sub 2/R", Color.Blue, Speaker.ExtraOptConfig.Sub, 30.0, 120.0);
@@ -182,6 +180,18 @@ namespace ProcessorLib {
 				return SubwooferL;
 			} else if (name.Equals(SubwooferR.name)) {
 				return SubwooferR;
+			} else if (name.Equals(FrontLeftSub.name)) {
+				return FrontLeftSub;
+			} else if (name.Equals(FrontLeftSub1.name)) {
+				return FrontLeftSub1;
+			} else if (name.Equals(FrontLeftSub2.name)) {
+				return FrontLeftSub2;
+			} else if (name.Equals(FrontRightSub.name)) {
+				return FrontRightSub;
+			} else if (name.Equals(FrontRightSub1.name)) {
+				return FrontRightSub1;
+			} else if (name.Equals(FrontRightSub2.name)) {
+				return FrontRightSub2;
 			}
 			throw new System.Xml.XmlException("Invalid BasicSpeaker name");
 		}
@@ -197,15 +207,15 @@ namespace ProcessorLib {
 		public uint this[int indx] {
 			get {
 				// Scales to fixed point with 23 fractional bits; e.g. 0.5 becomes 0x400000. A
-				// negative value wraps on the cast to uint rather than being clamped.
-				return (uint)(c[(indx)] * (1 << 23));
+				// negative value wraps to two's complement through the cast to int.
+				return (uint)(int)(c[(indx)] * (1 << 23));
 			}
 		}
 
 		public uint[] GetCoeffs() {
 			uint[] retval = new uint[(5)];
 			for (int i = 0; i < 5; ++i) {
-				retval[i] = (uint)(c[i] * (1 << 23));
+				retval[i] = (uint)(int)(c[i] * (1 << 23));
 			}
 			return retval;
 		}

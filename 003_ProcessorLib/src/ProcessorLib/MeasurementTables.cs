@@ -504,6 +504,13 @@ namespace ProcessorLib
                 throw new ArgumentException();
             return ifr;
         }
+        /// <summary>
+        /// Whether set_IsFullRange was called for the combination.
+        /// </summary>
+        internal bool containsFullRange(SpeakerCombination spkr)
+        {
+            return spkr != null && isFullRange.ContainsKey(spkr);
+        }
         public void set_IsFullRange(SpeakerCombination spkr, bool value)
         {
             if (!isFullRange.ContainsKey(spkr))
@@ -686,9 +693,8 @@ namespace ProcessorLib
             {
                 tci = null;
             }
-            // contains checks the crossover map, so a combination that has a crossover but no
-            // full-range flag still throws in get_IsFullRange.
-            if ((tci != null) && tci.contains(c))
+            // A combination with no full-range flag is not full range.
+            if ((tci != null) && tci.containsFullRange(c))
             {
                 return tci.get_IsFullRange(c);
             }

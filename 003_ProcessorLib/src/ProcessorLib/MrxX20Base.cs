@@ -292,7 +292,7 @@ namespace ProcessorLib
 			X20Height2AmpSelection height2Amp;
 
 			// The depth of the context element is recorded before any read, so the loop below
-			// stops at its closing tag.
+			// reads only the elements inside it.
 			int depth = reader.Depth;
 			
 			retVal = new MrxX20MeasurementContext();
@@ -370,7 +370,7 @@ namespace ProcessorLib
 				retVal [similarTo] = null;
 			}
 			if (reader.NodeType == XmlNodeType.Element) {
-				while (reader.Depth >= depth) {
+				while (reader.Depth > depth) {
 					if (reader.Name.Equals("SameAs")) {
 						int innerDepth = reader.Depth;
 						Profile target;

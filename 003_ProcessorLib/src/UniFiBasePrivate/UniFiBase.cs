@@ -198,11 +198,11 @@ namespace UniFiBasePrivate
                 // -2 and scale = 2^3 = 8, so 5/8 fits in Q31.
                 shift = (int)-System.Math.Ceiling(System.Math.Log(maxVal * 0.5) / System.Math.Log(2.0));
             }
-            else if (maxVal < 1.0)
+            else if (maxVal < 1.0 && maxVal > 0.0)
             {
                 // For maxVal below 1 the shift is positive, so coefficients scale up for
-                // precision; maxVal = 0.3 gives shift 2 and scale 0.5. An all-zero numerator gives
-                // log(0), and the cast from infinity is undefined.
+                // precision; maxVal = 0.3 gives shift 2 and scale 0.5. An all-zero numerator has
+                // no log and keeps shift 0.
                 shift = (int)System.Math.Floor(-(System.Math.Log(maxVal * 0.5) / System.Math.Log(2.0)));
             }
             // Between 1 and 2 the shift stays 0, so scale = 2 and every a/scale lies within ±1.
