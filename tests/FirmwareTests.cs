@@ -107,6 +107,12 @@ namespace Tests
             Assert.Equal(DialogResult.OK, Run(Model, "Local update", DialogResult.Yes, file, messages));
             Assert.Single(messages);
             AssertUpdated("Local update", file);
+
+            // A file name without a whole version is refused with a message.
+            File.Move(file, file = Path.Combine(dir, Model + "_v1.2.upd"));
+            messages.Clear();
+            Assert.Equal(DialogResult.Cancel, Run(Model, "Unversioned update", DialogResult.Yes, file, messages));
+            Assert.Equal("Invalid update file selected", messages.Last());
         }
 
         [Fact]

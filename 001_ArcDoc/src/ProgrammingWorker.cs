@@ -193,7 +193,7 @@ partial class ProgrammingWorker : IWorker
     {
         // The reader is disposed on return, so getUpdateCommands must have consumed everything it
         // needs from the file before returning.
-        using (FileStream fs = new FileStream(localFilename, FileMode.Open))
+        using (FileStream fs = new FileStream(localFilename, FileMode.Open, FileAccess.Read))
         using (BinaryReader br = new BinaryReader(fs))
         {
             return fwproc.getUpdateCommands(br, null);
@@ -253,6 +253,7 @@ partial class ProgrammingWorker : IWorker
             // reports it as an error.
             if (!extractVersions(newVersionString, ref major, ref minor, ref build))
             {
+                System.Windows.Forms.MessageBox.Show(window, "Invalid update file selected", "Room Correction 2", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
             }
             // Rejects versions that parsed to -1, which is also the "not set" marker for these
