@@ -260,42 +260,42 @@ namespace CGraph
                             }
                         }
                     }
+                }
+                {
+                    List<CurveData> _with3 = xydataRhs;
+                    if (_with3 == null)
                     {
-                        List<CurveData> _with3 = xydataRhs;
-                        if (_with3 == null)
+                        dataRhs = null;
+                    }
+                    else
+                    {
+                        if (dataRhs == null || dataRhs.Length != xydataRhs.Count)
                         {
-                            dataRhs = null;
+                            dataRhs = new PointF[xydataRhs.Count][];
                         }
-                        else
+                        int rIdx = 0;
+                        for (; rIdx < xydataRhs.Count; ++rIdx)
                         {
-                            if (dataRhs == null || dataRhs.Length != xydataRhs.Count)
                             {
-                                dataRhs = new PointF[xydataRhs.Count][];
-                            }
-                            int rIdx = 0;
-                            for (; rIdx < xydataRhs.Count; ++rIdx)
-                            {
+                                ref CurveData _with4 = ref xydataRhs.ToArray()[rIdx];
+                                int cnt = _with4.cnt;
+                                PointF[] l = new PointF[cnt];
+                                dataRhs[rIdx] = l;
+                                fixed (PointF* __ptr__l = l)
                                 {
-                                    ref CurveData _with4 = ref xydataRhs.ToArray()[rIdx];
-                                    int cnt = _with4.cnt;
-                                    PointF[] l = new PointF[cnt];
-                                    dataRhs[rIdx] = l;
-                                    fixed (PointF* __ptr__l = l)
+                                    double* x = _with4.ydata;
+                                    double* y = _with4.xdata;
+                                    int i = 0;
+                                    for (; i < cnt; ++i)
                                     {
-                                        double* x = _with4.ydata;
-                                        double* y = _with4.xdata;
-                                        int i = 0;
-                                        for (; i < cnt; ++i)
-                                        {
-                                            //y point is (*(x+i))
-                                            __ptr__l[i].Y = (float)(r.Y + (r.Height * (maxDbSplRhs - *(x + i)) / (maxDbSplRhs - minDbSplRhs)));
-                                            //x point is swept
-                                            __ptr__l[i].X = r.X + (float)((r.Width * ((Math.Log10(*(y + i)) - logMin) / (logMax - logMin))));
-                                            if (__ptr__l[i].Y < 0)
-                                                __ptr__l[i].Y = 0;
-                                            if (__ptr__l[i].X < 0)
-                                                __ptr__l[i].X = 0;
-                                        }
+                                        //y point is (*(x+i))
+                                        __ptr__l[i].Y = (float)(r.Y + (r.Height * (maxDbSplRhs - *(x + i)) / (maxDbSplRhs - minDbSplRhs)));
+                                        //x point is swept
+                                        __ptr__l[i].X = r.X + (float)((r.Width * ((Math.Log10(*(y + i)) - logMin) / (logMax - logMin))));
+                                        if (__ptr__l[i].Y < 0)
+                                            __ptr__l[i].Y = 0;
+                                        if (__ptr__l[i].X < 0)
+                                            __ptr__l[i].X = 0;
                                     }
                                 }
                             }
