@@ -80,6 +80,9 @@ namespace Tests
             Assert.Null(info[BasicProfile.Config4]);
             Assert.Equal(BasicProfile.Config1, info[BasicProfile.Config2]);
             Assert.Equal(new[] { "ARCH1S0", "ARCH2S3" }, Setters(setup));
+            // Only the MRX 720's back amp can go to height 1: a saved MRX 1120 context could not be read.
+            using (MrxX20MeasurementPrompt f = new MrxX20MeasurementPrompt(new MrxX20MeasInfo(X20ModelType.MRX1120, Processor.Lookup("MRX 1120").getCaps().profiles)))
+                Assert.Equal(new[] { "Main Back", "Zone 2" }, ((ComboBox)f.Controls[0].Controls[1]).Items.Cast<object>().Select(i => i.ToString()).ToArray());
         }
 
         static Dictionary<Profile, List<SpeakerCombination>> SpeakerLists(Processor proc)

@@ -39,7 +39,9 @@ namespace ProcessorLib
 			table.AutoScroll = true;
 			table.ColumnCount = 2;
 			backAmpSelection = AddSelection(table, "Back amp", (int)info.backAmpSelection, (int)X20BackAmpSelection.NA,
-				new int[] { (int)X20BackAmpSelection.MainBack, (int)X20BackAmpSelection.Zone2, (int)X20BackAmpSelection.Height1 },
+				// Only the MRX 720 gives its back amp to height 1; the context is read back so.
+				info.type == X20ModelType.MRX720 ? new int[] { (int)X20BackAmpSelection.MainBack, (int)X20BackAmpSelection.Zone2, (int)X20BackAmpSelection.Height1 }
+					: new int[] { (int)X20BackAmpSelection.MainBack, (int)X20BackAmpSelection.Zone2 },
 				v => MrxX20MeasInfo.ToString((X20BackAmpSelection)v));
 			height2AmpSelection = AddSelection(table, "Height 2 amp", (int)info.height2AmpSelection, (int)X20Height2AmpSelection.NA,
 				new int[] { (int)X20Height2AmpSelection.Height2, (int)X20Height2AmpSelection.Zone2 },
