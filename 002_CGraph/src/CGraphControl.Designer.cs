@@ -221,8 +221,7 @@ namespace CGraph
         private unsafe void ProcessPoints(Rectangle r)
         {
             {
-                List<CurveData> _with1 = xydata;
-                if (_with1 == null)
+                if (xydata == null)
                 {
                     data = null;
                     dataRhs = null;
@@ -237,33 +236,32 @@ namespace CGraph
                     for (; bIdx < xydata.Count; ++bIdx)
                     {
                         {
-                            ref CurveData _with2 = ref xydata.ToArray()[bIdx];
-                            int cnt = _with2.cnt;
-                            PointF[] l = new PointF[cnt];
-                            data[bIdx] = l;
-                            fixed (PointF* __ptr__l = l)
+                            CurveData curve = xydata[bIdx];
+                            int cnt = curve.cnt;
+                            PointF[] points = new PointF[cnt];
+                            data[bIdx] = points;
+                            fixed (PointF* point = points)
                             {
-                                double* x = _with2.ydata;
-                                double* y = _with2.xdata;
+                                double* level = curve.ydata;
+                                double* freqHz = curve.xdata;
                                 int i = 0;
                                 for (; i < cnt; ++i)
                                 {
-                                    //y point is (*(x+i))
-                                    __ptr__l[i].Y = (float)(r.Y + (r.Height * (maxDbSpl - *(x + i)) / (maxDbSpl - minDbSpl)));
-                                    //x point is swept
-                                    __ptr__l[i].X = r.X + (float)((r.Width * ((Math.Log10(*(y + i)) - logMin) / (logMax - logMin))));
-                                    if (__ptr__l[i].Y < 0)
-                                        __ptr__l[i].Y = 0;
-                                    if (__ptr__l[i].X < 0)
-                                        __ptr__l[i].X = 0;
+                                    //y point is the level
+                                    point[i].Y = (float)(r.Y + (r.Height * (maxDbSpl - *(level + i)) / (maxDbSpl - minDbSpl)));
+                                    //x point is the frequency, on a log scale
+                                    point[i].X = r.X + (float)((r.Width * ((Math.Log10(*(freqHz + i)) - logMin) / (logMax - logMin))));
+                                    if (point[i].Y < 0)
+                                        point[i].Y = 0;
+                                    if (point[i].X < 0)
+                                        point[i].X = 0;
                                 }
                             }
                         }
                     }
                 }
                 {
-                    List<CurveData> _with3 = xydataRhs;
-                    if (_with3 == null)
+                    if (xydataRhs == null)
                     {
                         dataRhs = null;
                     }
@@ -277,25 +275,25 @@ namespace CGraph
                         for (; rIdx < xydataRhs.Count; ++rIdx)
                         {
                             {
-                                ref CurveData _with4 = ref xydataRhs.ToArray()[rIdx];
-                                int cnt = _with4.cnt;
-                                PointF[] l = new PointF[cnt];
-                                dataRhs[rIdx] = l;
-                                fixed (PointF* __ptr__l = l)
+                                CurveData curve = xydataRhs[rIdx];
+                                int cnt = curve.cnt;
+                                PointF[] points = new PointF[cnt];
+                                dataRhs[rIdx] = points;
+                                fixed (PointF* point = points)
                                 {
-                                    double* x = _with4.ydata;
-                                    double* y = _with4.xdata;
+                                    double* level = curve.ydata;
+                                    double* freqHz = curve.xdata;
                                     int i = 0;
                                     for (; i < cnt; ++i)
                                     {
-                                        //y point is (*(x+i))
-                                        __ptr__l[i].Y = (float)(r.Y + (r.Height * (maxDbSplRhs - *(x + i)) / (maxDbSplRhs - minDbSplRhs)));
-                                        //x point is swept
-                                        __ptr__l[i].X = r.X + (float)((r.Width * ((Math.Log10(*(y + i)) - logMin) / (logMax - logMin))));
-                                        if (__ptr__l[i].Y < 0)
-                                            __ptr__l[i].Y = 0;
-                                        if (__ptr__l[i].X < 0)
-                                            __ptr__l[i].X = 0;
+                                        //y point is the level
+                                        point[i].Y = (float)(r.Y + (r.Height * (maxDbSplRhs - *(level + i)) / (maxDbSplRhs - minDbSplRhs)));
+                                        //x point is the frequency, on a log scale
+                                        point[i].X = r.X + (float)((r.Width * ((Math.Log10(*(freqHz + i)) - logMin) / (logMax - logMin))));
+                                        if (point[i].Y < 0)
+                                            point[i].Y = 0;
+                                        if (point[i].X < 0)
+                                            point[i].X = 0;
                                     }
                                 }
                             }
@@ -310,11 +308,8 @@ namespace CGraph
             return string.Format("{0}", (int)value);
         }
 
-        private void DoPaint(Graphics g, ValueType area, ValueType fullArea)
+        private void DoPaint(Graphics g, Rectangle area, Rectangle fullArea)
         {
-            Pen linepenLhs = null;
-            Pen linepenRhs = null;
-
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
             g.SmoothingMode = SmoothingMode.AntiAlias;
@@ -327,10 +322,9 @@ namespace CGraph
                 {
                     if (data[j].Length > 0 && xydata[j].lineSize >= 0)
                     {
-                        using (Pen p = linepenLhs =
-                                new Pen(xydata[j].color, xydata[j].lineSize))
+                        using (Pen p = new Pen(xydata[j].color, xydata[j].lineSize))
                         {
-                            g.DrawCurve(linepenLhs, data[j]);
+                            g.DrawCurve(p, data[j]);
                         }
                     }
                 }
@@ -342,10 +336,9 @@ namespace CGraph
                 {
                     if (dataRhs[j].Length > 0 && xydataRhs[j].lineSize >= 0)
                     {
-                        using (Pen p = linepenRhs =
-                                new Pen(xydataRhs[j].color, xydataRhs[j].lineSize))
+                        using (Pen p = new Pen(xydataRhs[j].color, xydataRhs[j].lineSize))
                         {
-                            g.DrawCurve(linepenRhs, dataRhs[j]);
+                            g.DrawCurve(p, dataRhs[j]);
                         }
                     }
                 }
@@ -382,17 +375,17 @@ namespace CGraph
                 // This call is required by the Windows.Forms Designer.
                 InitializeComponent();
 
-                DisplayItemChangedEventHandler a = new DisplayItemChangedEventHandler(this.PropertyChanged);
+                DisplayItemChangedEventHandler repaint = new DisplayItemChangedEventHandler(this.PropertyChanged);
                 printing = false;
                 caption = new DisplayItemWithText("Graph", Color.Black, 15);
-                caption.PropertyChanged += a;
+                caption.PropertyChanged += repaint;
                 fontName = "Tahoma";
                 axisLabel = new DisplayItem(Color.Black, 8);
-                axisLabel.PropertyChanged += a;
+                axisLabel.PropertyChanged += repaint;
                 xAxisCaption = new DisplayItemWithText("Frequency (Hz)", Color.Black, 12);
-                xAxisCaption.PropertyChanged += a;
+                xAxisCaption.PropertyChanged += repaint;
                 yAxisCaption = new DisplayItemWithText("Level (dB SPL)", Color.Black, 12);
-                yAxisCaption.PropertyChanged += a;
+                yAxisCaption.PropertyChanged += repaint;
                 lineColor = Color.LightGray;
                 axisDotSizeInPixels = 5;
                 showLegend = true;
@@ -437,11 +430,11 @@ namespace CGraph
             {
                 xydata = newxydata;
                 bool first = true;
-                for (int a = 0; a < newxydata.Count; ++a)
+                for (int i = 0; i < newxydata.Count; ++i)
                 {
-                    if (xydata.ToArray()[a].xdata != null && xydata.ToArray()[a].ydata != null)
+                    if (xydata[i].xdata != null && xydata[i].ydata != null)
                     {
-                        ref CurveData dbsplinfo = ref xydata.ToArray()[a];
+                        CurveData dbsplinfo = xydata[i];
                         double* dbspl = dbsplinfo.ydata;
                         double* freqHz = dbsplinfo.xdata;
                         int cnt = dbsplinfo.cnt;
@@ -465,18 +458,18 @@ namespace CGraph
                         }
                     }
                 }
-                maxDbSpl = Math.Ceiling(maxDbSpl / Module1.f) * Module1.f;
+                maxDbSpl = Math.Ceiling(maxDbSpl / Module1.DbPerStep) * Module1.DbPerStep;
                 SetGraphMax(maxDbSpl);
             }
             if (newxydataRhs != null)
             {
                 xydataRhs = newxydataRhs;
                 bool firstRhs = true;
-                for (int a = 0; a < newxydataRhs.Count; ++a)
+                for (int i = 0; i < newxydataRhs.Count; ++i)
                 {
-                    if (xydataRhs.ToArray()[a].xdata != null && xydataRhs.ToArray()[a].ydata != null)
+                    if (xydataRhs[i].xdata != null && xydataRhs[i].ydata != null)
                     {
-                        ref CurveData dbsplinfo = ref xydataRhs.ToArray()[a];
+                        CurveData dbsplinfo = xydataRhs[i];
                         double* dbspl = dbsplinfo.ydata;
                         double* freqHz = dbsplinfo.xdata;
                         int cnt = dbsplinfo.cnt;
@@ -500,7 +493,7 @@ namespace CGraph
                         }
                     }
                 }
-                maxDbSplRhs = Math.Ceiling(maxDbSplRhs / Module1.f) * Module1.f;
+                maxDbSplRhs = Math.Ceiling(maxDbSplRhs / Module1.DbPerStep) * Module1.DbPerStep;
                 SetGraphMaxRhs(maxDbSplRhs);
             }
             Invalidate();
@@ -515,7 +508,7 @@ namespace CGraph
         public void SetGraphMax(double dbSpl)
         {
             maxDbSpl = dbSpl;
-            minDbSpl = maxDbSpl - (numStepsY - 1) * Module1.f;
+            minDbSpl = maxDbSpl - (numStepsY - 1) * Module1.DbPerStep;
         }
 
         public void InvalidateCurvesOnly()
@@ -528,8 +521,8 @@ namespace CGraph
         }
         public void SetGraphMaxRhs(double dbSplRhs)
         {
-            maxDbSplRhs = firstStepYRhs * Module1.f + dbSplRhs;
-            minDbSplRhs = maxDbSplRhs - (numStepsYRhs - 1) * Module1.f;
+            maxDbSplRhs = firstStepYRhs * Module1.DbPerStep + dbSplRhs;
+            minDbSplRhs = maxDbSplRhs - (numStepsYRhs - 1) * Module1.DbPerStep;
         }
         public void printTo(PrintPageEventArgs e, Rectangle rect)
         {

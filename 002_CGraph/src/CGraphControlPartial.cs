@@ -12,7 +12,7 @@ namespace CGraph
     internal static class Module1
     {
         /// <summary>dB span of one Y-axis step of the graph.</summary>
-        public const double f = 10.0;
+        public const double DbPerStep = 10.0;
     }
 
     public partial class CGraphControl
@@ -20,10 +20,8 @@ namespace CGraph
         /// <summary>
         /// Draws the frame, grid, labels, captions and legend into area and returns the plot rectangle.
         /// </summary>
-        private Rectangle PaintGraph(Graphics g, ValueType area, ValueType fullArea)
+        private Rectangle PaintGraph(Graphics g, Rectangle area, Rectangle fullArea)
         {
-            Rectangle a = (Rectangle)area;
-            Rectangle full = (Rectangle)fullArea;
             float scale = printing ? lineScaleFactor : 1f;
             using (Font captionFont = new Font(fontName, caption.Size, FontStyle.Bold, GraphicsUnit.Point))
             using (Font axisCaptionFont = new Font(fontName, xAxisCaption.Size, GraphicsUnit.Point))
@@ -37,10 +35,10 @@ namespace CGraph
                 SizeF xCaptionSize = g.MeasureString(xAxisCaption.Name, axisCaptionFont);
                 SizeF yCaptionSize = g.MeasureString(yAxisCaption.Name, yCaptionFont);
                 SizeF labelSize = g.MeasureString("-000", labelFont);
-                int left = a.X + (int)(yCaptionSize.Height + labelSize.Width + axisDotSizeInPixels * 2);
-                int right = a.Right - (int)(labelSize.Width + axisDotSizeInPixels * 2);
-                int top = a.Y + (int)(captionSize.Height + labelSize.Height / 2);
-                int bottom = a.Bottom - (int)(xCaptionSize.Height + labelSize.Height + axisDotSizeInPixels * 2);
+                int left = area.X + (int)(yCaptionSize.Height + labelSize.Width + axisDotSizeInPixels * 2);
+                int right = area.Right - (int)(labelSize.Width + axisDotSizeInPixels * 2);
+                int top = area.Y + (int)(captionSize.Height + labelSize.Height / 2);
+                int bottom = area.Bottom - (int)(xCaptionSize.Height + labelSize.Height + axisDotSizeInPixels * 2);
                 if (showLegend && xydata != null && xydata.Count > 0)
                     bottom -= (int)labelSize.Height;
                 Rectangle plot = new Rectangle(left, top, Math.Max(1, right - left), Math.Max(1, bottom - top));
@@ -48,7 +46,7 @@ namespace CGraph
                     ProcessPoints(plot);
 
                 using (Brush captionBrush = new SolidBrush(caption.Color))
-                    g.DrawString(caption.Name, captionFont, captionBrush, a.X + (a.Width - captionSize.Width) / 2, a.Y);
+                    g.DrawString(caption.Name, captionFont, captionBrush, area.X + (area.Width - captionSize.Width) / 2, area.Y);
 
                 // vertical lines at the grid frequencies, labelled below the frame
                 for (int i = 0; i < numStepsX; ++i)
@@ -69,7 +67,7 @@ namespace CGraph
                     float y = plot.Y + plot.Height * i / (float)(numStepsY - 1);
                     g.DrawLine(gridPen, plot.Left, y, plot.Right, y);
                     g.DrawLine(framePen, plot.Left - axisDotSizeInPixels, y, plot.Left, y);
-                    string l = FormatYLabel(maxDbSpl - i * Module1.f);
+                    string l = FormatYLabel(maxDbSpl - i * Module1.DbPerStep);
                     SizeF s = g.MeasureString(l, labelFont);
                     g.DrawString(l, labelFont, labelBrush, plot.Left - axisDotSizeInPixels - s.Width, y - s.Height / 2);
                 }
@@ -77,7 +75,7 @@ namespace CGraph
                 {
                     float y = plot.Y + plot.Height * i / (float)(numStepsYRhs - 1);
                     g.DrawLine(framePen, plot.Right, y, plot.Right + axisDotSizeInPixels, y);
-                    string l = FormatYLabel(maxDbSplRhs - i * Module1.f);
+                    string l = FormatYLabel(maxDbSplRhs - i * Module1.DbPerStep);
                     SizeF s = g.MeasureString(l, labelFont);
                     g.DrawString(l, labelFont, labelBrush, plot.Right + axisDotSizeInPixels, y - s.Height / 2);
                 }
@@ -89,7 +87,7 @@ namespace CGraph
                 using (Brush yBrush = new SolidBrush(yAxisCaption.Color))
                 {
                     GraphicsState state = g.Save();
-                    g.TranslateTransform(a.X, plot.Y + (plot.Height + yCaptionSize.Width) / 2);
+                    g.TranslateTransform(area.X, plot.Y + (plot.Height + yCaptionSize.Width) / 2);
                     g.RotateTransform(-90);
                     g.DrawString(yAxisCaption.Name, yCaptionFont, yBrush, 0, 0);
                     g.Restore(state);
