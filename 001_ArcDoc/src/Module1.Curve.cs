@@ -5,33 +5,33 @@
 internal partial class Module1
 {
     // dB to nepers, ln(10)/20
-    internal static double dp;
-    internal static double fn;
-    internal static double go;
-    internal static double gt;
-    internal static double gy;
-    internal static double je;
+    internal static double dbToNepersFactor;
+    internal static double dbToNepersFactorAlt;
+    internal static double dbToNepersFactorB;
+    internal static double dbToNepersFactorC;
+    internal static double dbToNepersFactorD;
+    internal static double dbToNepersFactorE;
 
     // nepers to dB, 20/ln(10)
-    internal static double dr;
-    internal static double fp;
-    internal static double gq;
-    internal static double gv;
-    internal static double ha;
-    internal static double hs;
+    internal static double rmsFromDbFactor;
+    internal static double dbFromNepersFactor;
+    internal static double dbFromNepersFactorB;
+    internal static double dbFromNepersFactorC;
+    internal static double dbFromNepersFactorD;
+    internal static double dbFromNepersFactorE;
 
     // ln(2)/2
-    internal static double fs;
-    internal static double hv;
+    internal static double halfLogFactor;
+    internal static double halfLogFactorB;
 
     // 2^14
-    internal static int jg;
+    internal static int peakLimit;
 
     // pi, 2*pi, sqrt(2), 1/sqrt(2)
-    internal static double jr;
-    internal static double ir;
-    internal static double ie;
-    internal static double jj;
+    internal static double pi;
+    internal static double tau;
+    internal static double sqrtTwo;
+    internal static double invSqrtTwo;
 
     static Module1()
     {

@@ -58,30 +58,30 @@ internal partial class Module1
     {
         // ln(10)/20 is about 0.1151. Multiplying a dB value by it gives nepers: for example 20 dB
         // * 0.1151 = 2.303, and exp(2.303) = 10.
-        dp = Math.Log(10.0) * 0.05;
+        dbToNepersFactor = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitRmsFromDbFactor()
     {
         // 20/ln(10) is about 8.686, the inverse of the dB-to-nepers factor: for example 2.303 *
         // 8.686 = 20 dB.
-        dr = 20.0 / Math.Log(10.0);
+        rmsFromDbFactor = 20.0 / Math.Log(10.0);
     }
     
     internal static void InitDbToNepersFactorAlt()
     {
-        fn = Math.Log(10.0) * 0.05;
+        dbToNepersFactorAlt = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactor()
     {
-        fp = 20.0 / Math.Log(10.0);
+        dbFromNepersFactor = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitHalfLogFactor()
     {
         // ln(2)/2 is about 0.3466.
-        fs = Math.Log(2.0) * 0.5;
+        halfLogFactor = Math.Log(2.0) * 0.5;
     }    
 
     /// <summary>
@@ -177,32 +177,32 @@ internal partial class Module1
 
     internal static void InitDbToNepersFactorB()
     {
-        go = Math.Log(10.0) * 0.05;
+        dbToNepersFactorB = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactorB()
     {
-        gq = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorB = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitDbToNepersFactorC()
     {
-        gt = Math.Log(10.0) * 0.05;
+        dbToNepersFactorC = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactorC()
     {
-        gv = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorC = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitDbToNepersFactorD()
     {
-        gy = Math.Log(10.0) * 0.05;
+        dbToNepersFactorD = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactorD()
     {
-        ha = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorD = 20.0 / Math.Log(10.0);
     }
     
     internal static unsafe void WriteXml(MeasurementCurve this_ptr, System.Xml.XmlWriter writer)
@@ -321,45 +321,45 @@ internal partial class Module1
     internal static void InitPeakLimit()
     {
         // 2^14 = 16384. PowInt takes a short exponent.
-        jg = (int)PowInt(2.0, 14);
+        peakLimit = (int)PowInt(2.0, 14);
     }
 
     internal static void InitPi()
     {
         // atan(1) is pi/4, so this gives pi (3.14159...) without a literal.
-        jr = Math.Atan(1.0) * 4.0;
+        pi = Math.Atan(1.0) * 4.0;
     }
 
     internal static void InitTau()
     {
         // atan(1) * 8 is 2*pi, about 6.28319.
-        ir = Math.Atan(1.0) * 8.0;
+        tau = Math.Atan(1.0) * 8.0;
     }
 
     internal static void InitDbFromNepersFactorE()
     {
-        hs = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorE = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitDbToNepersFactorE()
     {
-        je = Math.Log(10.0) * 0.05;
+        dbToNepersFactorE = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitHalfLogFactorB()
     {
-        hv = Math.Log(2.0) * 0.5;
+        halfLogFactorB = Math.Log(2.0) * 0.5;
     }
     
     internal static void InitSqrtTwo()
     {
-        ie = Math.Sqrt(2.0);
+        sqrtTwo = Math.Sqrt(2.0);
     }
 
     internal static void InitInvSqrtTwo()
     {
         // 1/sqrt(2) is about 0.7071.
-        jj = 1.0 / Math.Sqrt(2.0);
+        invSqrtTwo = 1.0 / Math.Sqrt(2.0);
     }
 
     internal static int ReadAttributeInt(XmlReader reader, string expectedName)

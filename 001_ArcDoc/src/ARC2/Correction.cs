@@ -48,7 +48,7 @@ namespace ARC2
             CCurve* c = CCurve.CreateOnGrid(grid);
             for (int i = 0; i < c->freqs.count; i++)
             {
-                double w = Module1.ir * c->freqs.data[i] / fs;
+                double w = Module1.tau * c->freqs.data[i] / fs;
                 double c1 = Math.Cos(w);
                 double s1 = Math.Sin(w);
                 double c2 = Math.Cos(2 * w);

@@ -121,7 +121,7 @@ namespace ARC2
                     }
                     else if (named && !IsFullRange(tci, comb))
                     {
-                        SpkrInfo info = new SpkrInfo(Module1.jj, SpkrInfo.ORDER.AUTO);
+                        SpkrInfo info = new SpkrInfo(Module1.invSqrtTwo, SpkrInfo.ORDER.AUTO);
                         try
                         {
                             info = tci[comb];
@@ -169,7 +169,7 @@ namespace ARC2
             if (order % 2 == 1)
                 db += 10.0 * Math.Log10(x2 / (1.0 + x2));
             for (int k = 0; k < order / 2; k++)
-                db += 10.0 * Math.Log10(x2 * x2 / ((1.0 - x2) * (1.0 - x2) + x2 / (Module1.jj * Module1.jj)));
+                db += 10.0 * Math.Log10(x2 * x2 / ((1.0 - x2) * (1.0 - x2) + x2 / (Module1.invSqrtTwo * Module1.invSqrtTwo)));
             return db;
         }
 
