@@ -36,18 +36,18 @@ public partial class ArcDocument
 
     private PrintInformation printInfo;
 
-    private Processor vu;
+    private Processor proc;
 
     //Only to be used by a document factory
     public Processor Proc
     {
         get
         {
-            return vu;
+            return proc;
         }
         set
         {
-            vu = value;
+            proc = value;
         }
     }
 
@@ -111,7 +111,7 @@ public partial class ArcDocument
 
         if (srcFile != null)
         {
-            this.vu = srcFile.Proc;
+            this.proc = srcFile.Proc;
             this.name = srcFile.name;
             this.productName = srcFile.productName;
             this.printInfo = srcFile.printInfo;
@@ -123,7 +123,7 @@ public partial class ArcDocument
                     this.measurements = new MeasResults(srcFile.measurements);
                     // Must run before GenerateTargets, which reads the combined results produced
                     // here.
-                    this.measurements.CombineAndBalance(parent, this.vu);
+                    this.measurements.CombineAndBalance(parent, this.proc);
 
                     if (srcFile.targets != null)
                         if (srcFile.targets.TargetCustomizations != null)
@@ -162,13 +162,13 @@ public partial class ArcDocument
     /// <summary>
     /// Recomputes target and post-bass-manager curves from the current combined measurements.
     /// Existing correction and EQ results are discarded, because they were derived from the old
-    /// targets. vu, measurements and targets must not be null.
+    /// targets. proc, measurements and targets must not be null.
     /// </summary>
     public void GenerateTargets()
     {
         MeasResults m;
 
-        EqCaps caps = this.vu.getCaps();
+        EqCaps caps = this.proc.getCaps();
         m = this.measurements;
         TargetGenerator tg = new TargetGenerator(measurements.GetCombinedResults(), targets.Base.TargetCustomizations,
             caps, m.GetRefLevel(), m.GetRefLevelOffset());
