@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-public sealed partial class h : ICloneable, IDisposable
+public sealed partial class CorrectionManagerPtr : ICloneable, IDisposable
 {
     /// <summary>
     /// Null until set through reset; get and op_MemberSelection both return it as stored, possibly
@@ -12,7 +12,7 @@ public sealed partial class h : ICloneable, IDisposable
     /// </summary>
     private unsafe IManager* ptr;
 
-    public unsafe h()
+    public unsafe CorrectionManagerPtr()
     {
         this.ptr = null;
     }
@@ -27,12 +27,12 @@ public sealed partial class h : ICloneable, IDisposable
         this.reset(null);
     }
 
-    public object C()
+    public object CloneObject()
     {
         return null;
     }
 
-    public h Clone()
+    public CorrectionManagerPtr Clone()
     {
         return null;
     }
@@ -68,7 +68,7 @@ public sealed partial class h : ICloneable, IDisposable
 
     object ICloneable.Clone()
     {
-        return this.C();
+        return this.CloneObject();
     }
 
     public void Dispose()
