@@ -12,9 +12,9 @@ internal partial class Module1
     /// Copies the name (the caller frees its copy) and sends everything traced from then on to
     /// that file.
     /// </summary>
-    internal static unsafe void SetNativeLogFile(char* p0)
+    internal static unsafe void SetNativeLogFile(char* fileName)
     {
-        nativeLogFile = new string(p0);
+        nativeLogFile = new string(fileName);
         Trace.Listeners.Add(new TextWriterTraceListener(nativeLogFile));
         Trace.AutoFlush = true;
         Trace.WriteLine(string.Format("{0} v{1} started {2}", ProductName(), ProductVersion(), DateTime.Now));

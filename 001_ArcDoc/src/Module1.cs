@@ -13,45 +13,45 @@ internal partial class Module1
     /// The curve engine: the vectors of a CCurve and the items of a vector, as pointers into the
     /// memory the curve owns.
     /// </summary>
-    internal static unsafe DbleVect* GetCurveFrequencies(CCurve* p0)
+    internal static unsafe DbleVect* GetCurveFrequencies(CCurve* curve)
     {
-        return &p0->freqs;
+        return &curve->freqs;
     }
 
-    internal static unsafe DbleVect* GetCurveMagnitudes(CCurve* p0)
+    internal static unsafe DbleVect* GetCurveMagnitudes(CCurve* curve)
     {
-        return &p0->mags;
+        return &curve->mags;
     }
 
-    internal static unsafe int GetCurveSize(CCurve* p0)
+    internal static unsafe int GetCurveSize(CCurve* curve)
     {
-        return p0->freqs.count;
+        return curve->freqs.count;
     }
 
     /// <summary>
     /// Every writer of a CCurve keeps its vectors current, so there is nothing left to refresh.
     /// </summary>
-    internal static unsafe void UpdateCurve(CCurve* p0)
+    internal static unsafe void UpdateCurve(CCurve* curve)
     {
     }
 
-    internal static unsafe double* GetVectorItem(DbleVect* p0, int p1)
+    internal static unsafe double* GetVectorItem(DbleVect* vector, int index)
     {
-        if (p1 < 0 || p1 >= p0->count)
+        if (index < 0 || index >= vector->count)
             throw new IndexOutOfRangeException();
-        return p0->data + p1;
+        return vector->data + index;
     }
 
     /// <summary>
-    /// p0 raised to the whole power p1; a negative p1 gives the reciprocal.
+    /// x raised to the whole power exponent; a negative exponent gives the reciprocal.
     /// </summary>
-    internal static double PowInt(double p0, short p1)
+    internal static double PowInt(double x, short exponent)
     {
         double result = 1.0;
-        int n = Math.Abs((int)p1);
+        int n = Math.Abs((int)exponent);
         for (int i = 0; i < n; i++)
-            result *= p0;
-        return (p1 < 0) ? 1.0 / result : result;
+            result *= x;
+        return (exponent < 0) ? 1.0 / result : result;
     }
 
     internal static void InitDbToNepersFactor()
@@ -205,7 +205,7 @@ internal partial class Module1
         dbFromNepersFactorD = 20.0 / Math.Log(10.0);
     }
     
-    internal static unsafe void WriteXml(MeasurementCurve this_ptr, System.Xml.XmlWriter writer)
+    internal static unsafe void WriteXml(MeasurementCurve measurement, System.Xml.XmlWriter writer)
     {
         int numPoints;
         int version = 2;
@@ -214,7 +214,7 @@ internal partial class Module1
         // rules before it reads the points.
         writer.WriteAttributeString("Version", version.ToString());
 
-        CCurve* curve = this_ptr.GetCurve();
+        CCurve* curve = measurement.GetCurve();
 
         if (curve != null)
         {
@@ -225,23 +225,23 @@ internal partial class Module1
 
             writer.WriteAttributeString("Count", numPoints.ToString());
             
-            DbleVect* fArg = GetCurveFrequencies(curve);
-            DbleVect* mArg = GetCurveMagnitudes(curve);
+            DbleVect* freqs = GetCurveFrequencies(curve);
+            DbleVect* mags = GetCurveMagnitudes(curve);
 
             for (int i = 0; i < numPoints; i++)
             {
                 writer.WriteStartElement("Point");
 
                 writer.WriteStartAttribute("F");
-                double* pArg = GetVectorItem(fArg, i);
+                double* freq = GetVectorItem(freqs, i);
                 // The values are stored as float to keep the XML short. Readers get single
                 // precision back even though the curve holds doubles.
-                writer.WriteValue((float)*pArg);
+                writer.WriteValue((float)*freq);
                 writer.WriteEndAttribute();
 
                 writer.WriteStartAttribute("M");
-                double* qArg = GetVectorItem(mArg, i);
-                writer.WriteValue((float)*qArg);
+                double* mag = GetVectorItem(mags, i);
+                writer.WriteValue((float)*mag);
                 writer.WriteEndAttribute();
 
                 writer.WriteEndElement();
@@ -396,9 +396,9 @@ internal partial class Module1
     {
         if (reader.MoveToAttribute(expectedName))
         {
-            string locale = reader.ReadContentAsString();
-            locale = locale.Replace(",", ".");
-            return XmlConvert.ToDouble(locale);
+            string text = reader.ReadContentAsString();
+            text = text.Replace(",", ".");
+            return XmlConvert.ToDouble(text);
         }
         else
         {
@@ -527,9 +527,9 @@ internal partial class Module1
                 Application.Run(new ArcApp.MainWindow(inFilename, logFilename));
             }
         }
-        catch (Exception Exception)
+        catch (Exception ex)
         {
-            MessageBox.Show(Exception.ToString(), "Uncaught exception!");
+            MessageBox.Show(ex.ToString(), "Uncaught exception!");
         }
 
         // Closes the log file that SetNativeLogFile opened, so it can be deleted.
