@@ -153,11 +153,11 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
     {
         bool canSubMeasure;
         EqCaps caps;
-        string override_type = null;
+        string model = null;
         window = (IQuickMeasurementWindow)wind;
         // Any result other than OK from the prompt ends the connection attempt as Cancel, before
         // caps are read.
-        if (DialogResult.OK != Module1.ShowFirmwareUpdatePrompt(allowAutoUpdates, wind, ref proc, ref dev, ref override_type)) return DialogResult.Cancel;
+        if (DialogResult.OK != Module1.ShowFirmwareUpdatePrompt(allowAutoUpdates, wind, ref proc, ref dev, ref model)) return DialogResult.Cancel;
         try
         {
             comm = new Comm.Dev(dev);
@@ -188,9 +188,9 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
     /// <summary>
     /// Exit ARC mode then disconnet from the device.
     /// </summary>
-    public override void Disconnect(IBaseWorkerWindow A_0, BackgroundWorker A_1, DoWorkEventArgs A_2)
+    public override void Disconnect(IBaseWorkerWindow wind, BackgroundWorker bw, DoWorkEventArgs args)
     {
-        worker = A_1;
+        worker = bw;
         if (comm != null)
         {
             Processor p = proc;
@@ -214,7 +214,7 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
     /// Enters ARC mode, reads the reference level and connects the microphone, then measures
     /// speaker s until bw is cancelled.
     /// </summary>
-    public override void Measure(IBaseWorkerWindow A_0, BackgroundWorker bw, DoWorkEventArgs A_2, Profile p, Speaker s, bool arcOn, bool bassManagementOn)
+    public override void Measure(IBaseWorkerWindow wind, BackgroundWorker bw, DoWorkEventArgs args, Profile p, Speaker s, bool arcOn, bool bassManagementOn)
     {
         worker = bw;
         if (SetWithLog(proc.getArcModeEnterCommand(true)) && GetCurrentRefLevel() && ConnectToMic())
@@ -224,15 +224,15 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
     /// <summary>
     /// Dummy overriding for compatibility.
     /// </summary>
-    public override DialogResult InitialSetup(IWin32Window A_0)
+    public override DialogResult InitialSetup(IWin32Window window)
     {
         return DialogResult.OK;
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose(bool A_0)
+    protected virtual void Dispose(bool disposing)
     {
-        if (A_0)
+        if (disposing)
         {
             try
             {
