@@ -138,13 +138,13 @@ public class BaseMeasurements
                 //given Profile
                 spkrLevels.Add(p, new Dictionary<Speaker, double>());
 
-            Dictionary<Speaker, double> dummy = spkrLevels[p];
-            if (!dummy.ContainsKey(s))
+            Dictionary<Speaker, double> levels = spkrLevels[p];
+            if (!levels.ContainsKey(s))
                 //if relative level data does not exist carrying the Speaker in question, create it.
-                dummy.Add(s, value);
+                levels.Add(s, value);
             else
                 //modify already existing data
-                dummy[s] = value;
+                levels[s] = value;
         }
     }
 
@@ -231,16 +231,16 @@ public sealed partial class MeasResults
     public uint GetNumPositionsForProfile(Profile p)
     {
         Speaker s = null;
-        uint relLevelsCount = 0;
+        uint positionCount = 0;
         foreach (KeyValuePair<MeasurementInfo, MeasurementCurve> kvp in b.GetOriginalSpeakerMeasurements())
         {
             // Only the first entry's speaker is used, whatever its profile.
             if ((object)s == null)
                 s = kvp.Key.getSpeaker();
             if ((object)kvp.Key.getProfile() == (object)p && (object)kvp.Key.getSpeaker() == (object)s)
-                ++relLevelsCount;
+                ++positionCount;
         }
-        return relLevelsCount;
+        return positionCount;
     }
 
     /// <summary>

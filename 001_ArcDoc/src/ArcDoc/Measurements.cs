@@ -23,10 +23,10 @@ namespace ArcDoc
             // The current time is used when the attribute is missing, unparsable or parses to the
             // default DateTime.
             DateTime t = DateTime.Now;
-            string tr = null;
-            if (Helper.TryReadAttributeString(reader, "MeasurementDate", ref tr))
+            string dateText = null;
+            if (Helper.TryReadAttributeString(reader, "MeasurementDate", ref dateText))
             {
-                DateTime.TryParse(tr, out t);
+                DateTime.TryParse(dateText, out t);
                 if (t == new DateTime())
                     t = DateTime.Now;
                 else
@@ -61,13 +61,13 @@ namespace ArcDoc
                     Profile p = proc.ReadXmlProfile(reader);
                     Speaker s = proc.ReadXmlSpeaker(reader);
 
-                    double dummyRelLevel;
+                    double relLevel;
                     // Levels in files of version 2 or lower are read with the V1 number format;
                     // CUR_VERSION is 2, so the other branch is not reached while reading.
                     if (version <= 2)
-                        dummyRelLevel = Helper.ReadAttributeDoubleV1(reader, "Val");
+                        relLevel = Helper.ReadAttributeDoubleV1(reader, "Val");
                     else
-                        dummyRelLevel = Helper.ReadAttributeDouble(reader, "Val");
+                        relLevel = Helper.ReadAttributeDouble(reader, "Val");
 
                     reader.ReadStartElement();
 
@@ -78,41 +78,41 @@ namespace ArcDoc
 
                     // Uses the creating indexer setter, so a duplicate entry overwrites instead of
                     // throwing.
-                    this[p, s] = dummyRelLevel;
+                    this[p, s] = relLevel;
                 }
                 else if (reader.Name.Equals("RefLevel"))
                 {
                     int innerStartDepth = reader.Depth;
 
                     Profile p = proc.ReadXmlProfile(reader);
-                    double dummyLevel;
+                    double level;
                     if (version <= 2)
-                        dummyLevel = Helper.ReadAttributeDoubleV1(reader, "Val");
+                        level = Helper.ReadAttributeDoubleV1(reader, "Val");
                     else
-                        dummyLevel = Helper.ReadAttributeDouble(reader, "Val");
+                        level = Helper.ReadAttributeDouble(reader, "Val");
 
                     reader.ReadStartElement();
 
                     if (reader.NodeType == XmlNodeType.EndElement && innerStartDepth <= reader.Depth)
                         reader.ReadEndElement();
-                    set_RefLevel(p, dummyLevel);
+                    set_RefLevel(p, level);
                 }
                 else if (reader.Name.Equals("RefLevelOffset"))
                 {
                     int innerStartDepth = reader.Depth;
 
                     Profile p = proc.ReadXmlProfile(reader);
-                    double dummyLevelOffset;
+                    double levelOffset;
                     if (version <= 2)
-                        dummyLevelOffset = Helper.ReadAttributeDoubleV1(reader, "Val");
+                        levelOffset = Helper.ReadAttributeDoubleV1(reader, "Val");
                     else
-                        dummyLevelOffset = Helper.ReadAttributeDouble(reader, "Val");
+                        levelOffset = Helper.ReadAttributeDouble(reader, "Val");
 
                     reader.ReadStartElement();
 
                     if (reader.NodeType == XmlNodeType.EndElement && innerStartDepth <= reader.Depth)
                         reader.ReadEndElement();
-                    set_RefLevelOffset(p, dummyLevelOffset);
+                    set_RefLevelOffset(p, levelOffset);
                 }
                 else if (reader.Name.Equals("Context"))
                 {
