@@ -190,13 +190,13 @@ namespace Printer
                                             // Draw a page of graphs.
                                             var g1 = printInfo.graph1;
                                             var g2 = printInfo.graph2;
-                                            Profile s = null;
-                                            Speaker sp = null;
+                                            Profile profile = null;
+                                            Speaker speaker = null;
                                             // Advances the speaker cursor held in printInfo, so
                                             // each call to PrintPage consumes one or two speakers
                                             // and repeated calls walk through every profile.
-                                            printInfo.NextSpeaker(ref s, ref sp, controller);
-                                            List<CGraph.CurveData> c1 = controller.GetDisplayCurves(s, sp, true, true, true, true);
+                                            printInfo.NextSpeaker(ref profile, ref speaker, controller);
+                                            List<CGraph.CurveData> c1 = controller.GetDisplayCurves(profile, speaker, true, true, true, true);
 
                                             // Halves the area for two graphs, each side losing one
                                             // padding so the gap between them is twice the
@@ -211,8 +211,8 @@ namespace Printer
                                             // curves as the graph's maximum, so each graph is set
                                             // relative to its profile's reference level; the
                                             // right-hand axis has no curves.
-                                            g1.SetData(c1, controller.GetRefLevel(s) + 15, null, 0);
-                                            g1.Caption.Name = controller[s] + " " + sp.Name;
+                                            g1.SetData(c1, controller.GetRefLevel(profile) + 15, null, 0);
+                                            g1.Caption.Name = controller[profile] + " " + speaker.Name;
                                             g1.printTo(e, rect);
 
                                             // The second graph is drawn only when speakers remain
@@ -222,8 +222,8 @@ namespace Printer
                                             // page.
                                             if (!printInfo.IsDone() && !printInfo.NextSpeakerIsNewProfile())
                                             {
-                                                printInfo.NextSpeaker(ref s, ref sp, controller);
-                                                List<CGraph.CurveData> c2 = controller.GetDisplayCurves(s, sp, true, true, true, true);
+                                                printInfo.NextSpeaker(ref profile, ref speaker, controller);
+                                                List<CGraph.CurveData> c2 = controller.GetDisplayCurves(profile, speaker, true, true, true, true);
 
                                                 // Moves past the first graph and the two paddings to
                                                 // the second half.
@@ -232,8 +232,8 @@ namespace Printer
                                                 else
                                                     rect.Offset(0, padding * 2 + rect.Height);
 
-                                                g2.SetData(c2, controller.GetRefLevel(s) + 15, null, 0);
-                                                g2.Caption.Name = controller[s] + " " + sp.Name;
+                                                g2.SetData(c2, controller.GetRefLevel(profile) + 15, null, 0);
+                                                g2.Caption.Name = controller[profile] + " " + speaker.Name;
                                                 g2.printTo(e, rect);
                                             }
 
