@@ -177,9 +177,9 @@ partial class ProgrammingWorker : IWorker
                 comm.Reconnect();
                 return true;
             }
-            catch (CommException fuck)
+            catch (CommException ex)
             {
-                if (MessageBox(window, "Lost connection with the system after attempting a firmware update." + "\n" + fuck.Message, "Room Correction 2", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error) == System.Windows.Forms.DialogResult.Cancel)
+                if (MessageBox(window, "Lost connection with the system after attempting a firmware update." + "\n" + ex.Message, "Room Correction 2", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error) == System.Windows.Forms.DialogResult.Cancel)
                 {
                     break;
                 }
