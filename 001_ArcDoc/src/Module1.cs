@@ -370,8 +370,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
     
@@ -383,8 +382,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 
@@ -402,8 +400,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 
@@ -415,8 +412,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 
@@ -428,8 +424,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 

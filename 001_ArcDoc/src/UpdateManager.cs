@@ -270,8 +270,7 @@ partial class UpdateManager : Controller.IAutomaticUpdateManager, IDisposable
 
     private UpdateState runUpdate()
     {
-        string installPath = filePath;
-        var proc = Process.Start(installPath);
+        var proc = Process.Start(filePath);
         if (proc != null)
             return UpdateState.None;
 

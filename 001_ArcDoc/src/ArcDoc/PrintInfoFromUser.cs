@@ -37,8 +37,7 @@ namespace ArcDoc
         public virtual void WriteXml(XmlWriter writer, Processor proc)
         {
             // Always writes the current version, whatever version was read.
-            int v = CUR_VERSION;
-            writer.WriteAttributeString("Version", v.ToString());
+            writer.WriteAttributeString("Version", CUR_VERSION.ToString());
             writer.WriteAttributeString("SystemOwner", SystemOwner);
             writer.WriteAttributeString("SystemCalibrator", SystemCalibrator);
             writer.WriteAttributeString("Notes", Notes);

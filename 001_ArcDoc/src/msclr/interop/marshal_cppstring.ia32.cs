@@ -12,8 +12,7 @@ namespace msclr.interop
         /// </summary>
         public UnicodeStringHandle( char** _to_object, string _from_object)
         {
-            System.IntPtr local_ip1 = System.Runtime.InteropServices.Marshal.StringToHGlobalUni( _from_object );
-            this._ip = local_ip1;
+            this._ip = System.Runtime.InteropServices.Marshal.StringToHGlobalUni( _from_object );
             *_to_object = (char*)this._ip.ToPointer();
         }
 
