@@ -242,7 +242,7 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
             }
             finally
             {
-                ((IDisposable)correctionManager).Dispose();
+                correctionManager.Dispose();
             }
         }
         else
