@@ -193,14 +193,12 @@ class QuickMeasurementWorker : IQuickMeasurementWorker, IDisposable
         worker = bw;
         if (comm != null)
         {
-            Processor p = proc;
             // TrySet is used here so that a failed exit command does not stop the device from
             // being disconnected.
-            if (p != null) TrySet(p.getArcModeExitCommand());
+            if (proc != null) TrySet(proc.getArcModeExitCommand());
         }
 
-        var dv = dev;
-        if (dv != null) dv.disconnect();
+        if (dev != null) dev.disconnect();
 
         // Clearing these means a later Disconnect sends no exit command.
         comm = null;
