@@ -13,75 +13,75 @@ internal partial class Module1
     /// The curve engine: the vectors of a CCurve and the items of a vector, as pointers into the
     /// memory the curve owns.
     /// </summary>
-    internal static unsafe DbleVect* GetCurveFrequencies(CCurve* p0)
+    internal static unsafe DbleVect* GetCurveFrequencies(CCurve* curve)
     {
-        return &p0->freqs;
+        return &curve->freqs;
     }
 
-    internal static unsafe DbleVect* GetCurveMagnitudes(CCurve* p0)
+    internal static unsafe DbleVect* GetCurveMagnitudes(CCurve* curve)
     {
-        return &p0->mags;
+        return &curve->mags;
     }
 
-    internal static unsafe int GetCurveSize(CCurve* p0)
+    internal static unsafe int GetCurveSize(CCurve* curve)
     {
-        return p0->freqs.count;
+        return curve->freqs.count;
     }
 
     /// <summary>
     /// Every writer of a CCurve keeps its vectors current, so there is nothing left to refresh.
     /// </summary>
-    internal static unsafe void UpdateCurve(CCurve* p0)
+    internal static unsafe void UpdateCurve(CCurve* curve)
     {
     }
 
-    internal static unsafe double* GetVectorItem(DbleVect* p0, int p1)
+    internal static unsafe double* GetVectorItem(DbleVect* vector, int index)
     {
-        if (p1 < 0 || p1 >= p0->count)
+        if (index < 0 || index >= vector->count)
             throw new IndexOutOfRangeException();
-        return p0->data + p1;
+        return vector->data + index;
     }
 
     /// <summary>
-    /// p0 raised to the whole power p1; a negative p1 gives the reciprocal.
+    /// x raised to the whole power exponent; a negative exponent gives the reciprocal.
     /// </summary>
-    internal static double PowInt(double p0, short p1)
+    internal static double PowInt(double x, short exponent)
     {
         double result = 1.0;
-        int n = Math.Abs((int)p1);
+        int n = Math.Abs((int)exponent);
         for (int i = 0; i < n; i++)
-            result *= p0;
-        return (p1 < 0) ? 1.0 / result : result;
+            result *= x;
+        return (exponent < 0) ? 1.0 / result : result;
     }
 
     internal static void InitDbToNepersFactor()
     {
         // ln(10)/20 is about 0.1151. Multiplying a dB value by it gives nepers: for example 20 dB
         // * 0.1151 = 2.303, and exp(2.303) = 10.
-        dp = Math.Log(10.0) * 0.05;
+        dbToNepersFactor = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitRmsFromDbFactor()
     {
         // 20/ln(10) is about 8.686, the inverse of the dB-to-nepers factor: for example 2.303 *
         // 8.686 = 20 dB.
-        dr = 20.0 / Math.Log(10.0);
+        rmsFromDbFactor = 20.0 / Math.Log(10.0);
     }
     
     internal static void InitDbToNepersFactorAlt()
     {
-        fn = Math.Log(10.0) * 0.05;
+        dbToNepersFactorAlt = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactor()
     {
-        fp = 20.0 / Math.Log(10.0);
+        dbFromNepersFactor = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitHalfLogFactor()
     {
         // ln(2)/2 is about 0.3466.
-        fs = Math.Log(2.0) * 0.5;
+        halfLogFactor = Math.Log(2.0) * 0.5;
     }    
 
     /// <summary>
@@ -177,35 +177,35 @@ internal partial class Module1
 
     internal static void InitDbToNepersFactorB()
     {
-        go = Math.Log(10.0) * 0.05;
+        dbToNepersFactorB = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactorB()
     {
-        gq = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorB = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitDbToNepersFactorC()
     {
-        gt = Math.Log(10.0) * 0.05;
+        dbToNepersFactorC = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactorC()
     {
-        gv = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorC = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitDbToNepersFactorD()
     {
-        gy = Math.Log(10.0) * 0.05;
+        dbToNepersFactorD = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitDbFromNepersFactorD()
     {
-        ha = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorD = 20.0 / Math.Log(10.0);
     }
     
-    internal static unsafe void WriteXml(MeasurementCurve this_ptr, System.Xml.XmlWriter writer)
+    internal static unsafe void WriteXml(MeasurementCurve measurement, System.Xml.XmlWriter writer)
     {
         int numPoints;
         int version = 2;
@@ -214,7 +214,7 @@ internal partial class Module1
         // rules before it reads the points.
         writer.WriteAttributeString("Version", version.ToString());
 
-        CCurve* curve = this_ptr.GetCurve();
+        CCurve* curve = measurement.GetCurve();
 
         if (curve != null)
         {
@@ -225,23 +225,23 @@ internal partial class Module1
 
             writer.WriteAttributeString("Count", numPoints.ToString());
             
-            DbleVect* fArg = GetCurveFrequencies(curve);
-            DbleVect* mArg = GetCurveMagnitudes(curve);
+            DbleVect* freqs = GetCurveFrequencies(curve);
+            DbleVect* mags = GetCurveMagnitudes(curve);
 
             for (int i = 0; i < numPoints; i++)
             {
                 writer.WriteStartElement("Point");
 
                 writer.WriteStartAttribute("F");
-                double* pArg = GetVectorItem(fArg, i);
+                double* freq = GetVectorItem(freqs, i);
                 // The values are stored as float to keep the XML short. Readers get single
                 // precision back even though the curve holds doubles.
-                writer.WriteValue((float)*pArg);
+                writer.WriteValue((float)*freq);
                 writer.WriteEndAttribute();
 
                 writer.WriteStartAttribute("M");
-                double* qArg = GetVectorItem(mArg, i);
-                writer.WriteValue((float)*qArg);
+                double* mag = GetVectorItem(mags, i);
+                writer.WriteValue((float)*mag);
                 writer.WriteEndAttribute();
 
                 writer.WriteEndElement();
@@ -321,45 +321,45 @@ internal partial class Module1
     internal static void InitPeakLimit()
     {
         // 2^14 = 16384. PowInt takes a short exponent.
-        jg = (int)PowInt(2.0, 14);
+        peakLimit = (int)PowInt(2.0, 14);
     }
 
     internal static void InitPi()
     {
         // atan(1) is pi/4, so this gives pi (3.14159...) without a literal.
-        jr = Math.Atan(1.0) * 4.0;
+        pi = Math.Atan(1.0) * 4.0;
     }
 
     internal static void InitTau()
     {
         // atan(1) * 8 is 2*pi, about 6.28319.
-        ir = Math.Atan(1.0) * 8.0;
+        tau = Math.Atan(1.0) * 8.0;
     }
 
     internal static void InitDbFromNepersFactorE()
     {
-        hs = 20.0 / Math.Log(10.0);
+        dbFromNepersFactorE = 20.0 / Math.Log(10.0);
     }
 
     internal static void InitDbToNepersFactorE()
     {
-        je = Math.Log(10.0) * 0.05;
+        dbToNepersFactorE = Math.Log(10.0) * 0.05;
     }
 
     internal static void InitHalfLogFactorB()
     {
-        hv = Math.Log(2.0) * 0.5;
+        halfLogFactorB = Math.Log(2.0) * 0.5;
     }
     
     internal static void InitSqrtTwo()
     {
-        ie = Math.Sqrt(2.0);
+        sqrtTwo = Math.Sqrt(2.0);
     }
 
     internal static void InitInvSqrtTwo()
     {
         // 1/sqrt(2) is about 0.7071.
-        jj = 1.0 / Math.Sqrt(2.0);
+        invSqrtTwo = 1.0 / Math.Sqrt(2.0);
     }
 
     internal static int ReadAttributeInt(XmlReader reader, string expectedName)
@@ -370,8 +370,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
     
@@ -383,8 +382,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 
@@ -396,14 +394,13 @@ internal partial class Module1
     {
         if (reader.MoveToAttribute(expectedName))
         {
-            string locale = reader.ReadContentAsString();
-            locale = locale.Replace(",", ".");
-            return XmlConvert.ToDouble(locale);
+            string text = reader.ReadContentAsString();
+            text = text.Replace(",", ".");
+            return XmlConvert.ToDouble(text);
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 
@@ -415,8 +412,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 
@@ -428,8 +424,7 @@ internal partial class Module1
         }
         else
         {
-            XmlException exception = new XmlException("Invalid entry for " + expectedName);
-            throw exception;
+            throw new XmlException("Invalid entry for " + expectedName);
         }
     }
 
@@ -527,9 +522,9 @@ internal partial class Module1
                 Application.Run(new ArcApp.MainWindow(inFilename, logFilename));
             }
         }
-        catch (Exception Exception)
+        catch (Exception ex)
         {
-            MessageBox.Show(Exception.ToString(), "Uncaught exception!");
+            MessageBox.Show(ex.ToString(), "Uncaught exception!");
         }
 
         // Closes the log file that SetNativeLogFile opened, so it can be deleted.
