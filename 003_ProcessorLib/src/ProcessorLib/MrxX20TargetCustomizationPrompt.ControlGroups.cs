@@ -266,7 +266,7 @@ namespace ProcessorLib
         /// Handlers ignore events while firstTimeUpdate is set, so the dialog filling its own
         /// controls is not taken as a user edit.
         /// </summary>
-        private void subwoofer2HighPassOrder_SelectedIndexChanged(object A_0, EventArgs A_1)
+        private void subwoofer2HighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (!firstTimeUpdate)
             {
@@ -289,7 +289,7 @@ namespace ProcessorLib
         }
 
 
-        private void subwoofer2HighPassFrequency_Validated(object A_0, EventArgs A_1)
+        private void subwoofer2HighPassFrequency_Validated(object sender, EventArgs e)
         {
             if (!firstTimeUpdate)
             {
@@ -308,7 +308,7 @@ namespace ProcessorLib
             }
         }
 
-        private void subwoofer2MinimumEqFrequency_Validated(object A_0, EventArgs A_1)
+        private void subwoofer2MinimumEqFrequency_Validated(object sender, EventArgs e)
         {
             if (!firstTimeUpdate)
             {
@@ -331,7 +331,7 @@ namespace ProcessorLib
                 Focus(curProfileView, GetSubwoofers2(curProfileView));
         }
 
-        private void roomGain_Validated(object A_0, EventArgs A_1)
+        private void roomGain_Validated(object sender, EventArgs e)
         {
             if (!firstTimeUpdate)
             {
@@ -347,7 +347,7 @@ namespace ProcessorLib
         }
 
 
-        private void maximumEqFrequency_Validated(object A_0, EventArgs A_1)
+        private void maximumEqFrequency_Validated(object sender, EventArgs e)
         {
             if (!firstTimeUpdate)
             {
@@ -359,7 +359,7 @@ namespace ProcessorLib
         }
 
 
-        private void name_Validated(object A_0, EventArgs A_1)
+        private void name_Validated(object sender, EventArgs e)
         {
             if (!firstTimeUpdate)
             {
@@ -369,7 +369,7 @@ namespace ProcessorLib
         }
 
 
-        private void autoDetectButton_Click(object A_0, EventArgs A_1)
+        private void autoDetectButton_Click(object sender, EventArgs e)
         {
             // Auto-detect throws away every profile's edits and builds fresh defaults before
             // detection fills them in.
@@ -456,14 +456,15 @@ namespace ProcessorLib
 
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
-                // The finally block makes sure the base form is disposed even if my() throws.
+                // The finally block makes sure the base form is disposed even if
+                // DisposeComponents() throws.
                 try
                 {
-                    my();
+                    DisposeComponents();
                 }
                 finally
                 {

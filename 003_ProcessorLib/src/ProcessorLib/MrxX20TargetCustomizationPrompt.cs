@@ -524,7 +524,7 @@ namespace ProcessorLib
         /// <summary>
         /// The destructor's part of Dispose: the designer's components.
         /// </summary>
-        private void my()
+        private void DisposeComponents()
         {
             if (components != null)
             {
