@@ -856,7 +856,7 @@ internal class ProcessorHelpers
 			string text = "ARCCRP0000";
 			return new System.Collections.Generic.List<Command>
 			{
-				new MrxX20WeirdCommandHelper(text, "ARCCRP?", "Stopping the ARC sweep", text)
+				new MrxX20AltResponseCommandHelper(text, "ARCCRP?", "Stopping the ARC sweep", text)
 			};
 		}
 

@@ -262,7 +262,7 @@ namespace MrxX10
 		}
 		public void AddChannelXOver(MrxX10Profile p, MrxX10SpeakerCombination c, int xover)
 		{
-			if(xover == 0) results.Add(new MrxX10WeirdCommandHelper("ARCXOS" + p.Number + c.Number + "000", "ARCXOS" + p.Number + c.Number + "?",
+			if(xover == 0) results.Add(new MrxX10AltResponseCommandHelper("ARCXOS" + p.Number + c.Number + "000", "ARCXOS" + p.Number + c.Number + "?",
 				p.Name + ": Setting the " + c.Name + " to full range", "ARCXOS" + p.Number + c.Number + "?00"));
 			else results.Add(new ProcessorLib.CommandHelper("ARCXOS" + p.Number + c.Number + xover.ToString("D3"),
 				"ARCXOS" + p.Number + c.Number + "?",

@@ -6,11 +6,11 @@ using ProcessorLib;
 
 namespace MrxX10
 {
-class MrxX10WeirdCommandHelper : CommandHelper
+class MrxX10AltResponseCommandHelper : CommandHelper
 {
     string altAcceptedResponse;
 
-    public MrxX10WeirdCommandHelper(string set, string get, string description, string altAcceptedResponse)
+    public MrxX10AltResponseCommandHelper(string set, string get, string description, string altAcceptedResponse)
         : base(set, get, description)
     {
         this.altAcceptedResponse = altAcceptedResponse;

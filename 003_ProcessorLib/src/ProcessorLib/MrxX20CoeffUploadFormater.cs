@@ -305,7 +305,7 @@ namespace ProcessorLib
 			{
 				// A crossover of 0 means full range. This case uses a different helper with its
 				// own expected reply form.
-				this.results.Add(new MrxX20WeirdCommandHelper(FormatHelper.Format("ARCXOS{0:D1}{1:D1}{2:D3}", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c), 0),
+				this.results.Add(new MrxX20AltResponseCommandHelper(FormatHelper.Format("ARCXOS{0:D1}{1:D1}{2:D3}", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c), 0),
 								FormatHelper.Format("ARCXOS{0:D1}{1:D1}?", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c)),
 								FormatHelper.Format("{0}: Setting the {1} to full range", p.Name, c.Name),
 								FormatHelper.Format("ARCXOS{0:D1}{1:D1}?00", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c))));

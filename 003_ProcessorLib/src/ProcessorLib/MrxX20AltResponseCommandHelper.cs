@@ -3,10 +3,10 @@ using System.Threading;
 
 namespace ProcessorLib
 {
-	class MrxX20WeirdCommandHelper : CommandHelper
+	class MrxX20AltResponseCommandHelper : CommandHelper
 	{
 		private string altAcceptedResponse;
-		public MrxX20WeirdCommandHelper (string set, string get, string description, string altAcceptedResponse) : base(set,get,description)
+		public MrxX20AltResponseCommandHelper (string set, string get, string description, string altAcceptedResponse) : base(set,get,description)
 		{	
 			this.altAcceptedResponse = altAcceptedResponse;
 		}
