@@ -122,7 +122,7 @@ namespace ProcessorLib
 		/// Every word is folded into the block checksum and appended as 8 hex digits. After 32
 		/// words the segment command is emitted and the next segment header is started.
 		/// </summary>
-		void nb(UInt32 value)
+		void AppendWord(UInt32 value)
 		{
 			this.checksum = Module1.ks(value, this.checksum);
 
@@ -137,10 +137,10 @@ namespace ProcessorLib
 		}
 
 		/// <summary>
-		/// This is the same as nb for signed values. The checksum uses the raw bit pattern, and
-		/// negative values format as two's-complement hex.
+		/// This is the same as AppendWord for signed values. The checksum uses the raw bit pattern,
+		/// and negative values format as two's-complement hex.
 		/// </summary>
-		void nc(Int32 value)
+		void AppendSignedWord(Int32 value)
 		{
 			this.checksum = Module1.ks((UInt32)value, this.checksum);
 
@@ -158,9 +158,9 @@ namespace ProcessorLib
 		/// After 32 segments (1024 words) the block is complete. The checksum and write commands
 		/// follow its last segment, in that order.
 		/// </summary>
-		void nd(UInt32 value)
+		void SendWord(UInt32 value)
 		{
-			this.nb(value);
+			this.AppendWord(value);
 			if (this.curTxSegment == SegmentsPerBlock)
 			{
 				this.results.Add(this.FormChecksumCommand());
@@ -170,9 +170,9 @@ namespace ProcessorLib
 			}
 		}
 
-		void ne(Int32 value)
+		void SendSignedWord(Int32 value)
 		{
-			this.nc(value);
+			this.AppendSignedWord(value);
 			if (this.curTxSegment == SegmentsPerBlock)
 			{
 				this.results.Add(this.FormChecksumCommand());
@@ -187,7 +187,7 @@ namespace ProcessorLib
 		/// group minus one above bit 16, and the start index in the low 16 bits. For example, with
 		/// 70 data words the group at index 64 has rem = 6, so its count field is 5.
 		/// </summary>
-		void nf(Int32 value)
+		void SendCoefficient(Int32 value)
 		{
 			UInt32 startIdx = this.curWord;
 			if ((startIdx % WordsPerDspFlashBlock) == 0)
@@ -200,10 +200,10 @@ namespace ProcessorLib
 					rem = wpb - startIdx;
 				}
 
-				this.nd(((rem - 1) | 0xFFFFF500u) << 16 | startIdx);
+				this.SendWord(((rem - 1) | 0xFFFFF500u) << 16 | startIdx);
 			}
 
-			this.ne(value);
+			this.SendSignedWord(value);
 			this.curWord++;
 		}
 
@@ -244,9 +244,9 @@ namespace ProcessorLib
 			this.checksum = Module1.kr();
 			this.sb.Clear();
 			this.PrepTxCommand();
-			// The total word count is sent first, through nd. Because of this it has no group
-			// header of its own and does not advance curWord.
-			this.nd(totalNumberWords);
+			// The total word count is sent first, through SendWord. Because of this it has no
+			// group header of its own and does not advance curWord.
+			this.SendWord(totalNumberWords);
 			this.AddCoefficient(0);
 			this.AddCoefficient(0);
 		}
@@ -260,7 +260,7 @@ namespace ProcessorLib
 				throw new ArgumentException("Can't add more words than the total count");
 			}
 
-			this.nf(value);
+			this.SendCoefficient(value);
 		}
 
 		public void AddProfileName(BasicProfile p, string name)
@@ -367,7 +367,7 @@ namespace ProcessorLib
 				// Zero words are padded up to the next block boundary. This makes the final
 				// partial block get its checksum and write commands.
 				while (this.curTxSegment != 0 || this.wordsInCurTxSegment != 0)
-					this.ne(0);
+					this.SendSignedWord(0);
 			}
 		}
 
