@@ -175,14 +175,14 @@ internal class ProcessorHelpers
 										{
 											MrxX10Biquad biq = enumerator4.Current;
 											short num2 = 0;
-											while ((int)num2 < biq.c.Length)
+											while ((int)num2 < biq.coefficients.Length)
 											{
 												// Each coefficient is scaled by 2^31 - 1 to a signed
 												// 32-bit fixed-point value. For example, 0.5 becomes
 												// 1073741823. A coefficient above 1.0 or below -1.0
 												// does not fit in an int, and the cast gives an
 												// unspecified result.
-												mrxX10CoeffUploadFormater.AddCoefficient((int)(biq.c[(int)num2] * 2147483647.0));
+												mrxX10CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)num2] * 2147483647.0));
 												num2 += 1;
 											}
 										}
@@ -681,9 +681,9 @@ internal class ProcessorHelpers
 										{
 											MrxX20Biquad biq = enumerator4.Current;
 											short num3 = 0;
-											while ((int)num3 < biq.c.Length)
+											while ((int)num3 < biq.coefficients.Length)
 											{
-												mrxX20CoeffUploadFormater.AddCoefficient((int)(biq.c[(int)num3] * 2147483647.0));
+												mrxX20CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)num3] * 2147483647.0));
 												num3 += 1;
 											}
 										}

@@ -11,18 +11,18 @@ namespace MrxX10
 	/// </summary>
 	class MrxX10Biquad
 	{
-		public double[] c = new double[5];
+		public double[] coefficients = new double[5];
 		[System.Runtime.CompilerServices.IndexerName("ic")]
-		public int this[int indx] { get { return (int)(c[indx] * 2147483647.0); } }
-		public MrxX10Biquad(ProcessorLib.Biquad b) { c[0] = b.A0 * 0.25; c[1] = b.A1 * 0.25; c[2] = b.A2 * 0.25; c[3] = -b.B1 * 0.5; c[4] = -b.B2 * 0.5; }
+		public int this[int indx] { get { return (int)(coefficients[indx] * 2147483647.0); } }
+		public MrxX10Biquad(ProcessorLib.Biquad b) { coefficients[0] = b.A0 * 0.25; coefficients[1] = b.A1 * 0.25; coefficients[2] = b.A2 * 0.25; coefficients[3] = -b.B1 * 0.5; coefficients[4] = -b.B2 * 0.5; }
 		/// <summary>
 		/// Pure gain stage with no filtering; 0.25 matches the numerator scaling used for real
 		/// biquads.
 		/// </summary>
-		public MrxX10Biquad(double gain) { c[0] = gain * 0.25; c[1] = 0; c[2] = 0; c[3] = 0; c[4] = 0; }
-		public MrxX10Biquad() { c[0] = 0.25; c[1] = 0; c[2] = 0; c[3] = 0; c[4] = 0; }
-		public double maximumNumeratorMagnitude() { return Math.Max(Math.Max(Math.Abs(c[0]), Math.Abs(c[1])), Math.Abs(c[2])); }
-		public void multiplyNumerator(double factor) { c[0] *= factor; c[1] *= factor; c[2] *= factor; }
+		public MrxX10Biquad(double gain) { coefficients[0] = gain * 0.25; coefficients[1] = 0; coefficients[2] = 0; coefficients[3] = 0; coefficients[4] = 0; }
+		public MrxX10Biquad() { coefficients[0] = 0.25; coefficients[1] = 0; coefficients[2] = 0; coefficients[3] = 0; coefficients[4] = 0; }
+		public double maximumNumeratorMagnitude() { return Math.Max(Math.Max(Math.Abs(coefficients[0]), Math.Abs(coefficients[1])), Math.Abs(coefficients[2])); }
+		public void multiplyNumerator(double factor) { coefficients[0] *= factor; coefficients[1] *= factor; coefficients[2] *= factor; }
 		public static int CoefficientCount = 5;
 	}
 	class MrxX10ChanEq

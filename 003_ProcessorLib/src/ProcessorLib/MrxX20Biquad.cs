@@ -17,14 +17,13 @@ namespace ProcessorLib
             {
                 // Converts to full-scale 32-bit fixed point; 0.5 becomes 1073741823. Values of 1.0
                 // or more fall outside the int range.
-                return (int)(c[indx] * 2147483647.0);
+                return (int)(coefficients[indx] * 2147483647.0);
             }
         }
 
 
         public MrxX20Biquad(Biquad b)
         {
-            double[] coefficients = c;
             coefficients[0] = b.A0 * 0.25;
             coefficients[1] = b.A1 * 0.25;
             coefficients[2] = b.A2 * 0.25;
@@ -39,7 +38,6 @@ namespace ProcessorLib
         /// </summary>
         public MrxX20Biquad(double gain)
         {
-            double[] coefficients = c;
             coefficients[0] = gain * 0.25;
             coefficients[1] = 0.0;
             coefficients[2] = 0.0;
@@ -53,7 +51,6 @@ namespace ProcessorLib
         /// </summary>
         public MrxX20Biquad()
         {
-            double[] coefficients = c;
             coefficients[0] = 0.25;
             coefficients[1] = 0.0;
             coefficients[2] = 0.0;
@@ -64,19 +61,19 @@ namespace ProcessorLib
         public double maximumNumeratorMagnitude()
         {
             return Math.Max(
-              Math.Max(Math.Abs(c[0]), Math.Abs(c[1])),
-              Math.Abs(c[2])
+              Math.Max(Math.Abs(coefficients[0]), Math.Abs(coefficients[1])),
+              Math.Abs(coefficients[2])
           );
         }
 
         public void multiplyNumerator(double factor)
         {
-            c[0] *= factor;
-            c[1] *= factor;
-            c[2] *= factor;
+            coefficients[0] *= factor;
+            coefficients[1] *= factor;
+            coefficients[2] *= factor;
         }
 
-        public double[] c = new double[CoefficientCount];
+        public double[] coefficients = new double[CoefficientCount];
         public static int CoefficientCount = 5;
     }
 }
