@@ -174,16 +174,16 @@ internal class ProcessorHelpers
 										while (enumerator4.MoveNext())
 										{
 											MrxX10Biquad biq = enumerator4.Current;
-											short num2 = 0;
-											while ((int)num2 < biq.coefficients.Length)
+											short coefIndex = 0;
+											while ((int)coefIndex < biq.coefficients.Length)
 											{
 												// Each coefficient is scaled by 2^31 - 1 to a signed
 												// 32-bit fixed-point value. For example, 0.5 becomes
 												// 1073741823. A coefficient above 1.0 or below -1.0
 												// does not fit in an int, and the cast gives an
 												// unspecified result.
-												mrxX10CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)num2] * 2147483647.0));
-												num2 += 1;
+												mrxX10CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)coefIndex] * 2147483647.0));
+												coefIndex += 1;
 											}
 										}
 									}
@@ -205,16 +205,16 @@ internal class ProcessorHelpers
 					Profile profile2 = enumerator5.Current;
 					MrxX10Profile p = (MrxX10Profile)profile2;
 					TargetCustomizationInfo custInfo = spkrConfig.GetCustInfo(p);
-					string value;
+					string profileName;
 					if (custInfo != null)
 					{
-						value = custInfo.Name;
+						profileName = custInfo.Name;
 					}
 					else
 					{
-						value = p.Name;
+						profileName = p.Name;
 					}
-					mrxX10CoeffUploadFormater.AddProfileName(p, value);
+					mrxX10CoeffUploadFormater.AddProfileName(p, profileName);
 					using (System.Collections.Generic.List<SpeakerCombination>.Enumerator enumerator6 = combinations.GetEnumerator())
 					{
 						while (enumerator6.MoveNext())
@@ -229,22 +229,22 @@ internal class ProcessorHelpers
 								mrxX10CoeffUploadFormater.AddSpeakerCombination(p, speakerCombination2, combinationState);
 							}
 							TargetCustomizationInfo custInfo2 = spkrConfig.GetCustInfo(profile2);
-							uint num3;
+							uint crossover;
 							if (custInfo2 != null && custInfo2.contains(speakerCombination))
 							{
-								num3 = custInfo2.get_Crossover(speakerCombination);
+								crossover = custInfo2.get_Crossover(speakerCombination);
 							}
 							else
 							{
 								// 80 Hz is the crossover used when the profile has no
 								// customization, or its customization lacks this combination.
-								num3 = 80u;
+								crossover = 80u;
 							}
 							// The subwoofer crossover is always sent as 120, whatever value is
 							// stored.
 							if (MrxX10SpeakerCombination.Subwoofer == speakerCombination2)
 							{
-								num3 = 120u;
+								crossover = 120u;
 							}
 							else
 							{
@@ -256,11 +256,11 @@ internal class ProcessorHelpers
 										// A crossover of 0 marks a full-range combination. This
 										// applies only to non-sub combinations that have
 										// customization data.
-										num3 = 0u;
+										crossover = 0u;
 									}
 								}
 							}
-							mrxX10CoeffUploadFormater.AddChannelXOver(p, speakerCombination2, (int)num3);
+							mrxX10CoeffUploadFormater.AddChannelXOver(p, speakerCombination2, (int)crossover);
 						}
 					}
 					using (System.Collections.Generic.List<Speaker>.Enumerator enumerator7 = speakers.GetEnumerator())
@@ -584,7 +584,7 @@ internal class ProcessorHelpers
 			}
 			// Same block size rule as the X10 upload, taken from the caps passed in. caps must
 			// match what the unit expects, so the sizes line up.
-			uint value = (uint)(caps.sampleFs.Count * caps.speakers.Count) * caps.biqCount * 5u;
+			uint length = (uint)(caps.sampleFs.Count * caps.speakers.Count) * caps.biqCount * 5u;
 			System.Collections.Generic.List<Command> list = new System.Collections.Generic.List<Command>();
 			MrxX20CoeffUploadFormater mrxX20CoeffUploadFormater = new MrxX20CoeffUploadFormater(list);
 			using (System.Collections.Generic.List<Profile>.Enumerator enumerator = caps.profiles.GetEnumerator())
@@ -592,7 +592,7 @@ internal class ProcessorHelpers
 				while (enumerator.MoveNext())
 				{
 					Profile profile = enumerator.Current;
-					mrxX20CoeffUploadFormater.StartProfile(value);
+					mrxX20CoeffUploadFormater.StartProfile(length);
 					using (System.Collections.Generic.List<Frequency>.Enumerator enumerator2 = caps.sampleFs.GetEnumerator())
 					{
 						while (enumerator2.MoveNext())
@@ -603,7 +603,7 @@ internal class ProcessorHelpers
 								while (enumerator3.MoveNext())
 								{
 									Speaker speaker = enumerator3.Current;
-									double num = 1.0;
+									double gain = 1.0;
 									ChanEq chanEq = eq.TryGetChanEq(profile, speaker, fs);
 									if (pwReducedCommands)
 									{
@@ -622,14 +622,14 @@ internal class ProcessorHelpers
 											}
 											chanEq = eq.TryGetChanEq(profile, speaker, fs);
 										}
-										double num2 = spkrConfig.level(profile, speaker);
+										double level = spkrConfig.level(profile, speaker);
 										if (speaker.IsSub)
 										{
-											num2 = spkrConfig.TargetCustomizations[profile].RoomGain + num2;
+											level = spkrConfig.TargetCustomizations[profile].RoomGain + level;
 										}
 										// Converts the dB level to a linear gain, 10^(dB/20). For
 										// example, -6 dB gives about 0.501 and 0 dB gives 1.0.
-										num = System.Math.Exp(System.Math.Log(10.0) * num2 / 20.0);
+										gain = System.Math.Exp(System.Math.Log(10.0) * level / 20.0);
 									}
 									MrxX20ChanEq mrxX20ChanEq;
 									if (chanEq != null)
@@ -653,7 +653,7 @@ internal class ProcessorHelpers
 											{
 												atmosHeight = 0;
 											}
-											mrxX20ChanEq = new MrxX20ChanEq(chanEq, MrxX20AtmosFilters.get(fs, atmosHeight != 0), num, atmosGain != 0);
+											mrxX20ChanEq = new MrxX20ChanEq(chanEq, MrxX20AtmosFilters.get(fs, atmosHeight != 0), gain, atmosGain != 0);
 										}
 										else
 										{
@@ -680,11 +680,11 @@ internal class ProcessorHelpers
 										while (enumerator4.MoveNext())
 										{
 											MrxX20Biquad biq = enumerator4.Current;
-											short num3 = 0;
-											while ((int)num3 < biq.coefficients.Length)
+											short coefIndex = 0;
+											while ((int)coefIndex < biq.coefficients.Length)
 											{
-												mrxX20CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)num3] * 2147483647.0));
-												num3 += 1;
+												mrxX20CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)coefIndex] * 2147483647.0));
+												coefIndex += 1;
 											}
 										}
 									}
@@ -729,16 +729,16 @@ internal class ProcessorHelpers
 					if (!pwReducedCommands)
 					{
 						TargetCustomizationInfo custInfo = spkrConfig.GetCustInfo(p);
-						string value2;
+						string profileName;
 						if (custInfo != null)
 						{
-							value2 = custInfo.Name;
+							profileName = custInfo.Name;
 						}
 						else
 						{
-							value2 = p.Name;
+							profileName = p.Name;
 						}
-						mrxX20CoeffUploadFormater.AddProfileName(p, value2);
+						mrxX20CoeffUploadFormater.AddProfileName(p, profileName);
 						using (System.Collections.Generic.List<SpeakerCombination>.Enumerator enumerator6 = combinations.GetEnumerator())
 						{
 							while (enumerator6.MoveNext())
@@ -761,21 +761,21 @@ internal class ProcessorHelpers
 								SpeakerCombination speakerCombination2 = enumerator7.Current;
 								BasicSpeakerCombination basicSpeakerCombination2 = (BasicSpeakerCombination)speakerCombination2;
 								TargetCustomizationInfo custInfo2 = spkrConfig.GetCustInfo(profile2);
-								uint num4;
+								uint crossover;
 								if (custInfo2 != null && custInfo2.contains(speakerCombination2))
 								{
-									num4 = custInfo2.get_Crossover(speakerCombination2);
+									crossover = custInfo2.get_Crossover(speakerCombination2);
 								}
 								else
 								{
 									// The default is 80 Hz, the sub is forced to 120, and a
 									// full-range non-sub is sent as 0, the same rules as the X10
 									// upload.
-									num4 = 80u;
+									crossover = 80u;
 								}
 								if (BasicSpeakerCombination.Subwoofer == basicSpeakerCombination2)
 								{
-									num4 = 120u;
+									crossover = 120u;
 								}
 								else
 								{
@@ -784,11 +784,11 @@ internal class ProcessorHelpers
 									{
 										if (custInfo3.get_IsFullRange(speakerCombination2))
 										{
-											num4 = 0u;
+											crossover = 0u;
 										}
 									}
 								}
-								mrxX20CoeffUploadFormater.AddChannelXOver(p, basicSpeakerCombination2, (int)num4);
+								mrxX20CoeffUploadFormater.AddChannelXOver(p, basicSpeakerCombination2, (int)crossover);
 							}
 						}
 					}
@@ -1232,7 +1232,7 @@ internal class ProcessorHelpers
 		{
 			TargetCustomizationInfo targetCustomizationInfo = new TargetCustomizationInfo();
 			// Fronts is marked full range only when the speaker list has no subwoofer.
-			bool flag = spkrs.Contains(BasicSpeakerCombination.Subwoofer);
+			bool subPresent = spkrs.Contains(BasicSpeakerCombination.Subwoofer);
 			// The default room gain here is 4 dB. The X10 default is 0.
 			targetCustomizationInfo.RoomGain = 4.0;
 			targetCustomizationInfo.MaxEqFs = caps.absMaxEqFreq;
@@ -1250,16 +1250,16 @@ internal class ProcessorHelpers
 					SpkrInfo spkrInfo = MakeDefaultSpkrInfo();
 					targetCustomizationInfo[speakerCombination] = spkrInfo;
 				}
-				byte b;
-				if (speakerCombination == BasicSpeakerCombination.Fronts && !flag)
+				byte fullRange;
+				if (speakerCombination == BasicSpeakerCombination.Fronts && !subPresent)
 				{
-					b = 1;
+					fullRange = 1;
 				}
 				else
 				{
-					b = 0;
+					fullRange = 0;
 				}
-				targetCustomizationInfo.set_IsFullRange(speakerCombination, b != 0);
+				targetCustomizationInfo.set_IsFullRange(speakerCombination, fullRange != 0);
 			}
 			return targetCustomizationInfo;
 		}
@@ -1318,20 +1318,20 @@ internal class ProcessorHelpers
 			{
 				if (spkrLevels.ContainsKey(pf))
 				{
-					double num;
+					double roomGain;
 					if (spkr.IsSub)
 					{
 						// Shown sub levels include the room gain, matching what the uploads send.
-						num = custInfo[pf].RoomGain;
+						roomGain = custInfo[pf].RoomGain;
 					}
 					else
 					{
-						num = 0.0;
+						roomGain = 0.0;
 					}
 					System.Collections.Generic.Dictionary<Speaker, double> dictionary = spkrLevels[pf];
 					if (dictionary.ContainsKey(spkr))
 					{
-						double num2 = dictionary[spkr] + num;
+						double num2 = dictionary[spkr] + roomGain;
 						box.Text = num2.ToString();
 						return;
 					}
