@@ -24,16 +24,16 @@ namespace MrxX10
         public override bool getMeasurementInfoFromUser(IWin32Window parent, ref List<ProcessorLib.MeasurementInfo> measurementList, ref List<ProcessorLib.Command> setupCommands, ref ProcessorLib.MeasurementContext context, ProcessorLib.PreMeasurementInfo info)
         {
             // The model type set by the subclass decides what the prompt offers.
-            MrxX10MeasInfo x32Info = new MrxX10MeasInfo(type);
-            using (ProcessorLib.MrxX10MeasurementPrompt dlg = new ProcessorLib.MrxX10MeasurementPrompt(x32Info))
+            MrxX10MeasInfo measInfo = new MrxX10MeasInfo(type);
+            using (ProcessorLib.MrxX10MeasurementPrompt dlg = new ProcessorLib.MrxX10MeasurementPrompt(measInfo))
             {
                 if (DialogResult.OK == dlg.ShowDialog(parent))
                 {
                     // The per-speaker setup commands go into setupCommands first; the noise count
                     // and chirp commands below are appended after them.
-                    measurementList = MrxX10SpeakerMeasInfo.FromMrxX10MeasInfo(x32Info, ref setupCommands);
+                    measurementList = MrxX10SpeakerMeasInfo.FromMrxX10MeasInfo(measInfo, ref setupCommands);
                     MrxX10MeasurementContext c = new MrxX10MeasurementContext();
-                    c.BackAmpSelection = x32Info.backAmpSelection;
+                    c.BackAmpSelection = measInfo.backAmpSelection;
                     context = c;
                     // Order matters: the noise count packet is opened, a chirp is started and
                     // ended, then the packet is closed, bracketing the chirp.

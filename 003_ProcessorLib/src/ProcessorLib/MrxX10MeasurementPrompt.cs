@@ -59,9 +59,9 @@ namespace ProcessorLib
 		public MrxX10MeasurementPrompt(MrxX10.MrxX10MeasInfo info)
 		{
 			this.info = info;
-			// flag stays false if anything throws during setup. In that case the half-built form
-			// is disposed before the exception leaves the constructor.
-			bool flag = false;
+			// initialized stays false if anything throws during setup. In that case the half-built
+			// form is disposed before the exception leaves the constructor.
+			bool initialized = false;
 			try
 			{
 				this.InitializeComponent();
@@ -71,11 +71,11 @@ namespace ProcessorLib
 				this.backAmpSelection.Items.Insert(1, "Zone 2");
 				this.backAmpSelection.Items.Insert(2, "Bi-amp Fronts");
 				this.updateControls();
-				flag = true;
+				initialized = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!initialized)
 				{
 					base.Dispose(true);
 				}

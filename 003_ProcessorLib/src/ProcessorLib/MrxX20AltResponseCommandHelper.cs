@@ -18,9 +18,9 @@ namespace ProcessorLib
 		public override Result isRespOk (string response)
 		{
 			if (altAcceptedResponse.Equals(response)) {
-				int d = delay;
-				if (d >= 0) {
-					Thread.Sleep (d);
+				int sleepDuration = delay;
+				if (sleepDuration >= 0) {
+					Thread.Sleep (sleepDuration);
 				}
 				return Result.OK;
 			}

@@ -37,17 +37,17 @@ namespace ProcessorLib
 		{
 			MrxX20MeasInfo x20MeasInfo;
 			MrxX20MeasurementContext mrxX20context;
-			MrxX20MeasurementPrompt mixX20measurementPrompt = null;
+			MrxX20MeasurementPrompt measurementPrompt = null;
 
 			EqCaps caps = getCaps();
 			List<Profile> profiles = caps.profiles;
 						
 			x20MeasInfo = new MrxX20MeasInfo(type, profiles);
-			mixX20measurementPrompt = new MrxX20MeasurementPrompt(x20MeasInfo);
+			measurementPrompt = new MrxX20MeasurementPrompt(x20MeasInfo);
 			try
 			{
 				// Closing or cancelling the dialog ends the setup with no list and no context.
-				if (DialogResult.OK != mixX20measurementPrompt.ShowDialog(parent))
+				if (DialogResult.OK != measurementPrompt.ShowDialog(parent))
 				{
 					return false;
 				}
@@ -73,7 +73,7 @@ namespace ProcessorLib
 			}
 			finally
 			{
-				mixX20measurementPrompt.Dispose();
+				measurementPrompt.Dispose();
 			}
 		}
 		

@@ -14,7 +14,7 @@ namespace ProcessorLib
         /// </summary>
         public MrxX20ChanEq(ChanEq eq, List<Biquad> extraBiq, double moreGainToInclude, bool surrounds)
         {
-            double slop = eq.gain * moreGainToInclude;
+            double remainingGain = eq.gain * moreGainToInclude;
             biquads = new List<MrxX20Biquad>(eq.biquads.Count + extraBiq.Count);
             foreach (Biquad b in eq.biquads)
                 biquads.Add(new MrxX20Biquad(b));
@@ -24,7 +24,7 @@ namespace ProcessorLib
             Debug.Assert(fit0, "we expect exactly 8 biquads per speaker");
 
             // For surrounds, a total gain of 1.0 or more leaves every numerator unscaled.
-            if (surrounds && slop >= 1.0)
+            if (surrounds && remainingGain >= 1.0)
             {
                 return;
             }
@@ -32,21 +32,21 @@ namespace ProcessorLib
             int i;
             for (i = biquads.Count - 1; i >= 0; i--)
             {
-                if (slop <= 1.01 && slop >= 0.99)
+                if (remainingGain <= 1.01 && remainingGain >= 0.99)
                     break;
                 MrxX20Biquad bi = biquads[i];
                 double factor = 0.5606766959850693 / bi.maximumNumeratorMagnitude();
                 // Applies only what is left when it is less than the headroom; the remaining gain
                 // then becomes exactly 1 and the next pass stops. For example, a total of 2 with a
                 // factor of 3 available scales by 2.
-                if (factor > slop)
+                if (factor > remainingGain)
                 {
-                    factor = slop;
-                    slop = slop / factor;
+                    factor = remainingGain;
+                    remainingGain = remainingGain / factor;
                 }
                 else
                 {
-                    slop = slop / factor;
+                    remainingGain = remainingGain / factor;
                 }
                 bi.multiplyNumerator(factor);
             }
@@ -59,7 +59,7 @@ namespace ProcessorLib
         /// </summary>
         public MrxX20ChanEq(ChanEq eq, List<Biquad> extraBiq)
         {
-            double newPeak = eq.gain;
+            double remainingGain = eq.gain;
             biquads = new List<MrxX20Biquad>(eq.biquads.Count + extraBiq.Count);
             foreach (Biquad b in eq.biquads)
                 biquads.Add(new MrxX20Biquad(b));
@@ -74,17 +74,17 @@ namespace ProcessorLib
             {
                 MrxX20Biquad bi = biquads[i];
                 double factor = 0.5606766959850693 / bi.maximumNumeratorMagnitude();
-                if (factor > newPeak)
+                if (factor > remainingGain)
                 {
-                    factor = newPeak;
-                    newPeak = newPeak / factor;
+                    factor = remainingGain;
+                    remainingGain = remainingGain / factor;
                 }
                 else
                 {
-                    newPeak = newPeak / factor;
+                    remainingGain = remainingGain / factor;
                 }
                 bi.multiplyNumerator(factor);
-                if (newPeak <= 1.01)
+                if (remainingGain <= 1.01)
                     break;
             }
         }

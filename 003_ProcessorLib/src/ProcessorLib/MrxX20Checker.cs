@@ -30,9 +30,9 @@ namespace ProcessorLib
 		    {
 			    // Backs are enabled only when surrounds exist and have a non-zero crossover. This
 			    // is the same rule CheckValues enforces on the backs crossover.
-			    bool b = p.contains(BasicSpeakerCombination.Surrounds) && p.get_Crossover(BasicSpeakerCombination.Surrounds) != 0u;
-			    *comboEnable = b;
-			    *checkEnable = b;
+			    bool backsEnabled = p.contains(BasicSpeakerCombination.Surrounds) && p.get_Crossover(BasicSpeakerCombination.Surrounds) != 0u;
+			    *comboEnable = backsEnabled;
+			    *checkEnable = backsEnabled;
 		    }
 		    else
 		    {

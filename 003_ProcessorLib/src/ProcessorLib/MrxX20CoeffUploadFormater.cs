@@ -193,11 +193,11 @@ namespace ProcessorLib
 			if ((startIdx % WordsPerDspFlashBlock) == 0)
 			{
 				UInt32 rem = WordsPerDspFlashBlock;
-				var wpb = this.totalNumberOfDataWords;
+				var totalDataWords = this.totalNumberOfDataWords;
 				// The final group may be short, so its count is limited to the words that remain.
-				if (startIdx + WordsPerDspFlashBlock > wpb)
+				if (startIdx + WordsPerDspFlashBlock > totalDataWords)
 				{
-					rem = wpb - startIdx;
+					rem = totalDataWords - startIdx;
 				}
 
 				this.SendWord(((rem - 1) | 0xFFFFF500u) << 16 | startIdx);

@@ -30,28 +30,28 @@ namespace ProcessorLib
 			    customizationInfo.set_Crossover(current, 120u);
 			    if (current.IsSub)
 			    {
-				    SubInfo info = MrxX20Helper.GetDefaultSubInfo();
-				    customizationInfo.set_SubInfo(current, info);
+				    SubInfo subInfo = MrxX20Helper.GetDefaultSubInfo();
+				    customizationInfo.set_SubInfo(current, subInfo);
 			    }
 			    else
 			    {
-				    SpkrInfo info2 = MrxX20Helper.GetDefaultSpkrInfo();
-				    customizationInfo[current] = info2;
+				    SpkrInfo spkrInfo = MrxX20Helper.GetDefaultSpkrInfo();
+				    customizationInfo[current] = spkrInfo;
 			    }
 			    if (is_soundbar)
 			    {
 				    // On a soundbar, every combination is full range exactly when there are no
 				    // subs.
-				    byte b = (byte)(hasSubs ? 0 : 1);
-				    customizationInfo.set_IsFullRange(current, b != 0);
+				    byte fullRange = (byte)(hasSubs ? 0 : 1);
+				    customizationInfo.set_IsFullRange(current, fullRange != 0);
 			    }
 			    else
 			    {
 				    // ReferenceEquals matches only the shared Fronts instance itself, not an equal
 				    // copy. Outside a soundbar, only the fronts can be full range, and only when
 				    // there are no subs.
-				    byte b = (byte)(ReferenceEquals(current, BasicSpeakerCombination.Fronts) && !hasSubs ? 1 : 0);
-				    customizationInfo.set_IsFullRange(current, b != 0);
+				    byte fullRange = (byte)(ReferenceEquals(current, BasicSpeakerCombination.Fronts) && !hasSubs ? 1 : 0);
+				    customizationInfo.set_IsFullRange(current, fullRange != 0);
 			    }
 		    }
 		    return customizationInfo;

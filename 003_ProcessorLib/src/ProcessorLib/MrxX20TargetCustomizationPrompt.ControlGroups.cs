@@ -295,13 +295,13 @@ namespace ProcessorLib
             {
                 // uint.Parse throws on empty, negative or non-numeric text, so the control has to
                 // keep its text a valid whole number.
-                uint v = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderFreq.Text);
+                uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderFreq.Text);
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                if (si.HpFreq != v)
+                if (si.HpFreq != frequency)
                 {
                     curCombination[curProfileView] = GetSubwoofers2(curProfileView);
                     si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                    si.HpFreq = v;
+                    si.HpFreq = frequency;
                     custInfo[curProfileView].set_SubInfo(GetSubwoofers2(curProfileView), si);
                     updateControls();
                 }
@@ -312,13 +312,13 @@ namespace ProcessorLib
         {
             if (!firstTimeUpdate)
             {
-                uint v = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Text);
+                uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Text);
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                if (si.MinSubEqFreq != v)
+                if (si.MinSubEqFreq != frequency)
                 {
                     curCombination[curProfileView] = GetSubwoofers2(curProfileView);
                     si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                    si.MinSubEqFreq = v;
+                    si.MinSubEqFreq = frequency;
                     custInfo[curProfileView].set_SubInfo(GetSubwoofers2(curProfileView), si);
                     updateControls();
                 }

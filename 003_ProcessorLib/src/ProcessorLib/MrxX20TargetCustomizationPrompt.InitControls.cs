@@ -148,11 +148,11 @@ namespace ProcessorLib
                     // Sub levels are shown with the profile's room gain added, and other speakers
                     // add nothing. For example, a stored level of -3.5 with a room gain of 2 shows
                     // as 1.5.
-                    double num = (spkr.IsSub ? custInfo[pf].RoomGain : 0.0);
+                    double addedRoomGain = (spkr.IsSub ? custInfo[pf].RoomGain : 0.0);
                     Dictionary<Speaker, double> dictionary = spkrLevels[pf];
                     if (dictionary.ContainsKey(spkr))
                     {
-                        double num2 = dictionary[spkr] + num;
+                        double num2 = dictionary[spkr] + addedRoomGain;
                         box.Text = num2.ToString();
                         return;
                     }
@@ -663,15 +663,15 @@ namespace ProcessorLib
             }
             // uint.Parse throws on empty, negative or non-numeric text, so the box's text must
             // hold a plain unsigned number when validation fires.
-            uint num = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].hpOrderFreq.Text);
+            uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].hpOrderFreq.Text);
             SubInfo currentInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
             // The value is stored, and the controls refreshed, only when the parsed frequency
             // differs from the stored one.
-            if (currentInfo.HpFreq != num)
+            if (currentInfo.HpFreq != frequency)
             {
                 curCombination[curProfileView] = GetSubwoofers1(curProfileView);
                 SubInfo updatedInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
-                updatedInfo.HpFreq = num;
+                updatedInfo.HpFreq = frequency;
                 custInfo[curProfileView].set_SubInfo(GetSubwoofers1(curProfileView), updatedInfo);
                 updateControls();
             }
@@ -685,13 +685,13 @@ namespace ProcessorLib
             }
             // The same parsing rule applies here, and the value is compared with MinSubEqFreq
             // before storing.
-            uint num = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].minEqFreq.Text);
+            uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].minEqFreq.Text);
             SubInfo currentInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
-            if (currentInfo.MinSubEqFreq != num)
+            if (currentInfo.MinSubEqFreq != frequency)
             {
                 curCombination[curProfileView] = GetSubwoofers1(curProfileView);
                 SubInfo updatedInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
-                updatedInfo.MinSubEqFreq = num;
+                updatedInfo.MinSubEqFreq = frequency;
                 custInfo[curProfileView].set_SubInfo(GetSubwoofers1(curProfileView), updatedInfo);
                 updateControls();
             }

@@ -24,12 +24,12 @@ namespace ProcessorLib
 			sub_mode = StrSubModeSelection.OneSub;
 			numberOfPositions = 5;
 		}
-		public void check(X20Height1Selection h1s, X20Height2Selection h2s)
+		public void check(X20Height1Selection height1Selection, X20Height2Selection height2Selection)
 		{
 			// Backs need surrounds; height 2 needs height 1 and an available height-2 selection.
 			if(!surrounds) backs = false;
-			if(h1s == X20Height1Selection.Off || h1s == X20Height1Selection.NA) heights1 = false;
-			if(!heights1 || h2s == X20Height2Selection.Off || h2s == X20Height2Selection.NA) heights2 = false;
+			if(height1Selection == X20Height1Selection.Off || height1Selection == X20Height1Selection.NA) heights1 = false;
+			if(!heights1 || height2Selection == X20Height2Selection.Off || height2Selection == X20Height2Selection.NA) heights2 = false;
 			// Measurement positions are clamped to 5..10.
 			if(numberOfPositions < 5) numberOfPositions = 5;
 			if(numberOfPositions > 10) numberOfPositions = 10;
@@ -102,12 +102,12 @@ namespace ProcessorLib
 			}
 			this.type = type;
 			// The first profile maps to null; every later profile defaults to "same as" the first.
-			Profile s = null;
+			Profile first = null;
 			foreach(Profile indx in profiles)
 			{
 				pfs.Add(indx, new MrxX20ProfileMeasInfo(type));
-				sameAsPfs.Add(indx, s);
-				if(s == null) s = indx;
+				sameAsPfs.Add(indx, first);
+				if(first == null) first = indx;
 			}
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
