@@ -15,7 +15,7 @@ namespace ProcessorLib
         private readonly Dictionary<Profile, TargetCustomizationInfo> custInfo;
         private readonly Dictionary<Profile, Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo;
         private readonly g crossoverStrings;
-        private bool firstTimeUpdate;
+        private bool updatingControls;
         private TabControl tabControl;
         private Button okBtn;
         private Button cancelBtn;
@@ -47,7 +47,7 @@ namespace ProcessorLib
             crossoverStrings = new g();
             foreach (uint crossover in GetMrxX10ValidCrossoverRange())
                 crossoverStrings.Add(crossover, FormatHelper.Format("{0} Hz", crossover));
-            firstTimeUpdate = true;
+            updatingControls = true;
             InitializeComponent();
             EqCaps caps = ProcessorHelpers.MakeX10EqCaps(false);
             foreach (Profile p in caps.profiles)
@@ -59,7 +59,7 @@ namespace ProcessorLib
                 MrxX10Checker.CheckValues(this.custInfo[p]);
                 AddProfilePage(p, caps.combinations);
             }
-            firstTimeUpdate = false;
+            updatingControls = false;
             updateControls();
         }
 
@@ -181,7 +181,7 @@ namespace ProcessorLib
 
         private void crossover_SelectedIndexChanged(Profile p, SpeakerCombination s)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
                 return;
             uint selectedValue = spkrInfo[p][s].GetSelectedValue();
             if (custInfo[p].get_Crossover(s) != selectedValue)
@@ -193,7 +193,7 @@ namespace ProcessorLib
 
         private void fullRange_CheckedChanged(Profile p, SpeakerCombination s)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
                 return;
             bool @checked = spkrInfo[p][s].check.Checked;
             if (custInfo[p].get_IsFullRange(s) != @checked)
@@ -210,7 +210,7 @@ namespace ProcessorLib
         /// </summary>
         private unsafe void updateControls()
         {
-            firstTimeUpdate = true;
+            updatingControls = true;
             foreach (KeyValuePair<Profile, Dictionary<SpeakerCombination, SpkrComboInfo>> profile in spkrInfo)
             {
                 TargetCustomizationInfo info = custInfo[profile.Key];
@@ -227,7 +227,7 @@ namespace ProcessorLib
                     }
                 }
             }
-            firstTimeUpdate = false;
+            updatingControls = false;
         }
 
         private void okBtn_Click(object sender, EventArgs e)

@@ -263,12 +263,12 @@ namespace ProcessorLib
         }
 
         /// <summary>
-        /// Handlers ignore events while firstTimeUpdate is set, so the dialog filling its own
+        /// Handlers ignore events while updatingControls is set, so the dialog filling its own
         /// controls is not taken as a user edit.
         /// </summary>
         private void subwoofer2HighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 SubInfo.ORDER hpOrder = hpOrderSub.ValueFromIndex(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderCombo.SelectedIndex);
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
@@ -291,7 +291,7 @@ namespace ProcessorLib
 
         private void subwoofer2HighPassFrequency_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 // uint.Parse throws on empty, negative or non-numeric text, so the control has to
                 // keep its text a valid whole number.
@@ -310,7 +310,7 @@ namespace ProcessorLib
 
         private void subwoofer2MinimumEqFrequency_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Text);
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
@@ -327,13 +327,13 @@ namespace ProcessorLib
 
         private void subwoofer2Crossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 Focus(curProfileView, GetSubwoofers2(curProfileView));
         }
 
         private void roomGain_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 // double.Parse uses the current culture, so the decimal separator follows the
                 // user's locale.
@@ -349,7 +349,7 @@ namespace ProcessorLib
 
         private void maximumEqFrequency_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 // Unlike room gain, this is stored and refreshed on every validation, even when
                 // the value has not changed.
@@ -361,7 +361,7 @@ namespace ProcessorLib
 
         private void name_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 custInfo[curProfileView].Name = name[curProfileView].Text;
                 updateControls();
@@ -432,25 +432,25 @@ namespace ProcessorLib
 
         private void frontHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, fronts);
         }
 
         private void centerHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, centers);
         }
 
         private void surroundHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, surrounds);
         }
 
         private void backHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, backs);
         }
 

@@ -491,9 +491,9 @@ namespace ProcessorLib
 
         private void frontCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Every handler ignores events while firstTimeUpdate is set, so filling the controls
+            // Every handler ignores events while updatingControls is set, so filling the controls
             // at setup does not write back into custInfo.
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, fronts);
             }
@@ -501,7 +501,7 @@ namespace ProcessorLib
 
         private void frontFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, fronts);
             }
@@ -509,7 +509,7 @@ namespace ProcessorLib
 
         private void frontCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, fronts);
             }
@@ -517,7 +517,7 @@ namespace ProcessorLib
 
         private void centerCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, centers);
             }
@@ -525,7 +525,7 @@ namespace ProcessorLib
 
         private void centerFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, centers);
             }
@@ -533,7 +533,7 @@ namespace ProcessorLib
 
         private void centerCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, centers);
             }
@@ -541,7 +541,7 @@ namespace ProcessorLib
 
         private void surroundCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, surrounds);
             }
@@ -549,7 +549,7 @@ namespace ProcessorLib
 
         private void surroundsFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, surrounds);
             }
@@ -557,7 +557,7 @@ namespace ProcessorLib
 
         private void surroundCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, surrounds);
             }
@@ -565,7 +565,7 @@ namespace ProcessorLib
 
         private void backCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, backs);
             }
@@ -573,7 +573,7 @@ namespace ProcessorLib
 
         private void backsFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, backs);
             }
@@ -581,7 +581,7 @@ namespace ProcessorLib
 
         private void backCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, backs);
             }
@@ -589,7 +589,7 @@ namespace ProcessorLib
 
         private void height1Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, heights1);
             }
@@ -597,7 +597,7 @@ namespace ProcessorLib
 
         private void height1Crossover_Enter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, heights1);
             }
@@ -605,7 +605,7 @@ namespace ProcessorLib
 
         private void height2Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, heights2);
             }
@@ -613,7 +613,7 @@ namespace ProcessorLib
 
         private void height2Crossover_Enter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, heights2);
             }
@@ -621,7 +621,7 @@ namespace ProcessorLib
 
         private void subwoofer1Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, GetSubwoofers1(curProfileView));
                 // A change to a sub's crossover also refreshes the front combo's range, because
@@ -632,7 +632,7 @@ namespace ProcessorLib
 
         private void subwoofer1HighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
             {
                 return;
             }
@@ -657,7 +657,7 @@ namespace ProcessorLib
 
         private void subwoofer1HighPassFrequency_Validated(object sender, EventArgs e)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
             {
                 return;
             }
@@ -679,7 +679,7 @@ namespace ProcessorLib
 
         private void subwoofer1MinimumEqFrequency_Validated(object sender, EventArgs e)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
             {
                 return;
             }
@@ -699,7 +699,7 @@ namespace ProcessorLib
 
         private void subwoofer1Crossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, GetSubwoofers1(curProfileView));
             }
@@ -707,7 +707,7 @@ namespace ProcessorLib
 
         private void subwoofer2Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, GetSubwoofers2(curProfileView));
                 // The second sub has the same effect on the front combo's range as the first.

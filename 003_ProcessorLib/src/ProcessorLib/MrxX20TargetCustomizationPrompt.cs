@@ -12,7 +12,7 @@ namespace ProcessorLib
         /// one.
         /// </summary>
         private X20ModelType type;
-        private bool firstTimeUpdate;
+        private bool updatingControls;
         private readonly CrossoverStringList crossoverStrings;
         private readonly CrossoverStringList crossoverStringsFronts;
         private readonly CrossoverStringList crossoverStringsExtended;
@@ -433,7 +433,7 @@ namespace ProcessorLib
             this.custInfo.TryGetValue(config4, out pf4);
             curProfileView = config1;
             InitializeComponent();
-            firstTimeUpdate = true;
+            updatingControls = true;
             initControls();
             updateControls_impl(true);
         }
@@ -458,7 +458,7 @@ namespace ProcessorLib
         /// </summary>
         private unsafe void updateControls_impl(bool firstTime)
         {
-            firstTimeUpdate = true;
+            updatingControls = true;
             try
             {
                 foreach (Profile p in profiles)
@@ -517,7 +517,7 @@ namespace ProcessorLib
             }
             finally
             {
-                firstTimeUpdate = false;
+                updatingControls = false;
             }
         }
 
