@@ -280,19 +280,19 @@ namespace Tests
             {
                 Assert.Equal(12 + image.Count, Convert.ToInt32(b.Substring(5, 8), 16));
                 int n = Convert.ToInt32(b.Substring(13, 4), 16);
-                uint crc = StaticHelper.CalculateCrcCCITT();
+                uint crc = StaticHelper.CalculateCrc32();
                 for (int i = 0; i < n; i++)
                 {
                     byte d = Convert.ToByte(b.Substring(17 + 2 * i, 2), 16);
-                    crc = StaticHelper.CalculateCrcCCITT(d, crc);
+                    crc = StaticHelper.CalculateCrc32(d, crc);
                     image.Add(d);
                 }
                 Assert.Equal(StaticHelper.FlipCrc(crc).ToString("X8"), b.Substring(17 + 2 * n));
             }
             Assert.Equal(4 * (8 * 15 + 5 * 10) * 6 * 4, image.Count);
-            uint all = StaticHelper.CalculateCrcCCITT();
+            uint all = StaticHelper.CalculateCrc32();
             foreach (byte d in image)
-                all = StaticHelper.CalculateCrcCCITT(d, all);
+                all = StaticHelper.CalculateCrc32(d, all);
             all = StaticHelper.FlipCrc(all);
             uint length = (uint)image.Count + 12;
             Assert.Contains("PRGF11" + length.ToString("X8") + all.ToString("X8"), s);

@@ -56,15 +56,15 @@ namespace ProcessorLib {
 			if (pwrOff != null)
 				commands.Add(pwrOff);
 			commands.Add(new CommandHelper(prepend + "PRGS01", prepend + "PRGS0?", "Erasing old firmware..."));
-			uint crc = StaticHelper.CalculateCrcCCITT();
+			uint crc = StaticHelper.CalculateCrc32();
 			uint address = 0;
 			byte[] line;
 			while ((line = firmwareStream.ReadBytes((int)BytesPerLine)).Length > 0) {
-				uint lineCrc = StaticHelper.CalculateCrcCCITT();
+				uint lineCrc = StaticHelper.CalculateCrc32();
 				String hex = "";
 				foreach (byte b in line) {
-					crc = StaticHelper.CalculateCrcCCITT(b, crc);
-					lineCrc = StaticHelper.CalculateCrcCCITT(b, lineCrc);
+					crc = StaticHelper.CalculateCrc32(b, crc);
+					lineCrc = StaticHelper.CalculateCrc32(b, lineCrc);
 					hex += b.ToString("X2");
 				}
 				lineCrc = StaticHelper.FlipCrc(lineCrc);

@@ -34,12 +34,12 @@ namespace ProcessorLib
 		/// The checksum of the uploads, kept in CRC32Tables: its starting value, one byte fed in,
 		/// and the finished value.
 		/// </summary>
-		public static uint CalculateCrcCCITT()
+		public static uint CalculateCrc32()
 		{
 			return CRC32Tables.initialValue;
 		}
 
-		public static uint CalculateCrcCCITT(byte b, uint crc)
+		public static uint CalculateCrc32(byte b, uint crc)
 		{
 			return CRC32Tables.calcNext(b, crc);
 		}

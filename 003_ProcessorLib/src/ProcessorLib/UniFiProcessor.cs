@@ -204,7 +204,7 @@ namespace ProcessorLib
             List<Command> uploadCmds = new List<Command>();
 
             EqCaps caps = getCaps();
-            uint crc = StaticHelper.CalculateCrcCCITT();
+            uint crc = StaticHelper.CalculateCrc32();
 
             uint chanCount;
             if (standaloneWoofer)
@@ -365,15 +365,15 @@ namespace ProcessorLib
 
                 // get the request values
                 System.Diagnostics.Debug.Assert(((bytesUsedForData != 0) ? 1 : 0) != 0, "bytes on this line must not be 0");
-                uint blockCrc = StaticHelper.CalculateCrcCCITT();
+                uint blockCrc = StaticHelper.CalculateCrc32();
                 String ee = "";
                 for (int j = 0; j < bytesUsedForData; j++)
                 {
                     byte d = data[i * MEMORY_BLOCK_WRITE_SIZE + j];
                     // crc runs over every data byte in order across all blocks, for the startup
                     // record. blockCrc covers only this block, for the device's per-block check.
-                    crc = StaticHelper.CalculateCrcCCITT(d, crc);
-                    blockCrc = StaticHelper.CalculateCrcCCITT(d, blockCrc);
+                    crc = StaticHelper.CalculateCrc32(d, crc);
+                    blockCrc = StaticHelper.CalculateCrc32(d, blockCrc);
                     ee += d.ToString("X2");
                 }
                 blockCrc = StaticHelper.FlipCrc(blockCrc);
@@ -386,7 +386,7 @@ namespace ProcessorLib
             uploadCmds.Add(new CommandHelper(FormatHelper.Format("PRGF11{0:X8}{1:X8}", totalLength, crc), null, "Setting startup information..."));
 
             // make the CRC for the header
-            uint headerCrc = StaticHelper.CalculateCrcCCITT();
+            uint headerCrc = StaticHelper.CalculateCrc32();
 
             string headerData = "";
             byte[] headerDataArr = new byte[headerSize];
@@ -410,7 +410,7 @@ namespace ProcessorLib
             for (int j = 0; j < headerSize; j++)
             {
                 byte b = headerDataArr[j];
-                headerCrc = StaticHelper.CalculateCrcCCITT(b, headerCrc);
+                headerCrc = StaticHelper.CalculateCrc32(b, headerCrc);
                 headerData += b.ToString("X2");
             }
             headerCrc = StaticHelper.FlipCrc(headerCrc);

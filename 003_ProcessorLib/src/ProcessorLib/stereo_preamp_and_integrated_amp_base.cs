@@ -382,7 +382,7 @@ namespace ProcessorLib
                         helper.add_eq(p, s, f);
             List<Command> uploadCmds = new List<Command>();
             uploadCmds.Add(new CommandHelper("PRGS11", "PRGS1?", "Erasing old coefficients..."));
-            UniFiBase.AddImageCommands(uploadCmds, uploadCmds.Count, data, 2, StaticHelper.CalculateCrcCCITT());
+            UniFiBase.AddImageCommands(uploadCmds, uploadCmds.Count, data, 2, StaticHelper.CalculateCrc32());
             foreach (Profile p in caps.profiles)
             {
                 TargetCustomizationInfo custInfo = spkrConfig.GetCustInfo(p);
