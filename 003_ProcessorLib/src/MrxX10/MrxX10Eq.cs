@@ -277,7 +277,7 @@ namespace MrxX10
         public static readonly Mrx310 singleton = new Mrx310();
         public sealed override ProcessorLib.EqCaps getCaps()
         {
-            // Only the 310 passes true to MrxX10GetCaps; the 710 and 510 pass false.
+            // Only the 310 passes true to MakeX10EqCaps; the 710 and 510 pass false.
             return ProcessorHelpers.MakeX10EqCaps(true);
         }
         public override String Name

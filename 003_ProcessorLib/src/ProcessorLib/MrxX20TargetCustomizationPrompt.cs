@@ -603,7 +603,7 @@ namespace ProcessorLib
         /// </summary>
         public static List<uint> GetMrxX20ExtendedCrossoverRange(bool is_soundbar)
         {
-            //21007 - Add low crossover values to new crossover lists
+            // The low crossover values come first.
             List<uint> crossovers = GetMrxX20ExtendedCrossoverRange();
 
             // The soundbar values are appended after the low set, so the list stays in ascending
@@ -638,7 +638,7 @@ namespace ProcessorLib
         {
             List<uint> crossovers = new List<uint>()
             {
-                //21007 - Add low crossover values to new crossover lists
+                // The low crossover values
                 15,
                 20,
                 25,
