@@ -45,8 +45,7 @@ internal class ProcessorHelpers
 		{
 			if (reader.MoveToAttribute(name))
 			{
-				string value2 = reader.ReadContentAsString();
-				value = System.Xml.XmlConvert.ToUInt32(value2);
+				value = System.Xml.XmlConvert.ToUInt32(reader.ReadContentAsString());
 				return;
 			}
 			throw new System.Xml.XmlException("Invalid entry for " + name);
@@ -1007,11 +1006,9 @@ internal class ProcessorHelpers
 			// 40 Hz if that is absent, and the order is then stored as 2nd.
 			if ((uint)result.Order == 0u)
 			{
-				string expectedName = "AutoHpFreq";
-				if (reader.MoveToAttribute(expectedName))
+				if (reader.MoveToAttribute("AutoHpFreq"))
 				{
-					int hpFreq = reader.ReadContentAsInt();
-					result.HpFreq = (uint)hpFreq;
+					result.HpFreq = (uint)reader.ReadContentAsInt();
 				}
 				else
 				{
@@ -1033,15 +1030,9 @@ internal class ProcessorHelpers
 		{
 			// Order is written as its numeric value. ReadSubInfo reads it back the same way, so
 			// enum values must not be renumbered.
-			uint num = (uint)src.Order;
-			string localName = "Order";
-			writer.WriteAttributeString(localName, System.Xml.XmlConvert.ToString(num));
-			uint num2 = src.HpFreq;
-			string localName2 = "HpFreq";
-			writer.WriteAttributeString(localName2, System.Xml.XmlConvert.ToString(num2));
-			uint num3 = src.MinSubEqFreq;
-			string localName3 = "MinSubEqFreq";
-			writer.WriteAttributeString(localName3, System.Xml.XmlConvert.ToString(num3));
+			writer.WriteAttributeString("Order", System.Xml.XmlConvert.ToString((uint)src.Order));
+			writer.WriteAttributeString("HpFreq", System.Xml.XmlConvert.ToString(src.HpFreq));
+			writer.WriteAttributeString("MinSubEqFreq", System.Xml.XmlConvert.ToString(src.MinSubEqFreq));
 		}
 
 		internal static bool ReadBoolAttribute(System.Xml.XmlReader reader, string expectedName)
@@ -1331,16 +1322,14 @@ internal class ProcessorHelpers
 					System.Collections.Generic.Dictionary<Speaker, double> dictionary = spkrLevels[pf];
 					if (dictionary.ContainsKey(spkr))
 					{
-						double num2 = dictionary[spkr] + roomGain;
-						box.Text = num2.ToString();
+						box.Text = (dictionary[spkr] + roomGain).ToString();
 						return;
 					}
 				}
 			}
 			else if (refLevelOffset.ContainsKey(pf))
 			{
-				double num3 = refLevelOffset[pf];
-				box.Text = num3.ToString();
+				box.Text = refLevelOffset[pf].ToString();
 				return;
 			}
 			box.Text = "NA";

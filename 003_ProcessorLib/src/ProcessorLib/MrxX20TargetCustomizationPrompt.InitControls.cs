@@ -152,8 +152,7 @@ namespace ProcessorLib
                     Dictionary<Speaker, double> dictionary = spkrLevels[pf];
                     if (dictionary.ContainsKey(spkr))
                     {
-                        double num2 = dictionary[spkr] + addedRoomGain;
-                        box.Text = num2.ToString();
+                        box.Text = (dictionary[spkr] + addedRoomGain).ToString();
                         return;
                     }
                 }
@@ -164,8 +163,7 @@ namespace ProcessorLib
                 // reference level offset.
                 if (refLevelOffset.ContainsKey(pf))
                 {
-                    double num3 = refLevelOffset[pf];
-                    box.Text = num3.ToString();
+                    box.Text = refLevelOffset[pf].ToString();
                     return;
                 }
             }
@@ -220,12 +218,10 @@ namespace ProcessorLib
                 uint val = Math.Max(20u, targetCustomizationInfo.get_Crossover(subs));
                 // The Maximum is set before the stored frequencies are written into Text, so each
                 // value is limited by this profile's crossover and not by the previous one.
-                decimal num = (subComboInfo.hpOrderFreq.Maximum = val);
-                num = (subComboInfo.minEqFreq.Maximum = val);
-                uint hpFreq = targetCustomizationInfo.get_SubInfo(subs).HpFreq;
-                subComboInfo.hpOrderFreq.Text = hpFreq.ToString();
-                uint minSubEqFreq = targetCustomizationInfo.get_SubInfo(subs).MinSubEqFreq;
-                subComboInfo.minEqFreq.Text = minSubEqFreq.ToString();
+                subComboInfo.hpOrderFreq.Maximum = val;
+                subComboInfo.minEqFreq.Maximum = val;
+                subComboInfo.hpOrderFreq.Text = targetCustomizationInfo.get_SubInfo(subs).HpFreq.ToString();
+                subComboInfo.minEqFreq.Text = targetCustomizationInfo.get_SubInfo(subs).MinSubEqFreq.ToString();
             }
             else
             {
