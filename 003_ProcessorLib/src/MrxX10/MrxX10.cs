@@ -76,8 +76,7 @@ namespace MrxX10
             // For type A3D, the back speakers start disabled in both profiles.
             bool disableBacks = (type == TYPE.A3D);
             this.pf1 = new MrxX10ProfileMeasInfo(disableBacks);
-            bool disableBacks2 = (type == TYPE.A3D);
-            this.pf2 = new MrxX10ProfileMeasInfo(disableBacks2);
+            this.pf2 = new MrxX10ProfileMeasInfo(disableBacks);
             this.pf2SameAs1 = true;
             this.backAmpSelection = BACK_AMP_SELECTION.FromProcessor;
             this.type = type;

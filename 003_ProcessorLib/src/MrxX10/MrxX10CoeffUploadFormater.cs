@@ -298,8 +298,7 @@ namespace MrxX10
 		/// </summary>
 		public void FinishUpload(string arcName)
 		{
-			DateTime n = DateTime.Now;
-			results.Add(FormUploadTimeCommand(n));
+			results.Add(FormUploadTimeCommand(DateTime.Now));
 			results.Add(FormArcNameCommand(arcName));
 			results.Add(new ProcessorLib.CommandHelper("ARCENS991", null, "Enabling ARC for all inputs"));
 			results.Add(FormArcCoefficientsValid(true));

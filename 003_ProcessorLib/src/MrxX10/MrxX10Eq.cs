@@ -193,8 +193,7 @@ namespace MrxX10
             // The description is for display only and is never read back; the position is shown
             // one-based, so stored position 0 appears as "Position #1".
             writer.WriteAttributeString("Desc", "Position #" + (m.getListenerPosition() + 1).ToString() + " " + m.getProfile().ToString() + " " + m.getSpeaker().ToString());
-            uint pos = m.getListenerPosition();
-            writer.WriteAttributeString("Pos", XmlConvert.ToString(pos));
+            writer.WriteAttributeString("Pos", XmlConvert.ToString(m.getListenerPosition()));
             WriteXmlProfile(writer, m.getProfile());
             WriteXmlSpeaker(writer, m.getSpeaker());
         }

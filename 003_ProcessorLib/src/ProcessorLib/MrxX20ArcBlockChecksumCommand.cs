@@ -36,8 +36,7 @@ namespace ProcessorLib
 
         public override Result isRespOk(string response)
         {
-            Result r = response.Equals(expectedResponse) ? Result.OK : Result.FAIL;
-            return r;
+            return response.Equals(expectedResponse) ? Result.OK : Result.FAIL;
         }
     }
 }

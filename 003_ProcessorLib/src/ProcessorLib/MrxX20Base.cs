@@ -201,10 +201,7 @@ namespace ProcessorLib
 		
 		public override void WriteXmlProfile (XmlWriter writer, Profile p)
 		{
-			string elementString = "nP";
-			string value = p.Name;
-			
-			writer.WriteAttributeString (elementString, value);
+			writer.WriteAttributeString ("nP", p.Name);
 		}
 		
 		public override Frequency ReadXmlFrequency (XmlReader reader)
@@ -214,10 +211,7 @@ namespace ProcessorLib
 		
 		public override void WriteXmlFrequency (XmlWriter writer, Frequency p)
 		{
-			uint value = p.Hertz;
-			string elementString = "F";
-
-            writer.WriteAttributeString(elementString, System.Xml.XmlConvert.ToString(value));
+            writer.WriteAttributeString("F", System.Xml.XmlConvert.ToString(p.Hertz));
 		}
 		
 		public override Speaker ReadXmlSpeaker (XmlReader reader)
@@ -227,10 +221,7 @@ namespace ProcessorLib
 		
 		public override void WriteXmlSpeaker (XmlWriter writer, Speaker p)
 		{
-			string elementString = "nS";
-			string value = p.Name;
-			
-			writer.WriteAttributeString (elementString, value);
+			writer.WriteAttributeString ("nS", p.Name);
 		}	
 		
 		public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader)
@@ -240,10 +231,7 @@ namespace ProcessorLib
 		
 		public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p)
 		{
-			String elementString = "nC";
-			String value = p.Name;
-			
-			writer.WriteAttributeString(elementString, value);
+			writer.WriteAttributeString("nC", p.Name);
 		}
 		
 		public override MeasurementInfo ReadXmlMeasurementInfo (XmlReader reader)
@@ -415,38 +403,26 @@ namespace ProcessorLib
 			switch (type) {
 			case X20ModelType.MRX720:
 			case X20ModelType.MRX1120:
-				int backAmpInt = (int)context.BackAmpSelection;
-				string backAmpString = "BackAmpSelection";
-				
-				writer.WriteAttributeString(backAmpString, XmlConvert.ToString(backAmpInt));
+				writer.WriteAttributeString("BackAmpSelection", XmlConvert.ToString((int)context.BackAmpSelection));
 				break;
 			}
 			switch (type) {
 			case X20ModelType.MRX1120:
-				int height2AmpInt = (int)context.Height2AmpSelection;
-				string height2AmpString = "Height2AmpSelection";
-				
-				writer.WriteAttributeString(height2AmpString, XmlConvert.ToString(height2AmpInt));
+				writer.WriteAttributeString("Height2AmpSelection", XmlConvert.ToString((int)context.Height2AmpSelection));
 				break;
 			}
 			switch (type) {
 			case X20ModelType.MRX720:
 			case X20ModelType.MRX1120:
 			case X20ModelType.AVM60:
-				int height1Int = (int)context.Height1Selection;
-				string height1String = "Height1Selection";
-				
-				writer.WriteAttributeString(height1String, XmlConvert.ToString(height1Int));
+				writer.WriteAttributeString("Height1Selection", XmlConvert.ToString((int)context.Height1Selection));
 				break;
 			}
 			switch (type) {
 			case X20ModelType.MRX720:
 			case X20ModelType.MRX1120:
 			case X20ModelType.AVM60:
-				int height2Int = (int)context.Height2Selection;
-				string height2String = "Height2Selection";
-				
-				writer.WriteAttributeString(height2String, XmlConvert.ToString(height2Int));
+				writer.WriteAttributeString("Height2Selection", XmlConvert.ToString((int)context.Height2Selection));
 				break;
 			}
 			
@@ -455,8 +431,7 @@ namespace ProcessorLib
 				if (context[similarTo] != null) {
 					writer.WriteStartElement("SameAs");
 					WriteXmlProfile(writer,similarTo);
-					var value = context[similarTo].Name;
-					writer.WriteAttributeString("target",value);
+					writer.WriteAttributeString("target",context[similarTo].Name);
 					writer.WriteEndElement();
 				}
 			}

@@ -20,8 +20,7 @@ namespace ProcessorLib
                 biquads.Add(new MrxX20Biquad(b));
             foreach (Biquad b in extraBiq)
                 biquads.Add(new MrxX20Biquad(b));
-            bool fit0 = biquads.Count == 8;
-            Debug.Assert(fit0, "we expect exactly 8 biquads per speaker");
+            Debug.Assert(biquads.Count == 8, "we expect exactly 8 biquads per speaker");
 
             // For surrounds, a total gain of 1.0 or more leaves every numerator unscaled.
             if (surrounds && remainingGain >= 1.0)
@@ -65,8 +64,7 @@ namespace ProcessorLib
                 biquads.Add(new MrxX20Biquad(b));
             foreach (Biquad b in extraBiq)
                 biquads.Add(new MrxX20Biquad(b));
-            bool fit0 = biquads.Count == 8;
-            Debug.Assert(fit0, "we expect exactly 8 biquads per speaker");
+            Debug.Assert(biquads.Count == 8, "we expect exactly 8 biquads per speaker");
 
             biquads[0].multiplyNumerator(0.7071067811865476);
             int i;

@@ -277,26 +277,22 @@ namespace ProcessorLib
 
 		public void AddSelection(X20Height2Selection height2Selection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(height2Selection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(height2Selection));
 		}
 
 		public void AddSelection(X20Height1Selection height1Selection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(height1Selection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(height1Selection));
 		}
 
 		public void AddSelection(X20Height2AmpSelection height2AmpSelection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(height2AmpSelection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(height2AmpSelection));
 		}
 
 		public void AddSelection(X20BackAmpSelection backAmpSelection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(backAmpSelection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(backAmpSelection));
 		}
 
 		public void AddChannelXOver(BasicProfile p, BasicSpeakerCombination c, int xover)
@@ -381,8 +377,7 @@ namespace ProcessorLib
 			if (!pwReducedCommands)
 			{
 				// The time and name commands are left out when pwReducedCommands is set.
-				DateTime now = DateTime.Now;
-				this.results.Add(FormUploadTimeCommand(now));
+				this.results.Add(FormUploadTimeCommand(DateTime.Now));
 				this.results.Add(FormArcNameCommand(arcName));
 			}
 
