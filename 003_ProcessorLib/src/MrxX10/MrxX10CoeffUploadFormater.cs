@@ -11,7 +11,7 @@ namespace MrxX10
 	/// </summary>
 	class MrxX10Biquad
 	{
-		public double[] coefficients = new double[5];
+		public double[] coefficients = new double[CoefficientCount];
 		[System.Runtime.CompilerServices.IndexerName("ic")]
 		public int this[int indx] { get { return (int)(coefficients[indx] * 2147483647.0); } }
 		public MrxX10Biquad(ProcessorLib.Biquad b) { coefficients[0] = b.A0 * 0.25; coefficients[1] = b.A1 * 0.25; coefficients[2] = b.A2 * 0.25; coefficients[3] = -b.B1 * 0.5; coefficients[4] = -b.B2 * 0.5; }
@@ -150,7 +150,7 @@ namespace MrxX10
 			sb.AppendFormat("{0:X8}", value);
 			// Every 32 words become one segment command; a fresh header is started immediately, so
 			// sb is never left without one.
-			if(++wordsInCurTxSegment == 32)
+			if(++wordsInCurTxSegment == WordsPerTxSegment)
 			{
 				results.Add(FormCommand());
 				wordsInCurTxSegment = 0;
@@ -162,7 +162,7 @@ namespace MrxX10
 		{
 			checksum = Module1.ks((uint)value, checksum);
 			sb.AppendFormat("{0:X8}", value);
-			if(++wordsInCurTxSegment == 32)
+			if(++wordsInCurTxSegment == WordsPerTxSegment)
 			{
 				results.Add(FormCommand());
 				wordsInCurTxSegment = 0;
@@ -175,7 +175,7 @@ namespace MrxX10
 			AppendWord(value);
 			// After 32 segments (1024 words) the block is checksummed and then burned, in that
 			// order.
-			if(curTxSegment == 32)
+			if(curTxSegment == SegmentsPerBlock)
 			{
 				results.Add(FormChecksumCommand());
 				results.Add(FormBlockBurnCommand());
@@ -186,7 +186,7 @@ namespace MrxX10
 		private void SendSignedWord(int value)
 		{
 			AppendSignedWord(value);
-			if(curTxSegment == 32)
+			if(curTxSegment == SegmentsPerBlock)
 			{
 				results.Add(FormChecksumCommand());
 				results.Add(FormBlockBurnCommand());
@@ -201,8 +201,8 @@ namespace MrxX10
 			// words give a header 0xF51F0000 and then 0xF5010020.
 			if((curWord & 31) == 0)
 			{
-				uint count = 32;
-				if(curWord + 32 > totalNumberOfDataWords) count = totalNumberOfDataWords - curWord;
+				uint count = WordsPerDspFlashBlock;
+				if(curWord + WordsPerDspFlashBlock > totalNumberOfDataWords) count = totalNumberOfDataWords - curWord;
 				SendWord(((count - 1) | 0xFFFFF500u) << 16 | curWord);
 			}
 			SendSignedWord(value);
@@ -224,7 +224,7 @@ namespace MrxX10
 			uint numberOfHeaderWords = 2;
 			totalNumberOfDataWords = totalNumberOfCoefficients + numberOfHeaderWords;
 			// One header word per started burst of 32, e.g. 34 data words plus 2 headers = 36.
-			totalNumberWords = (uint)Math.Ceiling(totalNumberOfDataWords / 32.0) + totalNumberOfDataWords;
+			totalNumberWords = (uint)Math.Ceiling(totalNumberOfDataWords / (double)WordsPerDspFlashBlock) + totalNumberOfDataWords;
 			checksum = 0;
 			dspWords = 0;
 			wordsInCurTxSegment = 0;
