@@ -86,7 +86,7 @@ namespace ProcessorLib
 			System.ComponentModel.Container container = this.components;
 			if (container != null)
 			{
-				((System.IDisposable)container).Dispose();
+				container.Dispose();
 			}
 		}
 		private void InitializeComponent()
