@@ -45,8 +45,7 @@ internal class ProcessorHelpers
 		{
 			if (reader.MoveToAttribute(name))
 			{
-				string value2 = reader.ReadContentAsString();
-				value = System.Xml.XmlConvert.ToUInt32(value2);
+				value = System.Xml.XmlConvert.ToUInt32(reader.ReadContentAsString());
 				return;
 			}
 			throw new System.Xml.XmlException("Invalid entry for " + name);
@@ -174,16 +173,16 @@ internal class ProcessorHelpers
 										while (enumerator4.MoveNext())
 										{
 											MrxX10Biquad biq = enumerator4.Current;
-											short num2 = 0;
-											while ((int)num2 < biq.c.Length)
+											short coefIndex = 0;
+											while ((int)coefIndex < biq.coefficients.Length)
 											{
 												// Each coefficient is scaled by 2^31 - 1 to a signed
 												// 32-bit fixed-point value. For example, 0.5 becomes
 												// 1073741823. A coefficient above 1.0 or below -1.0
 												// does not fit in an int, and the cast gives an
 												// unspecified result.
-												mrxX10CoeffUploadFormater.AddCoefficient((int)(biq.c[(int)num2] * 2147483647.0));
-												num2 += 1;
+												mrxX10CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)coefIndex] * 2147483647.0));
+												coefIndex += 1;
 											}
 										}
 									}
@@ -205,16 +204,16 @@ internal class ProcessorHelpers
 					Profile profile2 = enumerator5.Current;
 					MrxX10Profile p = (MrxX10Profile)profile2;
 					TargetCustomizationInfo custInfo = spkrConfig.GetCustInfo(p);
-					string value;
+					string profileName;
 					if (custInfo != null)
 					{
-						value = custInfo.Name;
+						profileName = custInfo.Name;
 					}
 					else
 					{
-						value = p.Name;
+						profileName = p.Name;
 					}
-					mrxX10CoeffUploadFormater.AddProfileName(p, value);
+					mrxX10CoeffUploadFormater.AddProfileName(p, profileName);
 					using (System.Collections.Generic.List<SpeakerCombination>.Enumerator enumerator6 = combinations.GetEnumerator())
 					{
 						while (enumerator6.MoveNext())
@@ -229,22 +228,22 @@ internal class ProcessorHelpers
 								mrxX10CoeffUploadFormater.AddSpeakerCombination(p, speakerCombination2, combinationState);
 							}
 							TargetCustomizationInfo custInfo2 = spkrConfig.GetCustInfo(profile2);
-							uint num3;
+							uint crossover;
 							if (custInfo2 != null && custInfo2.contains(speakerCombination))
 							{
-								num3 = custInfo2.get_Crossover(speakerCombination);
+								crossover = custInfo2.get_Crossover(speakerCombination);
 							}
 							else
 							{
 								// 80 Hz is the crossover used when the profile has no
 								// customization, or its customization lacks this combination.
-								num3 = 80u;
+								crossover = 80u;
 							}
 							// The subwoofer crossover is always sent as 120, whatever value is
 							// stored.
 							if (MrxX10SpeakerCombination.Subwoofer == speakerCombination2)
 							{
-								num3 = 120u;
+								crossover = 120u;
 							}
 							else
 							{
@@ -256,11 +255,11 @@ internal class ProcessorHelpers
 										// A crossover of 0 marks a full-range combination. This
 										// applies only to non-sub combinations that have
 										// customization data.
-										num3 = 0u;
+										crossover = 0u;
 									}
 								}
 							}
-							mrxX10CoeffUploadFormater.AddChannelXOver(p, speakerCombination2, (int)num3);
+							mrxX10CoeffUploadFormater.AddChannelXOver(p, speakerCombination2, (int)crossover);
 						}
 					}
 					using (System.Collections.Generic.List<Speaker>.Enumerator enumerator7 = speakers.GetEnumerator())
@@ -584,7 +583,7 @@ internal class ProcessorHelpers
 			}
 			// Same block size rule as the X10 upload, taken from the caps passed in. caps must
 			// match what the unit expects, so the sizes line up.
-			uint value = (uint)(caps.sampleFs.Count * caps.speakers.Count) * caps.biqCount * 5u;
+			uint length = (uint)(caps.sampleFs.Count * caps.speakers.Count) * caps.biqCount * 5u;
 			System.Collections.Generic.List<Command> list = new System.Collections.Generic.List<Command>();
 			MrxX20CoeffUploadFormater mrxX20CoeffUploadFormater = new MrxX20CoeffUploadFormater(list);
 			using (System.Collections.Generic.List<Profile>.Enumerator enumerator = caps.profiles.GetEnumerator())
@@ -592,7 +591,7 @@ internal class ProcessorHelpers
 				while (enumerator.MoveNext())
 				{
 					Profile profile = enumerator.Current;
-					mrxX20CoeffUploadFormater.StartProfile(value);
+					mrxX20CoeffUploadFormater.StartProfile(length);
 					using (System.Collections.Generic.List<Frequency>.Enumerator enumerator2 = caps.sampleFs.GetEnumerator())
 					{
 						while (enumerator2.MoveNext())
@@ -603,7 +602,7 @@ internal class ProcessorHelpers
 								while (enumerator3.MoveNext())
 								{
 									Speaker speaker = enumerator3.Current;
-									double num = 1.0;
+									double gain = 1.0;
 									ChanEq chanEq = eq.TryGetChanEq(profile, speaker, fs);
 									if (pwReducedCommands)
 									{
@@ -622,14 +621,14 @@ internal class ProcessorHelpers
 											}
 											chanEq = eq.TryGetChanEq(profile, speaker, fs);
 										}
-										double num2 = spkrConfig.level(profile, speaker);
+										double level = spkrConfig.level(profile, speaker);
 										if (speaker.IsSub)
 										{
-											num2 = spkrConfig.TargetCustomizations[profile].RoomGain + num2;
+											level = spkrConfig.TargetCustomizations[profile].RoomGain + level;
 										}
 										// Converts the dB level to a linear gain, 10^(dB/20). For
 										// example, -6 dB gives about 0.501 and 0 dB gives 1.0.
-										num = System.Math.Exp(System.Math.Log(10.0) * num2 / 20.0);
+										gain = System.Math.Exp(System.Math.Log(10.0) * level / 20.0);
 									}
 									MrxX20ChanEq mrxX20ChanEq;
 									if (chanEq != null)
@@ -653,7 +652,7 @@ internal class ProcessorHelpers
 											{
 												atmosHeight = 0;
 											}
-											mrxX20ChanEq = new MrxX20ChanEq(chanEq, MrxX20AtmosFilters.get(fs, atmosHeight != 0), num, atmosGain != 0);
+											mrxX20ChanEq = new MrxX20ChanEq(chanEq, MrxX20AtmosFilters.get(fs, atmosHeight != 0), gain, atmosGain != 0);
 										}
 										else
 										{
@@ -680,11 +679,11 @@ internal class ProcessorHelpers
 										while (enumerator4.MoveNext())
 										{
 											MrxX20Biquad biq = enumerator4.Current;
-											short num3 = 0;
-											while ((int)num3 < biq.c.Length)
+											short coefIndex = 0;
+											while ((int)coefIndex < biq.coefficients.Length)
 											{
-												mrxX20CoeffUploadFormater.AddCoefficient((int)(biq.c[(int)num3] * 2147483647.0));
-												num3 += 1;
+												mrxX20CoeffUploadFormater.AddCoefficient((int)(biq.coefficients[(int)coefIndex] * 2147483647.0));
+												coefIndex += 1;
 											}
 										}
 									}
@@ -729,16 +728,16 @@ internal class ProcessorHelpers
 					if (!pwReducedCommands)
 					{
 						TargetCustomizationInfo custInfo = spkrConfig.GetCustInfo(p);
-						string value2;
+						string profileName;
 						if (custInfo != null)
 						{
-							value2 = custInfo.Name;
+							profileName = custInfo.Name;
 						}
 						else
 						{
-							value2 = p.Name;
+							profileName = p.Name;
 						}
-						mrxX20CoeffUploadFormater.AddProfileName(p, value2);
+						mrxX20CoeffUploadFormater.AddProfileName(p, profileName);
 						using (System.Collections.Generic.List<SpeakerCombination>.Enumerator enumerator6 = combinations.GetEnumerator())
 						{
 							while (enumerator6.MoveNext())
@@ -761,21 +760,21 @@ internal class ProcessorHelpers
 								SpeakerCombination speakerCombination2 = enumerator7.Current;
 								BasicSpeakerCombination basicSpeakerCombination2 = (BasicSpeakerCombination)speakerCombination2;
 								TargetCustomizationInfo custInfo2 = spkrConfig.GetCustInfo(profile2);
-								uint num4;
+								uint crossover;
 								if (custInfo2 != null && custInfo2.contains(speakerCombination2))
 								{
-									num4 = custInfo2.get_Crossover(speakerCombination2);
+									crossover = custInfo2.get_Crossover(speakerCombination2);
 								}
 								else
 								{
 									// The default is 80 Hz, the sub is forced to 120, and a
 									// full-range non-sub is sent as 0, the same rules as the X10
 									// upload.
-									num4 = 80u;
+									crossover = 80u;
 								}
 								if (BasicSpeakerCombination.Subwoofer == basicSpeakerCombination2)
 								{
-									num4 = 120u;
+									crossover = 120u;
 								}
 								else
 								{
@@ -784,11 +783,11 @@ internal class ProcessorHelpers
 									{
 										if (custInfo3.get_IsFullRange(speakerCombination2))
 										{
-											num4 = 0u;
+											crossover = 0u;
 										}
 									}
 								}
-								mrxX20CoeffUploadFormater.AddChannelXOver(p, basicSpeakerCombination2, (int)num4);
+								mrxX20CoeffUploadFormater.AddChannelXOver(p, basicSpeakerCombination2, (int)crossover);
 							}
 						}
 					}
@@ -856,7 +855,7 @@ internal class ProcessorHelpers
 			string text = "ARCCRP0000";
 			return new System.Collections.Generic.List<Command>
 			{
-				new MrxX20WeirdCommandHelper(text, "ARCCRP?", "Stopping the ARC sweep", text)
+				new MrxX20AltResponseCommandHelper(text, "ARCCRP?", "Stopping the ARC sweep", text)
 			};
 		}
 
@@ -1007,11 +1006,9 @@ internal class ProcessorHelpers
 			// 40 Hz if that is absent, and the order is then stored as 2nd.
 			if ((uint)result.Order == 0u)
 			{
-				string expectedName = "AutoHpFreq";
-				if (reader.MoveToAttribute(expectedName))
+				if (reader.MoveToAttribute("AutoHpFreq"))
 				{
-					int hpFreq = reader.ReadContentAsInt();
-					result.HpFreq = (uint)hpFreq;
+					result.HpFreq = (uint)reader.ReadContentAsInt();
 				}
 				else
 				{
@@ -1033,15 +1030,9 @@ internal class ProcessorHelpers
 		{
 			// Order is written as its numeric value. ReadSubInfo reads it back the same way, so
 			// enum values must not be renumbered.
-			uint num = (uint)src.Order;
-			string localName = "Order";
-			writer.WriteAttributeString(localName, System.Xml.XmlConvert.ToString(num));
-			uint num2 = src.HpFreq;
-			string localName2 = "HpFreq";
-			writer.WriteAttributeString(localName2, System.Xml.XmlConvert.ToString(num2));
-			uint num3 = src.MinSubEqFreq;
-			string localName3 = "MinSubEqFreq";
-			writer.WriteAttributeString(localName3, System.Xml.XmlConvert.ToString(num3));
+			writer.WriteAttributeString("Order", System.Xml.XmlConvert.ToString((uint)src.Order));
+			writer.WriteAttributeString("HpFreq", System.Xml.XmlConvert.ToString(src.HpFreq));
+			writer.WriteAttributeString("MinSubEqFreq", System.Xml.XmlConvert.ToString(src.MinSubEqFreq));
 		}
 
 		internal static bool ReadBoolAttribute(System.Xml.XmlReader reader, string expectedName)
@@ -1232,7 +1223,7 @@ internal class ProcessorHelpers
 		{
 			TargetCustomizationInfo targetCustomizationInfo = new TargetCustomizationInfo();
 			// Fronts is marked full range only when the speaker list has no subwoofer.
-			bool flag = spkrs.Contains(BasicSpeakerCombination.Subwoofer);
+			bool subPresent = spkrs.Contains(BasicSpeakerCombination.Subwoofer);
 			// The default room gain here is 4 dB. The X10 default is 0.
 			targetCustomizationInfo.RoomGain = 4.0;
 			targetCustomizationInfo.MaxEqFs = caps.absMaxEqFreq;
@@ -1250,16 +1241,16 @@ internal class ProcessorHelpers
 					SpkrInfo spkrInfo = MakeDefaultSpkrInfo();
 					targetCustomizationInfo[speakerCombination] = spkrInfo;
 				}
-				byte b;
-				if (speakerCombination == BasicSpeakerCombination.Fronts && !flag)
+				byte fullRange;
+				if (speakerCombination == BasicSpeakerCombination.Fronts && !subPresent)
 				{
-					b = 1;
+					fullRange = 1;
 				}
 				else
 				{
-					b = 0;
+					fullRange = 0;
 				}
-				targetCustomizationInfo.set_IsFullRange(speakerCombination, b != 0);
+				targetCustomizationInfo.set_IsFullRange(speakerCombination, fullRange != 0);
 			}
 			return targetCustomizationInfo;
 		}
@@ -1318,29 +1309,27 @@ internal class ProcessorHelpers
 			{
 				if (spkrLevels.ContainsKey(pf))
 				{
-					double num;
+					double roomGain;
 					if (spkr.IsSub)
 					{
 						// Shown sub levels include the room gain, matching what the uploads send.
-						num = custInfo[pf].RoomGain;
+						roomGain = custInfo[pf].RoomGain;
 					}
 					else
 					{
-						num = 0.0;
+						roomGain = 0.0;
 					}
 					System.Collections.Generic.Dictionary<Speaker, double> dictionary = spkrLevels[pf];
 					if (dictionary.ContainsKey(spkr))
 					{
-						double num2 = dictionary[spkr] + num;
-						box.Text = num2.ToString();
+						box.Text = (dictionary[spkr] + roomGain).ToString();
 						return;
 					}
 				}
 			}
 			else if (refLevelOffset.ContainsKey(pf))
 			{
-				double num3 = refLevelOffset[pf];
-				box.Text = num3.ToString();
+				box.Text = refLevelOffset[pf].ToString();
 				return;
 			}
 			box.Text = "NA";

@@ -24,16 +24,16 @@ namespace MrxX10
         public override bool getMeasurementInfoFromUser(IWin32Window parent, ref List<ProcessorLib.MeasurementInfo> measurementList, ref List<ProcessorLib.Command> setupCommands, ref ProcessorLib.MeasurementContext context, ProcessorLib.PreMeasurementInfo info)
         {
             // The model type set by the subclass decides what the prompt offers.
-            MrxX10MeasInfo x32Info = new MrxX10MeasInfo(type);
-            using (ProcessorLib.MrxX10MeasurementPrompt dlg = new ProcessorLib.MrxX10MeasurementPrompt(x32Info))
+            MrxX10MeasInfo measInfo = new MrxX10MeasInfo(type);
+            using (ProcessorLib.MrxX10MeasurementPrompt dlg = new ProcessorLib.MrxX10MeasurementPrompt(measInfo))
             {
                 if (DialogResult.OK == dlg.ShowDialog(parent))
                 {
                     // The per-speaker setup commands go into setupCommands first; the noise count
                     // and chirp commands below are appended after them.
-                    measurementList = MrxX10SpeakerMeasInfo.FromMrxX10MeasInfo(x32Info, ref setupCommands);
+                    measurementList = MrxX10SpeakerMeasInfo.FromMrxX10MeasInfo(measInfo, ref setupCommands);
                     MrxX10MeasurementContext c = new MrxX10MeasurementContext();
-                    c.BackAmpSelection = x32Info.backAmpSelection;
+                    c.BackAmpSelection = measInfo.backAmpSelection;
                     context = c;
                     // Order matters: the noise count packet is opened, a chirp is started and
                     // ended, then the packet is closed, bracketing the chirp.
@@ -193,8 +193,7 @@ namespace MrxX10
             // The description is for display only and is never read back; the position is shown
             // one-based, so stored position 0 appears as "Position #1".
             writer.WriteAttributeString("Desc", "Position #" + (m.getListenerPosition() + 1).ToString() + " " + m.getProfile().ToString() + " " + m.getSpeaker().ToString());
-            uint pos = m.getListenerPosition();
-            writer.WriteAttributeString("Pos", XmlConvert.ToString(pos));
+            writer.WriteAttributeString("Pos", XmlConvert.ToString(m.getListenerPosition()));
             WriteXmlProfile(writer, m.getProfile());
             WriteXmlSpeaker(writer, m.getSpeaker());
         }
@@ -277,7 +276,7 @@ namespace MrxX10
         public static readonly Mrx310 singleton = new Mrx310();
         public sealed override ProcessorLib.EqCaps getCaps()
         {
-            // Only the 310 passes true to MrxX10GetCaps; the 710 and 510 pass false.
+            // Only the 310 passes true to MakeX10EqCaps; the 710 and 510 pass false.
             return ProcessorHelpers.MakeX10EqCaps(true);
         }
         public override String Name

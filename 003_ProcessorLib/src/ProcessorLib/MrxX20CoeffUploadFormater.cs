@@ -122,7 +122,7 @@ namespace ProcessorLib
 		/// Every word is folded into the block checksum and appended as 8 hex digits. After 32
 		/// words the segment command is emitted and the next segment header is started.
 		/// </summary>
-		void nb(UInt32 value)
+		void AppendWord(UInt32 value)
 		{
 			this.checksum = Module1.ks(value, this.checksum);
 
@@ -137,10 +137,10 @@ namespace ProcessorLib
 		}
 
 		/// <summary>
-		/// This is the same as nb for signed values. The checksum uses the raw bit pattern, and
-		/// negative values format as two's-complement hex.
+		/// This is the same as AppendWord for signed values. The checksum uses the raw bit pattern,
+		/// and negative values format as two's-complement hex.
 		/// </summary>
-		void nc(Int32 value)
+		void AppendSignedWord(Int32 value)
 		{
 			this.checksum = Module1.ks((UInt32)value, this.checksum);
 
@@ -158,9 +158,9 @@ namespace ProcessorLib
 		/// After 32 segments (1024 words) the block is complete. The checksum and write commands
 		/// follow its last segment, in that order.
 		/// </summary>
-		void nd(UInt32 value)
+		void SendWord(UInt32 value)
 		{
-			this.nb(value);
+			this.AppendWord(value);
 			if (this.curTxSegment == SegmentsPerBlock)
 			{
 				this.results.Add(this.FormChecksumCommand());
@@ -170,9 +170,9 @@ namespace ProcessorLib
 			}
 		}
 
-		void ne(Int32 value)
+		void SendSignedWord(Int32 value)
 		{
-			this.nc(value);
+			this.AppendSignedWord(value);
 			if (this.curTxSegment == SegmentsPerBlock)
 			{
 				this.results.Add(this.FormChecksumCommand());
@@ -187,23 +187,23 @@ namespace ProcessorLib
 		/// group minus one above bit 16, and the start index in the low 16 bits. For example, with
 		/// 70 data words the group at index 64 has rem = 6, so its count field is 5.
 		/// </summary>
-		void nf(Int32 value)
+		void SendCoefficient(Int32 value)
 		{
 			UInt32 startIdx = this.curWord;
 			if ((startIdx % WordsPerDspFlashBlock) == 0)
 			{
 				UInt32 rem = WordsPerDspFlashBlock;
-				var wpb = this.totalNumberOfDataWords;
+				var totalDataWords = this.totalNumberOfDataWords;
 				// The final group may be short, so its count is limited to the words that remain.
-				if (startIdx + WordsPerDspFlashBlock > wpb)
+				if (startIdx + WordsPerDspFlashBlock > totalDataWords)
 				{
-					rem = wpb - startIdx;
+					rem = totalDataWords - startIdx;
 				}
 
-				this.nd(((rem - 1) | 0xFFFFF500u) << 16 | startIdx);
+				this.SendWord(((rem - 1) | 0xFFFFF500u) << 16 | startIdx);
 			}
 
-			this.ne(value);
+			this.SendSignedWord(value);
 			this.curWord++;
 		}
 
@@ -244,9 +244,9 @@ namespace ProcessorLib
 			this.checksum = Module1.kr();
 			this.sb.Clear();
 			this.PrepTxCommand();
-			// The total word count is sent first, through nd. Because of this it has no group
-			// header of its own and does not advance curWord.
-			this.nd(totalNumberWords);
+			// The total word count is sent first, through SendWord. Because of this it has no
+			// group header of its own and does not advance curWord.
+			this.SendWord(totalNumberWords);
 			this.AddCoefficient(0);
 			this.AddCoefficient(0);
 		}
@@ -260,7 +260,7 @@ namespace ProcessorLib
 				throw new ArgumentException("Can't add more words than the total count");
 			}
 
-			this.nf(value);
+			this.SendCoefficient(value);
 		}
 
 		public void AddProfileName(BasicProfile p, string name)
@@ -277,26 +277,22 @@ namespace ProcessorLib
 
 		public void AddSelection(X20Height2Selection height2Selection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(height2Selection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(height2Selection));
 		}
 
 		public void AddSelection(X20Height1Selection height1Selection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(height1Selection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(height1Selection));
 		}
 
 		public void AddSelection(X20Height2AmpSelection height2AmpSelection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(height2AmpSelection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(height2AmpSelection));
 		}
 
 		public void AddSelection(X20BackAmpSelection backAmpSelection)
 		{
-			Command command = MrxX20SpeakerMeasInfo.MrxX20Command(backAmpSelection);
-			this.results.Add(command);
+			this.results.Add(MrxX20SpeakerMeasInfo.MrxX20Command(backAmpSelection));
 		}
 
 		public void AddChannelXOver(BasicProfile p, BasicSpeakerCombination c, int xover)
@@ -305,7 +301,7 @@ namespace ProcessorLib
 			{
 				// A crossover of 0 means full range. This case uses a different helper with its
 				// own expected reply form.
-				this.results.Add(new MrxX20WeirdCommandHelper(FormatHelper.Format("ARCXOS{0:D1}{1:D1}{2:D3}", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c), 0),
+				this.results.Add(new MrxX20AltResponseCommandHelper(FormatHelper.Format("ARCXOS{0:D1}{1:D1}{2:D3}", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c), 0),
 								FormatHelper.Format("ARCXOS{0:D1}{1:D1}?", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c)),
 								FormatHelper.Format("{0}: Setting the {1} to full range", p.Name, c.Name),
 								FormatHelper.Format("ARCXOS{0:D1}{1:D1}?00", MrxX20SpeakerMeasInfo.Number((Profile)p), MrxX20SpeakerMeasInfo.Number((SpeakerCombination)c))));
@@ -367,7 +363,7 @@ namespace ProcessorLib
 				// Zero words are padded up to the next block boundary. This makes the final
 				// partial block get its checksum and write commands.
 				while (this.curTxSegment != 0 || this.wordsInCurTxSegment != 0)
-					this.ne(0);
+					this.SendSignedWord(0);
 			}
 		}
 
@@ -381,8 +377,7 @@ namespace ProcessorLib
 			if (!pwReducedCommands)
 			{
 				// The time and name commands are left out when pwReducedCommands is set.
-				DateTime now = DateTime.Now;
-				this.results.Add(FormUploadTimeCommand(now));
+				this.results.Add(FormUploadTimeCommand(DateTime.Now));
 				this.results.Add(FormArcNameCommand(arcName));
 			}
 

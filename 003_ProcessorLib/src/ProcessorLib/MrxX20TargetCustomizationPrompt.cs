@@ -12,7 +12,7 @@ namespace ProcessorLib
         /// one.
         /// </summary>
         private X20ModelType type;
-        private bool firstTimeUpdate;
+        private bool updatingControls;
         private readonly CrossoverStringList crossoverStrings;
         private readonly CrossoverStringList crossoverStringsFronts;
         private readonly CrossoverStringList crossoverStringsExtended;
@@ -433,7 +433,7 @@ namespace ProcessorLib
             this.custInfo.TryGetValue(config4, out pf4);
             curProfileView = config1;
             InitializeComponent();
-            firstTimeUpdate = true;
+            updatingControls = true;
             initControls();
             updateControls_impl(true);
         }
@@ -458,7 +458,7 @@ namespace ProcessorLib
         /// </summary>
         private unsafe void updateControls_impl(bool firstTime)
         {
-            firstTimeUpdate = true;
+            updatingControls = true;
             try
             {
                 foreach (Profile p in profiles)
@@ -517,14 +517,14 @@ namespace ProcessorLib
             }
             finally
             {
-                firstTimeUpdate = false;
+                updatingControls = false;
             }
         }
 
         /// <summary>
         /// The destructor's part of Dispose: the designer's components.
         /// </summary>
-        private void my()
+        private void DisposeComponents()
         {
             if (components != null)
             {
@@ -603,7 +603,7 @@ namespace ProcessorLib
         /// </summary>
         public static List<uint> GetMrxX20ExtendedCrossoverRange(bool is_soundbar)
         {
-            //21007 - Add low crossover values to new crossover lists
+            // The low crossover values come first.
             List<uint> crossovers = GetMrxX20ExtendedCrossoverRange();
 
             // The soundbar values are appended after the low set, so the list stays in ascending
@@ -638,7 +638,7 @@ namespace ProcessorLib
         {
             List<uint> crossovers = new List<uint>()
             {
-                //21007 - Add low crossover values to new crossover lists
+                // The low crossover values
                 15,
                 20,
                 25,

@@ -148,12 +148,11 @@ namespace ProcessorLib
                     // Sub levels are shown with the profile's room gain added, and other speakers
                     // add nothing. For example, a stored level of -3.5 with a room gain of 2 shows
                     // as 1.5.
-                    double num = (spkr.IsSub ? custInfo[pf].RoomGain : 0.0);
+                    double addedRoomGain = (spkr.IsSub ? custInfo[pf].RoomGain : 0.0);
                     Dictionary<Speaker, double> dictionary = spkrLevels[pf];
                     if (dictionary.ContainsKey(spkr))
                     {
-                        double num2 = dictionary[spkr] + num;
-                        box.Text = num2.ToString();
+                        box.Text = (dictionary[spkr] + addedRoomGain).ToString();
                         return;
                     }
                 }
@@ -164,8 +163,7 @@ namespace ProcessorLib
                 // reference level offset.
                 if (refLevelOffset.ContainsKey(pf))
                 {
-                    double num3 = refLevelOffset[pf];
-                    box.Text = num3.ToString();
+                    box.Text = refLevelOffset[pf].ToString();
                     return;
                 }
             }
@@ -220,12 +218,10 @@ namespace ProcessorLib
                 uint val = Math.Max(20u, targetCustomizationInfo.get_Crossover(subs));
                 // The Maximum is set before the stored frequencies are written into Text, so each
                 // value is limited by this profile's crossover and not by the previous one.
-                decimal num = (subComboInfo.hpOrderFreq.Maximum = val);
-                num = (subComboInfo.minEqFreq.Maximum = val);
-                uint hpFreq = targetCustomizationInfo.get_SubInfo(subs).HpFreq;
-                subComboInfo.hpOrderFreq.Text = hpFreq.ToString();
-                uint minSubEqFreq = targetCustomizationInfo.get_SubInfo(subs).MinSubEqFreq;
-                subComboInfo.minEqFreq.Text = minSubEqFreq.ToString();
+                subComboInfo.hpOrderFreq.Maximum = val;
+                subComboInfo.minEqFreq.Maximum = val;
+                subComboInfo.hpOrderFreq.Text = targetCustomizationInfo.get_SubInfo(subs).HpFreq.ToString();
+                subComboInfo.minEqFreq.Text = targetCustomizationInfo.get_SubInfo(subs).MinSubEqFreq.ToString();
             }
             else
             {
@@ -491,9 +487,9 @@ namespace ProcessorLib
 
         private void frontCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Every handler ignores events while firstTimeUpdate is set, so filling the controls
+            // Every handler ignores events while updatingControls is set, so filling the controls
             // at setup does not write back into custInfo.
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, fronts);
             }
@@ -501,7 +497,7 @@ namespace ProcessorLib
 
         private void frontFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, fronts);
             }
@@ -509,7 +505,7 @@ namespace ProcessorLib
 
         private void frontCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, fronts);
             }
@@ -517,7 +513,7 @@ namespace ProcessorLib
 
         private void centerCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, centers);
             }
@@ -525,7 +521,7 @@ namespace ProcessorLib
 
         private void centerFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, centers);
             }
@@ -533,7 +529,7 @@ namespace ProcessorLib
 
         private void centerCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, centers);
             }
@@ -541,7 +537,7 @@ namespace ProcessorLib
 
         private void surroundCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, surrounds);
             }
@@ -549,7 +545,7 @@ namespace ProcessorLib
 
         private void surroundsFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, surrounds);
             }
@@ -557,7 +553,7 @@ namespace ProcessorLib
 
         private void surroundCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, surrounds);
             }
@@ -565,7 +561,7 @@ namespace ProcessorLib
 
         private void backCrossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, backs);
             }
@@ -573,7 +569,7 @@ namespace ProcessorLib
 
         private void backsFullRange_CheckedChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateFullRangeCheckboxValue(curProfileView, backs);
             }
@@ -581,7 +577,7 @@ namespace ProcessorLib
 
         private void backCrossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, backs);
             }
@@ -589,7 +585,7 @@ namespace ProcessorLib
 
         private void height1Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, heights1);
             }
@@ -597,7 +593,7 @@ namespace ProcessorLib
 
         private void height1Crossover_Enter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, heights1);
             }
@@ -605,7 +601,7 @@ namespace ProcessorLib
 
         private void height2Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, heights2);
             }
@@ -613,7 +609,7 @@ namespace ProcessorLib
 
         private void height2Crossover_Enter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, heights2);
             }
@@ -621,7 +617,7 @@ namespace ProcessorLib
 
         private void subwoofer1Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, GetSubwoofers1(curProfileView));
                 // A change to a sub's crossover also refreshes the front combo's range, because
@@ -632,7 +628,7 @@ namespace ProcessorLib
 
         private void subwoofer1HighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
             {
                 return;
             }
@@ -657,21 +653,21 @@ namespace ProcessorLib
 
         private void subwoofer1HighPassFrequency_Validated(object sender, EventArgs e)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
             {
                 return;
             }
             // uint.Parse throws on empty, negative or non-numeric text, so the box's text must
             // hold a plain unsigned number when validation fires.
-            uint num = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].hpOrderFreq.Text);
+            uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].hpOrderFreq.Text);
             SubInfo currentInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
             // The value is stored, and the controls refreshed, only when the parsed frequency
             // differs from the stored one.
-            if (currentInfo.HpFreq != num)
+            if (currentInfo.HpFreq != frequency)
             {
                 curCombination[curProfileView] = GetSubwoofers1(curProfileView);
                 SubInfo updatedInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
-                updatedInfo.HpFreq = num;
+                updatedInfo.HpFreq = frequency;
                 custInfo[curProfileView].set_SubInfo(GetSubwoofers1(curProfileView), updatedInfo);
                 updateControls();
             }
@@ -679,19 +675,19 @@ namespace ProcessorLib
 
         private void subwoofer1MinimumEqFrequency_Validated(object sender, EventArgs e)
         {
-            if (firstTimeUpdate)
+            if (updatingControls)
             {
                 return;
             }
             // The same parsing rule applies here, and the value is compared with MinSubEqFreq
             // before storing.
-            uint num = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].minEqFreq.Text);
+            uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].minEqFreq.Text);
             SubInfo currentInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
-            if (currentInfo.MinSubEqFreq != num)
+            if (currentInfo.MinSubEqFreq != frequency)
             {
                 curCombination[curProfileView] = GetSubwoofers1(curProfileView);
                 SubInfo updatedInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
-                updatedInfo.MinSubEqFreq = num;
+                updatedInfo.MinSubEqFreq = frequency;
                 custInfo[curProfileView].set_SubInfo(GetSubwoofers1(curProfileView), updatedInfo);
                 updateControls();
             }
@@ -699,7 +695,7 @@ namespace ProcessorLib
 
         private void subwoofer1Crossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 Focus(curProfileView, GetSubwoofers1(curProfileView));
             }
@@ -707,7 +703,7 @@ namespace ProcessorLib
 
         private void subwoofer2Crossover_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 UpdateComboValue(curProfileView, GetSubwoofers2(curProfileView));
                 // The second sub has the same effect on the front combo's range as the first.

@@ -3,10 +3,10 @@ using System.Threading;
 
 namespace ProcessorLib
 {
-	class MrxX20WeirdCommandHelper : CommandHelper
+	class MrxX20AltResponseCommandHelper : CommandHelper
 	{
 		private string altAcceptedResponse;
-		public MrxX20WeirdCommandHelper (string set, string get, string description, string altAcceptedResponse) : base(set,get,description)
+		public MrxX20AltResponseCommandHelper (string set, string get, string description, string altAcceptedResponse) : base(set,get,description)
 		{	
 			this.altAcceptedResponse = altAcceptedResponse;
 		}
@@ -18,9 +18,9 @@ namespace ProcessorLib
 		public override Result isRespOk (string response)
 		{
 			if (altAcceptedResponse.Equals(response)) {
-				int d = delay;
-				if (d >= 0) {
-					Thread.Sleep (d);
+				int sleepDuration = delay;
+				if (sleepDuration >= 0) {
+					Thread.Sleep (sleepDuration);
 				}
 				return Result.OK;
 			}

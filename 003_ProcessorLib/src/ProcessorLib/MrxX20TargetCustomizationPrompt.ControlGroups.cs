@@ -263,12 +263,12 @@ namespace ProcessorLib
         }
 
         /// <summary>
-        /// Handlers ignore events while firstTimeUpdate is set, so the dialog filling its own
+        /// Handlers ignore events while updatingControls is set, so the dialog filling its own
         /// controls is not taken as a user edit.
         /// </summary>
-        private void subwoofer2HighPassOrder_SelectedIndexChanged(object A_0, EventArgs A_1)
+        private void subwoofer2HighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 SubInfo.ORDER hpOrder = hpOrderSub.ValueFromIndex(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderCombo.SelectedIndex);
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
@@ -289,36 +289,36 @@ namespace ProcessorLib
         }
 
 
-        private void subwoofer2HighPassFrequency_Validated(object A_0, EventArgs A_1)
+        private void subwoofer2HighPassFrequency_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 // uint.Parse throws on empty, negative or non-numeric text, so the control has to
                 // keep its text a valid whole number.
-                uint v = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderFreq.Text);
+                uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderFreq.Text);
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                if (si.HpFreq != v)
+                if (si.HpFreq != frequency)
                 {
                     curCombination[curProfileView] = GetSubwoofers2(curProfileView);
                     si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                    si.HpFreq = v;
+                    si.HpFreq = frequency;
                     custInfo[curProfileView].set_SubInfo(GetSubwoofers2(curProfileView), si);
                     updateControls();
                 }
             }
         }
 
-        private void subwoofer2MinimumEqFrequency_Validated(object A_0, EventArgs A_1)
+        private void subwoofer2MinimumEqFrequency_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
-                uint v = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Text);
+                uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Text);
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                if (si.MinSubEqFreq != v)
+                if (si.MinSubEqFreq != frequency)
                 {
                     curCombination[curProfileView] = GetSubwoofers2(curProfileView);
                     si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
-                    si.MinSubEqFreq = v;
+                    si.MinSubEqFreq = frequency;
                     custInfo[curProfileView].set_SubInfo(GetSubwoofers2(curProfileView), si);
                     updateControls();
                 }
@@ -327,13 +327,13 @@ namespace ProcessorLib
 
         private void subwoofer2Crossover_FocusEnter(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 Focus(curProfileView, GetSubwoofers2(curProfileView));
         }
 
-        private void roomGain_Validated(object A_0, EventArgs A_1)
+        private void roomGain_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 // double.Parse uses the current culture, so the decimal separator follows the
                 // user's locale.
@@ -347,9 +347,9 @@ namespace ProcessorLib
         }
 
 
-        private void maximumEqFrequency_Validated(object A_0, EventArgs A_1)
+        private void maximumEqFrequency_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 // Unlike room gain, this is stored and refreshed on every validation, even when
                 // the value has not changed.
@@ -359,9 +359,9 @@ namespace ProcessorLib
         }
 
 
-        private void name_Validated(object A_0, EventArgs A_1)
+        private void name_Validated(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
             {
                 custInfo[curProfileView].Name = name[curProfileView].Text;
                 updateControls();
@@ -369,7 +369,7 @@ namespace ProcessorLib
         }
 
 
-        private void autoDetectButton_Click(object A_0, EventArgs A_1)
+        private void autoDetectButton_Click(object sender, EventArgs e)
         {
             // Auto-detect throws away every profile's edits and builds fresh defaults before
             // detection fills them in.
@@ -432,38 +432,39 @@ namespace ProcessorLib
 
         private void frontHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, fronts);
         }
 
         private void centerHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, centers);
         }
 
         private void surroundHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, surrounds);
         }
 
         private void backHighPassOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!firstTimeUpdate)
+            if (!updatingControls)
                 UpdateOrderValue(curProfileView, backs);
         }
 
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
-                // The finally block makes sure the base form is disposed even if my() throws.
+                // The finally block makes sure the base form is disposed even if
+                // DisposeComponents() throws.
                 try
                 {
-                    my();
+                    DisposeComponents();
                 }
                 finally
                 {
