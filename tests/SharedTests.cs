@@ -138,11 +138,11 @@ namespace Tests
         {
             // CRC-32 of the ASCII digits "123456789" is 0xCBF43926 (the standard check value of the
             // reflected polynomial 0xEDB88320, started at and finally inverted with 0xFFFFFFFF).
-            Module1.ko();
-            uint crc = Module1.kr();
+            Module1.InitChecksum();
+            uint crc = Module1.StartChecksum();
             foreach (byte b in Encoding.ASCII.GetBytes("123456789"))
-                crc = Module1.kq(b, crc);
-            Assert.Equal(0xCBF43926u, Module1.kp(crc));
+                crc = Module1.UpdateChecksum(b, crc);
+            Assert.Equal(0xCBF43926u, Module1.FinishChecksum(crc));
         }
     }
 }

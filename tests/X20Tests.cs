@@ -212,10 +212,10 @@ namespace Tests
                 if (c.getter() == "ARCBCK?")
                 {
                     Assert.Equal(32 * 32, words.Count);
-                    uint sum = Module1.kr();
+                    uint sum = Module1.StartChecksum();
                     foreach (string w in words)
-                        sum = Module1.ks(Convert.ToUInt32(w, 16), sum);
-                    sum = Module1.kp(sum);
+                        sum = Module1.UpdateChecksumWord(Convert.ToUInt32(w, 16), sum);
+                    sum = Module1.FinishChecksum(sum);
                     Assert.Equal(Command.Result.OK, c.isRespOk("ARCBCK" + sum.ToString("X8")));
                     Assert.Contains(cmds, v => v.getter() == "ARCFCK" + block.ToString("X8") + "?" && v.isRespOk("ARCFCK" + block.ToString("X8") + sum.ToString("X8")) == Command.Result.OK);
                     words.Clear();

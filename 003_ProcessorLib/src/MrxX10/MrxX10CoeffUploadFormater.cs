@@ -105,12 +105,12 @@ namespace MrxX10
 		/// </summary>
 		private ProcessorLib.Command FormChecksumCommand()
 		{
-			checksum = Module1.kp(checksum);
+			checksum = Module1.FinishChecksum(checksum);
 			ProcessorLib.Command c = new MrxX10ArcBlockChecksumCommand("ARCBCK?", "ARCBCK" + checksum.ToString("X8"), true);
 			ProcessorLib.Command v = new MrxX10ArcBlockChecksumCommand("ARCFCK" + curTxBlock.ToString("X8") + "?",
 				"ARCFCK" + curTxBlock.ToString("X8") + checksum.ToString("X8"), true);
 			verifyCommands.Add(v);
-			checksum = Module1.kr();
+			checksum = Module1.StartChecksum();
 			return c;
 		}
 		private ProcessorLib.Command FormBlockBurnCommand()
@@ -146,7 +146,7 @@ namespace MrxX10
 		}
 		private void AppendWord(uint value)
 		{
-			checksum = Module1.ks(value, checksum);
+			checksum = Module1.UpdateChecksumWord(value, checksum);
 			sb.AppendFormat("{0:X8}", value);
 			// Every 32 words become one segment command; a fresh header is started immediately, so
 			// sb is never left without one.
@@ -160,7 +160,7 @@ namespace MrxX10
 		}
 		private void AppendSignedWord(int value)
 		{
-			checksum = Module1.ks((uint)value, checksum);
+			checksum = Module1.UpdateChecksumWord((uint)value, checksum);
 			sb.AppendFormat("{0:X8}", value);
 			if(++wordsInCurTxSegment == 32)
 			{
@@ -213,7 +213,7 @@ namespace MrxX10
 			sb = new StringBuilder();
 			this.results = results;
 			verifyCommands = new List<ProcessorLib.Command>();
-			Module1.ko();
+			Module1.InitChecksum();
 			sb.EnsureCapacity(512);
 			curTxBlock = 0;
 			results.Add(FormArcCoefficientsValid(false));
@@ -232,7 +232,7 @@ namespace MrxX10
 			curWord = 0;
 			// The first word sent is the total word count, followed by two zero header
 			// coefficients, which are counted as data words.
-			checksum = Module1.kr();
+			checksum = Module1.StartChecksum();
 			sb.Clear();
 			PrepTxCommand();
 			SendWord(totalNumberWords);

@@ -9,7 +9,7 @@ internal static class Module1
     /// <summary>
     /// Prepares the checksum table.
     /// </summary>
-    internal static void ko()
+    internal static void InitChecksum()
     {
         ProcessorLib.CRC32Tables.init();
     }
@@ -17,12 +17,12 @@ internal static class Module1
     /// <summary>
     /// The starting value of a checksum.
     /// </summary>
-    internal static uint kr()
+    internal static uint StartChecksum()
     {
         return ProcessorLib.CRC32Tables.initialValue;
     }
 
-    internal static uint kq(byte b, uint crc)
+    internal static uint UpdateChecksum(byte b, uint crc)
     {
         return ProcessorLib.CRC32Tables.calcNext(b, crc);
     }
@@ -30,18 +30,18 @@ internal static class Module1
     /// <summary>
     /// Feeds one 32-bit word, low byte first.
     /// </summary>
-    internal static uint ks(uint value, uint crc)
+    internal static uint UpdateChecksumWord(uint value, uint crc)
     {
-        crc = kq((byte)value, crc);
-        crc = kq((byte)(value >> 8), crc);
-        crc = kq((byte)(value >> 16), crc);
-        return kq((byte)(value >> 24), crc);
+        crc = UpdateChecksum((byte)value, crc);
+        crc = UpdateChecksum((byte)(value >> 8), crc);
+        crc = UpdateChecksum((byte)(value >> 16), crc);
+        return UpdateChecksum((byte)(value >> 24), crc);
     }
 
     /// <summary>
     /// The finished checksum.
     /// </summary>
-    internal static uint kp(uint crc)
+    internal static uint FinishChecksum(uint crc)
     {
         return ProcessorLib.CRC32Tables.finish(crc);
     }

@@ -46,13 +46,13 @@ namespace ProcessorLib
 		{
 			// The running checksum is finalised before it is sent. It is then reset on the
 			// following line, so the next block starts a fresh sum.
-			this.checksum = Module1.kp(checksum);
+			this.checksum = Module1.FinishChecksum(checksum);
 			var ret = new MrxX20ArcBlockChecksumCommand("ARCBCK?", FormatHelper.Format("ARCBCK{0:X8}", this.checksum), true);
 			// A per-block read-back query is queued here. It is only emitted when FinishVerify is
 			// called, after all blocks have been sent.
 			var verCommand = new MrxX20ArcBlockChecksumCommand(FormatHelper.Format("ARCFCK{0:X8}?", this.curTxBlock), FormatHelper.Format("ARCFCK{0:X8}{1:X8}", this.curTxBlock, checksum), true);
 			this.verifyCommands.Add(verCommand);
-			this.checksum = Module1.kr();
+			this.checksum = Module1.StartChecksum();
 			return ret;
 		}
 
@@ -124,7 +124,7 @@ namespace ProcessorLib
 		/// </summary>
 		void nb(UInt32 value)
 		{
-			this.checksum = Module1.ks(value, this.checksum);
+			this.checksum = Module1.UpdateChecksumWord(value, this.checksum);
 
 			this.sb.AppendFormat("{0:X8}", value);
 			if (++this.wordsInCurTxSegment == WordsPerTxSegment)
@@ -142,7 +142,7 @@ namespace ProcessorLib
 		/// </summary>
 		void nc(Int32 value)
 		{
-			this.checksum = Module1.ks((UInt32)value, this.checksum);
+			this.checksum = Module1.UpdateChecksumWord((UInt32)value, this.checksum);
 
 			this.sb.AppendFormat("{0:X8}", value);
 			if (++this.wordsInCurTxSegment == WordsPerTxSegment)
@@ -217,7 +217,7 @@ namespace ProcessorLib
 			this.results = results;
 			this.verifyCommands = new List<Command>();
 
-			Module1.ko();
+			Module1.InitChecksum();
 
 			this.sb.EnsureCapacity(512);
 			curTxBlock = 0;
@@ -241,7 +241,7 @@ namespace ProcessorLib
 			this.curTxSegment = 0;
 			this.curWord = 0;
 
-			this.checksum = Module1.kr();
+			this.checksum = Module1.StartChecksum();
 			this.sb.Clear();
 			this.PrepTxCommand();
 			// The total word count is sent first, through nd. Because of this it has no group

@@ -218,12 +218,12 @@ internal class pml_subs:base_profile    {
         public override List<Command> getUploadCommands
             (SystemEq eq, SpeakerConfiguration spkrConfig,
              MeasurementContext context){
-			// Called before any checksum is started, so it must stay ahead of the first kr.
-			Module1.ko();
+			// Called before any checksum is started, so it must stay ahead of the first StartChecksum.
+			Module1.InitChecksum();
             List<Command> cmds = new List<Command>();
 
             //setup start up first
-            uint crc = Module1.kr();
+            uint crc = Module1.StartChecksum();
             byte [] startupWords;
             //pre commands
             cmds.Add(new CommandHelper("PRGS11", "PRGS1?", "Erasing old coefficients..."));
@@ -289,7 +289,7 @@ internal class pml_subs:base_profile    {
             for (int i = 0; i < (allSubs.Length + (block_upload_row - 1))
                 / block_upload_row; i++)
             {
-                uint runningBlockCrc = Module1.kr();
+                uint runningBlockCrc = Module1.StartChecksum();
                 int start = 0;
 
                 // The header is subtracted back out, so this is the count of coefficient bytes not
@@ -315,13 +315,13 @@ internal class pml_subs:base_profile    {
                     byte b = allSubs[j + i * block_upload_row];
                     // Every payload byte feeds both the whole-file checksum and this block's
                     // checksum, in the same order as they are sent.
-                    crc = Module1.kq(b, crc);
-                    runningBlockCrc = Module1.kq(b, runningBlockCrc);
+                    crc = Module1.UpdateChecksum(b, crc);
+                    runningBlockCrc = Module1.UpdateChecksum(b, runningBlockCrc);
                     toSend += b.ToString("X2");
                 }
-                // Each block's checksum covers only that block's bytes, finished with kp before
-                // being appended to the command.
-                runningBlockCrc = Module1.kp(runningBlockCrc);
+                // Each block's checksum covers only that block's bytes, finished with FinishChecksum
+                // before being appended to the command.
+                runningBlockCrc = Module1.FinishChecksum(runningBlockCrc);
                 // The block address is the byte offset past the 12-byte header, and the length is
                 // written as four hex digits, which limits one block to 0xFFFF bytes.
                 cmds.Add(new CommandHelper(FormatHelper.Format("PRGB1{0:X8}{1:X4}{2}{3:X8}",
@@ -334,14 +334,14 @@ internal class pml_subs:base_profile    {
             }
             // The file checksum is finished only after every block has been fed, so it must stay
             // after the block loop.
-            crc = Module1.kp(crc);
+            crc = Module1.FinishChecksum(crc);
             object [] qq = new object[]{fileUploadLength, crc};
             cmds.Add(new CommandHelper(FormatHelper.Format("PRGF11{0:X8}{1:X8}",
                 qq),
                                    null,
                                     "Setting startup information..."));
             //append the commmand to the uploads
-            uint h2 = Module1.kr(); 
+            uint h2 = Module1.StartChecksum(); 
 
             string fromHex2 = "";
             // Header layout: finished file checksum little-endian, then file length little-endian,
@@ -356,10 +356,10 @@ internal class pml_subs:base_profile    {
                 (byte)( fileUploadLength >> 24),
                 (byte)0x02, 0,0,0};
             for (int i = 0; i < startupWords.Length; i++) {
-                h2 = Module1.kq(startupWords[i], h2);
+                h2 = Module1.UpdateChecksum(startupWords[i], h2);
                 fromHex2 += startupWords[i].ToString("X2");
             }
-            h2 = Module1.kp(h2);
+            h2 = Module1.FinishChecksum(h2);
             // The header block is inserted at address 0 straight after the erase command, ahead of
             // the payload blocks, but it can only be built once the file checksum over all payload
             // bytes is known.
