@@ -258,7 +258,7 @@ namespace MrxX10
 		}
 		public void AddBackAmpSelection(BACK_AMP_SELECTION setBackAmpToBackSpeakers)
 		{
-			results.Add(Module1.gf(setBackAmpToBackSpeakers));
+			results.Add(Module1.MakeBackAmpSelectionCommand(setBackAmpToBackSpeakers));
 		}
 		public void AddChannelXOver(MrxX10Profile p, MrxX10SpeakerCombination c, int xover)
 		{

@@ -448,7 +448,7 @@ partial class MrxX10SpeakerMeasInfo : MeasurementInfo
             AddProfile(info.pf2, MrxX10Profile.Config2, ref retval);
         }
         setupCommands = new List<Command>();
-        setupCommands.Add(Module1.gf(info.backAmpSelection));
+        setupCommands.Add(Module1.MakeBackAmpSelectionCommand(info.backAmpSelection));
 
         return retval;
     }

@@ -46,7 +46,7 @@ internal static class Module1
         return ProcessorLib.CRC32Tables.finish(crc);
     }
 
-    internal static ProcessorLib.Command gf(MrxX10.BACK_AMP_SELECTION backAmpSelection)
+    internal static ProcessorLib.Command MakeBackAmpSelectionCommand(MrxX10.BACK_AMP_SELECTION backAmpSelection)
     {
         return ProcessorHelpers.MakeBackAmpSelectionCommand(backAmpSelection);
     }
@@ -54,7 +54,7 @@ internal static class Module1
     /// <summary>
     /// Frees a native narrow-char buffer; null is ignored.
     /// </summary>
-    internal static unsafe void lc(sbyte* ptr)
+    internal static unsafe void FreeCharBuffer(sbyte* ptr)
     {
         if (ptr != null)
             Marshal.FreeHGlobal((IntPtr)ptr);

@@ -45,7 +45,7 @@ namespace msclr.interop
     }
 
     /// <summary>
-    /// Holds a native narrow-char buffer, freed through Module1.lc when disposed.
+    /// Holds a native narrow-char buffer, freed through Module1.FreeCharBuffer when disposed.
     /// </summary>
     unsafe class context_node_char : context_node_base, IDisposable
     {
@@ -53,7 +53,7 @@ namespace msclr.interop
 
         private void Release()
         {
-            Module1.lc(_ptr);
+            Module1.FreeCharBuffer(_ptr);
         }
 
         protected virtual void Dispose(bool disposing)
