@@ -18,7 +18,7 @@ namespace ArcDoc
         /// Get forked EqSolution object
         /// </summary>
         /// <returns>forked EqSolution object</returns>
-        public override object C()
+        public override object CloneAsObject()
         {
             return Clone();
         }

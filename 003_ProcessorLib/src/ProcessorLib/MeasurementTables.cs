@@ -145,14 +145,14 @@ namespace ProcessorLib
         /// <summary>
         /// Returns the same deep copy as Clone(), typed as object for ICloneable.
         /// </summary>
-        public object C()
+        public object CloneAsObject()
         {
             return new ChanEq(this);
         }
 
         object ICloneable.Clone()
         {
-            return this.C();
+            return this.CloneAsObject();
         }
 
         public ChanEq Clone()
@@ -309,14 +309,14 @@ namespace ProcessorLib
         }
         #endregion
         #region ICloneable Members
-        public virtual object C()
+        public virtual object CloneAsObject()
         {
             return Clone();
         }
 
         object ICloneable.Clone()
         {
-            return this.C();
+            return this.CloneAsObject();
         }
 
         /// <summary>
@@ -554,14 +554,14 @@ namespace ProcessorLib
         }
         #region ICloneable Members
 
-        public virtual object C()
+        public virtual object CloneAsObject()
         {
             return Clone();
         }
 
         object ICloneable.Clone()
         {
-            return this.C();
+            return this.CloneAsObject();
         }
 
         /// <summary>
