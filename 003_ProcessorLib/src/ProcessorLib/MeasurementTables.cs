@@ -170,11 +170,11 @@ namespace ProcessorLib
     public class SystemEq : ICloneable
     {
         #region protected member "data"
-        private Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> ld;
+        private Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> eqData;
         protected Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> data
         {
-            get { return ld; }
-            set { ld = value; }
+            get { return eqData; }
+            set { eqData = value; }
         }
         /// <summary>
         /// Only subclasses can create an instance directly; callers outside go through Clone.
@@ -187,8 +187,8 @@ namespace ProcessorLib
         /// </summary>
         public Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> Data
         {
-            get { return ld; }
-            set { ld = value; }
+            get { return eqData; }
+            set { eqData = value; }
         }
         #endregion
         #region public member "ChanEqData"
@@ -203,18 +203,18 @@ namespace ProcessorLib
             // when a key may be absent.
             get
             {
-                return ld[p][s][f];
+                return eqData[p][s][f];
             }
             // Builds the missing inner levels, but the final Add throws if the sample rate is
-            // already present, so this only inserts and never replaces. It also needs ld to be
-            // non-null, whereas AddGain creates ld itself.
+            // already present, so this only inserts and never replaces. It also needs eqData to be
+            // non-null, whereas AddGain creates eqData itself.
             set
             {
-                if (!ld.ContainsKey(p))
+                if (!eqData.ContainsKey(p))
                 {
-                    ld.Add(p, new Dictionary<Speaker, Dictionary<Frequency, ChanEq>>());
+                    eqData.Add(p, new Dictionary<Speaker, Dictionary<Frequency, ChanEq>>());
                 }
-                Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS = ld[p];
+                Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS = eqData[p];
                 if (!byS.ContainsKey(s))
                 {
                     byS.Add(s, new Dictionary<Frequency, ChanEq>());
@@ -227,11 +227,11 @@ namespace ProcessorLib
         /// </summary>
         public ChanEq TryGetChanEq(Profile p, Speaker s, Frequency f)
         {
-            // Needs ld to be non-null, because the first TryGetValue is called on it.
+            // Needs eqData to be non-null, because the first TryGetValue is called on it.
             Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS = null;
             Dictionary<Frequency, ChanEq> byF = null;
             ChanEq eq = null;
-            if (ld.TryGetValue(p, out byS) &&
+            if (eqData.TryGetValue(p, out byS) &&
                 byS.TryGetValue(s, out byF) &&
                 byF.TryGetValue(f, out eq)
                 )
@@ -247,22 +247,22 @@ namespace ProcessorLib
         /// </summary>
         public void AddGain(Profile p, Speaker s, Frequency f, double gain, int biqCount)
         {
-            // ld starts null, and AddGain is the one shown path that creates it.
-            if (ld == null)
+            // eqData starts null, and AddGain is the one shown path that creates it.
+            if (eqData == null)
             {
-                ld = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>();
+                eqData = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>();
             }
             Dictionary<Frequency, ChanEq> byF;
             Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS;
 
-            if (!ld.ContainsKey(p))
+            if (!eqData.ContainsKey(p))
             {
                 byS = new Dictionary<Speaker, Dictionary<Frequency, ChanEq>>();
-                ld.Add(p, byS);
+                eqData.Add(p, byS);
             }
             else
             {
-                byS = ld[p];
+                byS = eqData[p];
             }
             if (!byS.ContainsKey(s))
             {
@@ -293,7 +293,7 @@ namespace ProcessorLib
         /// <returns>The "magnitude" of the eq data from a "slice" of this guy, by p, s, and f</returns>
         public double GetGain(Profile p, Speaker s, Frequency f)
         {
-            return ld[p][s][f].gain;
+            return eqData[p][s][f].gain;
         }
         /// <summary>
         /// Needs the entry to exist, for example through AddGain, and biqIndx must be below that
@@ -301,11 +301,11 @@ namespace ProcessorLib
         /// </summary>
         public void SetBiq(Profile p, Speaker s, Frequency f, int biqIndx, Biquad b)
         {
-            ld[p][s][f].biquads[biqIndx] = b;
+            eqData[p][s][f].biquads[biqIndx] = b;
         }
         public Biquad GetBiq(Profile p, Speaker s, Frequency f, int biqIndx)
         {
-            return ld[p][s][f].biquads[biqIndx];
+            return eqData[p][s][f].biquads[biqIndx];
         }
         #endregion
         #region ICloneable Members
@@ -320,15 +320,15 @@ namespace ProcessorLib
         }
 
         /// <summary>
-        /// Copies every ChanEq, so the result shares no biquads with this object. A null ld stays
+        /// Copies every ChanEq, so the result shares no biquads with this object. A null eqData stays
         /// null in the copy.
         /// </summary>
         public SystemEq Clone()
         {
             SystemEq result = new SystemEq();
-            var d = ld;
+            var d = eqData;
             if (d != null)
-                result.ld = Helper.CloneSimpleDictionary(d);
+                result.eqData = Helper.CloneSimpleDictionary(d);
             return result;
         }
 
