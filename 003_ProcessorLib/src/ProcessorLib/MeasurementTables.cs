@@ -595,16 +595,16 @@ namespace ProcessorLib
         }
         /// <summary>
         /// These maps are stored by reference and never null-checked, except refLev in calLevel.
-        /// Callers must pass non-null tc and lev and must not share them unintentionally.
+        /// Callers must pass non-null custInfo and lev and must not share them unintentionally.
         /// </summary>
-        private Dictionary<Profile, TargetCustomizationInfo> tc;
+        private Dictionary<Profile, TargetCustomizationInfo> custInfo;
         private Dictionary<Profile, Dictionary<Speaker, double>> lev;
         private Dictionary<Profile, double> refLev;
         private string arcName;
         public Dictionary<Profile, TargetCustomizationInfo> TargetCustomizations
         {
-            get { return tc; }
-            set { tc = value; }
+            get { return custInfo; }
+            set { custInfo = value; }
         }
         public Dictionary<Profile, Dictionary<Speaker, double>> SpkrLevels
         {
@@ -625,7 +625,7 @@ namespace ProcessorLib
             Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels,
             Dictionary<Profile, double> refLevelOffset, string arcName)
         {
-            tc = targetCustomizations;
+            custInfo = targetCustomizations;
             lev = spkrLevels;
             refLev = refLevelOffset;
             this.arcName = FilterArcNameToASCIICharacters(arcName);
@@ -635,7 +635,7 @@ namespace ProcessorLib
         public TargetCustomizationInfo GetCustInfo(Profile p)
         {
             TargetCustomizationInfo c = null;
-            if (tc.TryGetValue(p, out c))
+            if (custInfo.TryGetValue(p, out c))
             {
                 return c;
             }
@@ -656,7 +656,7 @@ namespace ProcessorLib
         public string GetProfileName(Profile p)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }
@@ -676,7 +676,7 @@ namespace ProcessorLib
         public bool GetCombinationState(Profile p, SpeakerCombination c)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }
@@ -689,7 +689,7 @@ namespace ProcessorLib
         public bool isFullRange(Profile p, SpeakerCombination c)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }
@@ -703,7 +703,7 @@ namespace ProcessorLib
         public uint crossover(Profile p, SpeakerCombination c)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }
