@@ -13,7 +13,7 @@ namespace ProcessorLib {
 		protected string expectedVersion;
 		protected Command pwrOn;
 		protected Command pwrOff;
-		private uint li = 128;
+		private uint bytesPerLine = 128;
 
 		/// <summary>
 		/// Writes the word little-endian at offset and returns the offset just past the four bytes.
@@ -81,8 +81,8 @@ namespace ProcessorLib {
 		}
 
 		protected uint BytesPerLine {
-			get { return li; }
-			set { li = value; }
+			get { return bytesPerLine; }
+			set { bytesPerLine = value; }
 		}
 
 		public virtual List<CommandWithResult> getFwVersion() {
