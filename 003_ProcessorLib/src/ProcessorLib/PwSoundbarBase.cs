@@ -65,15 +65,15 @@ namespace ProcessorLib
 		}
 		
 		private class PwSoundbarBase_PreMeasurementInfo : PreMeasurementInfo {
-			private bool mb;
-			private bool mc;
-			public bool hasSubConnected{get { return mb; } set { mb = value; }}
-			public bool wirelessSurrounds { get { return mc; } set { mc = value; } }
+			private bool m_hasSubConnected;
+			private bool m_wirelessSurrounds;
+			public bool hasSubConnected{get { return m_hasSubConnected; } set { m_hasSubConnected = value; }}
+			public bool wirelessSurrounds { get { return m_wirelessSurrounds; } set { m_wirelessSurrounds = value; } }
 			
 			public PwSoundbarBase_PreMeasurementInfo ()
 			{
-				mb = false;
-				mc = false;
+				m_hasSubConnected = false;
+				m_wirelessSurrounds = false;
 			}
 		}
 		
