@@ -202,20 +202,20 @@ namespace ProcessorLib {
 	/// convention.
 	/// </summary>
 	internal class PriveRelBiquad {
-		public double[] c = new double[5];
+		public double[] coeffs = new double[5];
 
 		public uint this[int indx] {
 			get {
 				// Scales to fixed point with 23 fractional bits; e.g. 0.5 becomes 0x400000. A
 				// negative value wraps to two's complement through the cast to int.
-				return (uint)(int)(c[(indx)] * (1 << 23));
+				return (uint)(int)(coeffs[(indx)] * (1 << 23));
 			}
 		}
 
 		public uint[] GetCoeffs() {
 			uint[] retval = new uint[(5)];
 			for (int i = 0; i < 5; ++i) {
-				retval[i] = (uint)(int)(c[i] * (1 << 23));
+				retval[i] = (uint)(int)(coeffs[i] * (1 << 23));
 			}
 			return retval;
 		}
@@ -223,45 +223,45 @@ namespace ProcessorLib {
 
 
 		public PriveRelBiquad(Biquad b) {
-			c[0] = b.A0;
-			c[1] = b.A1;
-			c[2] = b.A2;
-			c[3] = -b.B1;
-			c[4] = -b.B2;
+			coeffs[0] = b.A0;
+			coeffs[1] = b.A1;
+			coeffs[2] = b.A2;
+			coeffs[3] = -b.B1;
+			coeffs[4] = -b.B2;
 		}
 
 		/// <summary>
 		/// A pure gain stage: only the direct term is set and no feedback is applied.
 		/// </summary>
 		public PriveRelBiquad(double gain) {
-			c[0] = gain;
-			c[1] = 0;
-			c[2] = 0;
-			c[3] = 0;
-			c[4] = 0;
+			coeffs[0] = gain;
+			coeffs[1] = 0;
+			coeffs[2] = 0;
+			coeffs[3] = 0;
+			coeffs[4] = 0;
 		}
 
 		/// <summary>
 		/// Unity pass-through, used to pad unused biquad slots.
 		/// </summary>
 		public PriveRelBiquad() {
-			c[0] = 1.0;
-			c[1] = 0.0;
-			c[2] = 0.0;
-			c[3] = 0.0;
-			c[4] = 0.0;
+			coeffs[0] = 1.0;
+			coeffs[1] = 0.0;
+			coeffs[2] = 0.0;
+			coeffs[3] = 0.0;
+			coeffs[4] = 0.0;
 		}
 
 		// Return the maximum magnitude of the numerator coefficients
 		public double maximumNumeratorMagnitude() {
-			return Math.Max(Math.Max(Math.Abs(c[0]), Math.Abs(c[1])), Math.Abs(c[2]));
+			return Math.Max(Math.Max(Math.Abs(coeffs[0]), Math.Abs(coeffs[1])), Math.Abs(coeffs[2]));
 		}
 
 		// Multiply the numerator coefficients by the parameter
 		public void multiplyNumerator(double factor) {
-			c[0] *= factor;
-			c[1] *= factor;
-			c[2] *= factor;
+			coeffs[0] *= factor;
+			coeffs[1] *= factor;
+			coeffs[2] *= factor;
 		}
 	}
 
