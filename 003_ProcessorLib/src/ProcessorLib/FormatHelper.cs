@@ -334,7 +334,7 @@ namespace ProcessorLib
 
     partial class BasicFrequency : Frequency
     {
-        private UInt32 fs;
+        private UInt32 hertz;
         public static BasicFrequency Fs48000 = new BasicFrequency(48000);
         public static BasicFrequency Fs44100 = new BasicFrequency(44100);
         public static BasicFrequency Fs32000 = new BasicFrequency(32000);
@@ -346,13 +346,13 @@ namespace ProcessorLib
         public static BasicFrequency Fs128000 = new BasicFrequency(128000);
         public static BasicFrequency Fs3000 = new BasicFrequency(3000);
 	public static BasicFrequency Fs46875 = new BasicFrequency(46875);
-        protected BasicFrequency(UInt32 fs)
+        protected BasicFrequency(UInt32 hertz)
         {
-            this.fs = fs;
+            this.hertz = hertz;
         }
         public override uint Hertz
         {
-            get { return fs; }
+            get { return hertz; }
         }
         /// <summary>
         /// Maps only exact supported sample rates to their shared instances. Any other rate throws
