@@ -73,11 +73,11 @@ namespace ProcessorLib {
 			if (reader.NodeType == XmlNodeType.EndElement && depth <= reader.Depth) {
 				reader.ReadEndElement();
 			}
-			return new base_measurmeent_context();
+			return new base_measurement_context();
 		}
 
 		public override void WriteXmlMeasurementContext(XmlWriter writer, MeasurementContext eq) {
-			base_measurmeent_context context = (base_measurmeent_context)eq;
+			base_measurement_context context = (base_measurement_context)eq;
 		}
 	}
 
@@ -120,9 +120,9 @@ namespace ProcessorLib {
 		}
 	}
 
-	internal class base_measurmeent_context : MeasurementContext {
+	internal class base_measurement_context : MeasurementContext {
 		public override object Clone() {
-			return new base_measurmeent_context();
+			return new base_measurement_context();
 		}
 	}
 }

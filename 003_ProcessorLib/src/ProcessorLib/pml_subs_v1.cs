@@ -118,7 +118,7 @@ internal class pml_subs:base_profile    {
 
             setupCommands = new List<Command>();
 
-            context = new base_measurmeent_context();
+            context = new base_measurement_context();
             return true;
         }
         

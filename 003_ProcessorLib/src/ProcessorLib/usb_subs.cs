@@ -93,7 +93,7 @@ namespace ProcessorLib
             }
 
             setupCommands = new List<Command>();
-            context = new base_measurmeent_context();
+            context = new base_measurement_context();
 
             return true;
         }
