@@ -1376,34 +1376,34 @@ internal class ProcessorHelpers
 
 		internal static void AddModeCommands(System.Collections.Generic.List<Command> dest, app_mode mode)
 		{
-			if (mode == app_mode.an)
+			if (mode == app_mode.DEFAULT)
 			{
 				// Step 2 ignores a failure, so this mode continues even if the "t0" reply is bad.
 				dest.Add(new CommandHelper("t1", "<GET>", "Verifying state (step 1)"));
 				dest.Add(new CommandHelper("t0", "<GET_IGNORE_FAILURE>", "Verifying state (step 2)"));
 				return;
 			}
-			if (mode == app_mode.ao)
+			if (mode == app_mode.ARC_MODE)
 			{
 				dest.Add(new CommandHelper("t0", "<GET>", "Verifying state"));
 				return;
 			}
-			if (mode == app_mode.ap)
+			if (mode == app_mode.MUTE)
 			{
 				dest.Add(new CommandHelper("t4", "<GET>", "Muting"));
 				return;
 			}
-			if (mode == app_mode.aq)
+			if (mode == app_mode.ARC_CHIRP_0)
 			{
 				dest.Add(new CommandHelper("t4", "<GET>", "Stoping the ARC chirp"));
 				return;
 			}
-			if (mode == app_mode.ar)
+			if (mode == app_mode.ARC_CHIRP_1)
 			{
 				dest.Add(new CommandHelper("t3", "<GET>", "Starting the ARC chirp"));
 				return;
 			}
-			if (mode == app_mode.@as)
+			if (mode == app_mode.ARC_CHIRP_EQ)
 			{
 				dest.Add(new CommandHelper("t2", "<GET>", "Starting the ARC chirp with EQ"));
 			}

@@ -1,6 +1,6 @@
 /// <summary>
 /// The state a USB subwoofer's application is left in after programming (see
-/// ProcessorHelpers.AddModeCommands); an..as are the names another version gives the same modes.
+/// ProcessorHelpers.AddModeCommands).
 /// </summary>
 internal enum app_mode
 {
@@ -10,12 +10,6 @@ internal enum app_mode
     ARC_CHIRP_0,
     ARC_CHIRP_1,
     ARC_CHIRP_EQ,
-    an = DEFAULT,
-    ao = ARC_MODE,
-    ap = MUTE,
-    aq = ARC_CHIRP_0,
-    ar = ARC_CHIRP_1,
-    @as = ARC_CHIRP_EQ,
 }
 
 /// <summary>A block of a USB subwoofer's flash; only its address is used.</summary>
