@@ -52,7 +52,7 @@ internal class ProcessorHelpers
 			throw new System.Xml.XmlException("Invalid entry for " + name);
 		}
 
-		internal static void SetupX10CrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, g data, g extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
+		internal static void SetupX10CrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, GenericCrossoverList data, GenericCrossoverList extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
 		{
 			if (custInfo[p].contains(s))
 			{
@@ -79,10 +79,10 @@ internal class ProcessorHelpers
 			}
 		}
 
-		internal static void FillX10ComboBox(System.Windows.Forms.ComboBox box, ai strings)
+		internal static void FillX10ComboBox(System.Windows.Forms.ComboBox box, GenericSubOrderList strings)
 		{
 			box.Items.Clear();
-			foreach (ai.Entry entry in strings.Data())
+			foreach (GenericSubOrderList.Entry entry in strings.Data())
 			{
 				box.Items.Add(entry);
 			}
@@ -1281,7 +1281,7 @@ internal class ProcessorHelpers
 			return result;
 		}
 
-		internal static void SetupCrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, g data, g extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
+		internal static void SetupCrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, GenericCrossoverList data, GenericCrossoverList extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
 		{
 			if (custInfo[p].contains(s))
 			{
@@ -1346,19 +1346,19 @@ internal class ProcessorHelpers
 			box.Text = "NA";
 		}
 
-		internal static void FillComboBox(System.Windows.Forms.ComboBox box, au strings)
+		internal static void FillComboBox(System.Windows.Forms.ComboBox box, GenericSpkrOrderList strings)
 		{
 			box.Items.Clear();
-			foreach (au.Entry entry in strings.Data())
+			foreach (GenericSpkrOrderList.Entry entry in strings.Data())
 			{
 				box.Items.Add(entry);
 			}
 		}
 
-		internal static void FillComboBox(System.Windows.Forms.ComboBox box, ai strings)
+		internal static void FillComboBox(System.Windows.Forms.ComboBox box, GenericSubOrderList strings)
 		{
 			box.Items.Clear();
-			foreach (ai.Entry entry in strings.Data())
+			foreach (GenericSubOrderList.Entry entry in strings.Data())
 			{
 				box.Items.Add(entry);
 			}

@@ -2,13 +2,7 @@
 global using ValueStringDrop = ProcessorLib.GenericCrossoverList;
 global using CrossoverStringList = ProcessorLib.GenericCrossoverList;
 global using StringStrings = ProcessorLib.GenericCrossoverList;
-global using g = ProcessorLib.GenericCrossoverList;
-global using ar = ProcessorLib.GenericCrossoverList;
 global using ENUMORDER = ProcessorLib.GenericSubOrderList;
 global using HpStrings = ProcessorLib.GenericSubOrderList;
 global using SubHpOrderList = ProcessorLib.GenericSubOrderList;
-global using al = ProcessorLib.GenericSubOrderList;
-global using ai = ProcessorLib.GenericSubOrderList;
 global using SpkrHpOrderList = ProcessorLib.GenericSpkrOrderList;
-global using at = ProcessorLib.GenericSpkrOrderList;
-global using au = ProcessorLib.GenericSpkrOrderList;

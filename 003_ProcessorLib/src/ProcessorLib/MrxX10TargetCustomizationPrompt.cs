@@ -14,7 +14,7 @@ namespace ProcessorLib
     {
         private readonly Dictionary<Profile, TargetCustomizationInfo> custInfo;
         private readonly Dictionary<Profile, Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo;
-        private readonly g crossoverStrings;
+        private readonly GenericCrossoverList crossoverStrings;
         private bool firstTimeUpdate;
         private TabControl tabControl;
         private Button okBtn;
@@ -44,7 +44,7 @@ namespace ProcessorLib
                     this.custInfo[entry.Key] = entry.Value.Clone();
             }
             spkrInfo = new Dictionary<Profile, Dictionary<SpeakerCombination, SpkrComboInfo>>();
-            crossoverStrings = new g();
+            crossoverStrings = new GenericCrossoverList();
             foreach (uint crossover in GetMrxX10ValidCrossoverRange())
                 crossoverStrings.Add(crossover, FormatHelper.Format("{0} Hz", crossover));
             firstTimeUpdate = true;

@@ -24,7 +24,7 @@ namespace ProcessorLib
         /// combination, and otherwise hides them. The default value is looked up in both the normal
         /// and the extended list.
         /// </summary>
-        private void AddComboInfo(Profile p, SpeakerCombination s, Label label, ComboBox comboBox, ar data, ar extended, uint defaultValue, CheckBox checkBox, ComboBox order, at orderData)
+        private void AddComboInfo(Profile p, SpeakerCombination s, Label label, ComboBox comboBox, GenericCrossoverList data, GenericCrossoverList extended, uint defaultValue, CheckBox checkBox, ComboBox order, GenericSpkrOrderList orderData)
         {
             if (custInfo[p].contains(s))
             {
@@ -81,20 +81,20 @@ namespace ProcessorLib
             }
         }
 
-        private void AddComboStrings(ComboBox box, at strings)
+        private void AddComboStrings(ComboBox box, GenericSpkrOrderList strings)
         {
             // The combo is cleared first so that repeated calls do not duplicate its entries.
             box.Items.Clear();
-            foreach (at.Entry item in strings.Data())
+            foreach (GenericSpkrOrderList.Entry item in strings.Data())
             {
                 box.Items.Add(item);
             }
         }
 
-        private void AddComboStrings(ComboBox box, al strings)
+        private void AddComboStrings(ComboBox box, GenericSubOrderList strings)
         {
             box.Items.Clear();
-            foreach (al.Entry item in strings.Data())
+            foreach (GenericSubOrderList.Entry item in strings.Data())
             {
                 box.Items.Add(item);
             }
@@ -104,7 +104,7 @@ namespace ProcessorLib
         /// This registers a sub's high-pass and minimum-EQ controls for one profile, or hides them
         /// if the profile lacks that sub.
         /// </summary>
-        private void AddSubInfo(Profile p, SpeakerCombination s, Label mainlabel, Label hplabel, Label minEqLabel, NumericUpDown hpOrderFreq, ComboBox hpOrder, NumericUpDown minEqFreq, al hpStrings)
+        private void AddSubInfo(Profile p, SpeakerCombination s, Label mainlabel, Label hplabel, Label minEqLabel, NumericUpDown hpOrderFreq, ComboBox hpOrder, NumericUpDown minEqFreq, GenericSubOrderList hpStrings)
         {
             if (custInfo[p].contains(s))
             {
@@ -193,7 +193,7 @@ namespace ProcessorLib
             if (targetCustomizationInfo.contains(subs) && targetCustomizationInfo.get_Crossover(subs) != 0)
             {
                 SubInfo.ORDER order = targetCustomizationInfo.get_SubInfo(subs).Order;
-                al.Entry entry = (al.Entry)subComboInfo.hpStrings.FindByValueT(order);
+                GenericSubOrderList.Entry entry = (GenericSubOrderList.Entry)subComboInfo.hpStrings.FindByValueT(order);
                 // SelectedValue is compared to the entry by reference. SelectedIndex is only
                 // reassigned when the selection differs, because an index change raises
                 // SelectedIndexChanged on the order combo.
