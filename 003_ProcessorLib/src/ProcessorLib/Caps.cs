@@ -22,7 +22,7 @@ namespace ProcessorLib
         public abstract String SubName { get; }
 
         /// <summary>
-        /// Colour used to draw this speaker; the shown code never reads it.
+        /// Colour used to draw this speaker; nothing in the program reads it.
         /// </summary>
         public abstract System.Drawing.Color Color { get; }
 
@@ -38,7 +38,7 @@ namespace ProcessorLib
         {
             /// <summary>
             /// Sub and PoweredWoofer separate woofer handling from an ordinary Speaker for the
-            /// extra options; the shown code does not branch on them.
+            /// extra options; nothing in the program branches on them.
             /// </summary>
             Sub, Speaker, PoweredWoofer
         };

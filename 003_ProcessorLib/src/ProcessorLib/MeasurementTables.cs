@@ -247,7 +247,7 @@ namespace ProcessorLib
         /// </summary>
         public void AddGain(Profile p, Speaker s, Frequency f, double gain, int biqCount)
         {
-            // eqData starts null, and AddGain is the one shown path that creates it.
+            // eqData starts null; AddGain creates it when it is still missing.
             if (eqData == null)
             {
                 eqData = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>();
