@@ -503,7 +503,7 @@ namespace ProcessorLib
             global::PriveRel.PriveRelSpeakerMeasInfo measInfo = (global::PriveRel.PriveRelSpeakerMeasInfo)p;
 
             // The description shows the position 1-based, but Pos is stored 0-based.
-            uint position = (uint)(measInfo.getListenerPosition() + 1);
+            uint position = measInfo.getListenerPosition() + 1;
             writer.WriteAttributeString("Desc", "Position #" + position.ToString() + " " + measInfo.getProfile().ToString() + " " + measInfo.getSpeaker().ToString());
 
             uint listenerPos = measInfo.getListenerPosition();

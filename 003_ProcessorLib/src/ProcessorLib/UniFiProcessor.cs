@@ -364,7 +364,7 @@ namespace ProcessorLib
                     bytesUsedForData = MEMORY_BLOCK_WRITE_SIZE;
 
                 // get the request values
-                System.Diagnostics.Debug.Assert(((bytesUsedForData != 0) ? 1 : 0) != 0, "bytes on this line must not be 0");
+                System.Diagnostics.Debug.Assert(bytesUsedForData != 0, "bytes on this line must not be 0");
                 uint blockCrc = StaticHelper.CalculateCrcCCITT();
                 String ee = "";
                 for (int j = 0; j < bytesUsedForData; j++)

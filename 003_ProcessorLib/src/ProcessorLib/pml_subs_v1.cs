@@ -113,7 +113,7 @@ internal class pml_subs:base_profile    {
             for (uint i = 0; i < 5; i++)
             {
                 measurementList.Add(new base_measurement_info(this, BasicSpeaker.Subwoofer,
-                           BasicProfile.Config1, (uint)i));
+                           BasicProfile.Config1, i));
             }
 
             setupCommands = new List<Command>();
@@ -264,11 +264,10 @@ internal class pml_subs:base_profile    {
                             in meq.biquads) {
                             uint[] bf = b.GetCoeffs();
                             foreach (uint coeff in bf) {
-                                uint flipped = coeff;
                                 // FillBytesLE returns the next write position, so uniqIndex
                                 // advances by four per coefficient.
                                 uniqIndex = FormatHelper.FillBytesLE
-                                    (allSubs, uniqIndex, flipped);
+                                    (allSubs, uniqIndex, coeff);
                                 
                                 
                             }
@@ -335,9 +334,8 @@ internal class pml_subs:base_profile    {
             // The file checksum is finished only after every block has been fed, so it must stay
             // after the block loop.
             crc = Module1.FinishChecksum(crc);
-            object [] qq = new object[]{fileUploadLength, crc};
             cmds.Add(new CommandHelper(FormatHelper.Format("PRGF11{0:X8}{1:X8}",
-                qq),
+                fileUploadLength, crc),
                                    null,
                                     "Setting startup information..."));
             //append the commmand to the uploads
