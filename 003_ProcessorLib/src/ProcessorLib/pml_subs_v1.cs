@@ -246,7 +246,7 @@ internal class pml_subs:base_profile    {
                 20];
 
 
-            uint uniqIndex = 0;
+            uint offset = 0;
             foreach (Profile p in c.profiles) {
                 foreach (Frequency sampleF in sampleRates) {
                     foreach (Speaker spkr in sprs) {
@@ -264,10 +264,10 @@ internal class pml_subs:base_profile    {
                             in meq.biquads) {
                             uint[] bf = b.GetCoeffs();
                             foreach (uint coeff in bf) {
-                                // FillBytesLE returns the next write position, so uniqIndex
+                                // FillBytesLE returns the next write position, so offset
                                 // advances by four per coefficient.
-                                uniqIndex = FormatHelper.FillBytesLE
-                                    (allSubs, uniqIndex, coeff);
+                                offset = FormatHelper.FillBytesLE
+                                    (allSubs, offset, coeff);
                                 
                                 
                             }
@@ -289,7 +289,7 @@ internal class pml_subs:base_profile    {
                 / block_upload_row; i++)
             {
                 uint runningBlockCrc = Module1.StartChecksum();
-                int start = 0;
+                int blockLength = 0;
 
                 // The header is subtracted back out, so this is the count of coefficient bytes not
                 // yet sent; it stays positive for every block because the loop bound rounds up.
@@ -297,19 +297,19 @@ internal class pml_subs:base_profile    {
 
                 if (amountLeft >= block_upload_row)
                 {
-                    start = block_upload_row;
+                    blockLength = block_upload_row;
                 }
                 else
                 {
                     // Only reached when fewer than a full row remain, so the modulo leaves the
-                    // value unchanged; start is the byte count of this block, not an offset.
-                    start = amountLeft % block_upload_row;
+                    // value unchanged: what remains is the length of this block.
+                    blockLength = amountLeft % block_upload_row;
 
                 }
-                Debug.Assert(start != 0, "bytes on this line must not be 0");
+                Debug.Assert(blockLength != 0, "bytes on this line must not be 0");
 
                 string toSend = "";
-                for (int j = 0; j < start; j++)
+                for (int j = 0; j < blockLength; j++)
                 {
                     byte b = allSubs[j + i * block_upload_row];
                     // Every payload byte feeds both the whole-file checksum and this block's
@@ -324,7 +324,7 @@ internal class pml_subs:base_profile    {
                 // The block address is the byte offset past the 12-byte header, and the length is
                 // written as four hex digits, which limits one block to 0xFFFF bytes.
                 cmds.Add(new CommandHelper(FormatHelper.Format("PRGB1{0:X8}{1:X4}{2}{3:X8}",
-                    (uint)header + i*block_upload_row, start, toSend, runningBlockCrc),
+                    (uint)header + i*block_upload_row, blockLength, toSend, runningBlockCrc),
                                    null, 
                                     FormatHelper.Format
                                         ("Programming block {0}",
@@ -339,9 +339,9 @@ internal class pml_subs:base_profile    {
                                    null,
                                     "Setting startup information..."));
             //append the commmand to the uploads
-            uint h2 = Module1.StartChecksum(); 
+            uint headerCrc = Module1.StartChecksum(); 
 
-            string fromHex2 = "";
+            string headerHex = "";
             // Header layout: finished file checksum little-endian, then file length little-endian,
             // then the value 2 in the next byte and three zero bytes, twelve bytes in all.
             startupWords = new byte[]{(byte)crc, 
@@ -354,10 +354,10 @@ internal class pml_subs:base_profile    {
                 (byte)( fileUploadLength >> 24),
                 (byte)0x02, 0,0,0};
             for (int i = 0; i < startupWords.Length; i++) {
-                h2 = Module1.UpdateChecksum(startupWords[i], h2);
-                fromHex2 += startupWords[i].ToString("X2");
+                headerCrc = Module1.UpdateChecksum(startupWords[i], headerCrc);
+                headerHex += startupWords[i].ToString("X2");
             }
-            h2 = Module1.FinishChecksum(h2);
+            headerCrc = Module1.FinishChecksum(headerCrc);
             // The header block is inserted at address 0 straight after the erase command, ahead of
             // the payload blocks, but it can only be built once the file checksum over all payload
             // bytes is known.
@@ -365,7 +365,7 @@ internal class pml_subs:base_profile    {
                 (erasePos,
                 new CommandHelper(FormatHelper.Format
                         ("PRGB1{0:X8}{1:X4}{2}{3:X8}",
-                            0,12,fromHex2,h2),null ,null));
+                            0,12,headerHex,headerCrc),null ,null));
             return cmds;
         }
         
