@@ -202,7 +202,7 @@ namespace ProcessorLib {
 	/// convention.
 	/// </summary>
 	internal class PriveRelBiquad {
-		public double[] coeffs = new double[5];
+		public double[] coeffs = new double[CoefficientCount];
 
 		public uint this[int indx] {
 			get {
@@ -213,8 +213,8 @@ namespace ProcessorLib {
 		}
 
 		public uint[] GetCoeffs() {
-			uint[] retval = new uint[(5)];
-			for (int i = 0; i < 5; ++i) {
+			uint[] retval = new uint[CoefficientCount];
+			for (int i = 0; i < CoefficientCount; ++i) {
 				retval[i] = (uint)(int)(coeffs[i] * (1 << 23));
 			}
 			return retval;

@@ -95,7 +95,7 @@ namespace ProcessorLib
             // Each biquad is 5 uint coefficients of 4 bytes. With the values from getCaps (1 rate,
             // 10 biquads) this is 1*10*5*4 = 200 bytes. Sizing uses only the sample rates, not the
             // profile count, so more than one profile would overrun the buffer.
-            byte[] buf = new byte[sampleRates.Count * biquadCount * 5 * sizeof(UInt32)];
+            byte[] buf = new byte[sampleRates.Count * biquadCount * PriveRelBiquad.CoefficientCount * sizeof(UInt32)];
 
 
             foreach (Profile profile in caps.profiles)

@@ -234,7 +234,7 @@ namespace ProcessorLib
             // combination and rate. For the non-woofer caps: (3 speakers * 2 rates * 10 biquads *
             // 6 + 2 * 2 * 12) * 4 = (360 + 48) * 4 = 1632 bytes. The woofer case: 1 * 1 * 10 * 6 *
             // 4 = 240 bytes.
-            byte[] data = new byte[(allSpeakers.Count * supportedSamplingFrequencies.Count * (int)(biquadCount) * 6
+            byte[] data = new byte[(allSpeakers.Count * supportedSamplingFrequencies.Count * (int)(biquadCount) * UniFiBaseBiquad.CoefficientCount
                                     +  lowPassCount) << 2];
             uint dataLength = 0;
 

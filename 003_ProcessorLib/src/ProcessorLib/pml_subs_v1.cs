@@ -365,7 +365,7 @@ internal class pml_subs:base_profile    {
                 (erasePos,
                 new CommandHelper(FormatHelper.Format
                         ("PRGB1{0:X8}{1:X4}{2}{3:X8}",
-                            0,12,headerHex,headerCrc),null ,null));
+                            0,header,headerHex,headerCrc),null ,null));
             return cmds;
         }
         

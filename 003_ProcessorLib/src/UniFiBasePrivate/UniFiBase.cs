@@ -187,7 +187,7 @@ namespace UniFiBasePrivate
 
         public UInt32[] GetCoeffs()
         {
-            UInt32[] c = new UInt32[6];
+            UInt32[] c = new UInt32[CoefficientCount];
 
             int shift = 0;
             double maxVal = System.Math.Max(System.Math.Max(System.Math.Abs(a0), System.Math.Abs(a1)), System.Math.Abs(a2));
