@@ -430,11 +430,7 @@ namespace ProcessorLib
 
         public override void WriteXmlProfile(XmlWriter writer, Profile p)
         {
-
-            string xmlSubTag = "nP";
-            string profilename = p.Name;
-
-            writer.WriteAttributeString(xmlSubTag, profilename);
+            writer.WriteAttributeString("nP", p.Name);
         }
 
         public override ProcessorLib.Frequency ReadXmlFrequency(XmlReader reader)
@@ -444,12 +440,7 @@ namespace ProcessorLib
 
         public override void WriteXmlFrequency(XmlWriter writer, Frequency p)
         {
-            uint hertz;
-            string xmlSubTag;
-
-            hertz = p.Hertz;
-            xmlSubTag = "F";
-            writer.WriteAttributeString(xmlSubTag, XmlConvert.ToString(hertz));
+            writer.WriteAttributeString("F", XmlConvert.ToString(p.Hertz));
         }
 
         public override Speaker ReadXmlSpeaker(XmlReader reader)
@@ -458,12 +449,7 @@ namespace ProcessorLib
         }
         public override void WriteXmlSpeaker(XmlWriter writer, Speaker p)
         {
-            string xmlSubTag;
-            string speakerName;
-
-            speakerName = p.Name;
-            xmlSubTag = "nS";
-            writer.WriteAttributeString(xmlSubTag, speakerName);
+            writer.WriteAttributeString("nS", p.Name);
         }
 
         public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader)
@@ -473,12 +459,7 @@ namespace ProcessorLib
 
         public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p)
         {
-            string xmlSubTag;
-            string combinationName;
-
-            combinationName = p.Name;
-            xmlSubTag = "nC";
-            writer.WriteAttributeString(xmlSubTag, combinationName);
+            writer.WriteAttributeString("nC", p.Name);
         }
 
 
@@ -493,9 +474,7 @@ namespace ProcessorLib
             BasicProfile profile = (BasicProfile)ReadXmlProfile(reader);
             BasicSpeaker speaker = (BasicSpeaker)ReadXmlSpeaker(reader);
 
-            global::PriveRel.PriveRelSpeakerMeasInfo rv =
-                new global::PriveRel.PriveRelSpeakerMeasInfo(pair, speaker, profile, listenerPos);
-            return rv;
+            return new global::PriveRel.PriveRelSpeakerMeasInfo(pair, speaker, profile, listenerPos);
         }
 
         public override void WriteXmlMeasurementInfo(XmlWriter writer, MeasurementInfo p)
@@ -506,9 +485,7 @@ namespace ProcessorLib
             uint position = measInfo.getListenerPosition() + 1;
             writer.WriteAttributeString("Desc", "Position #" + position.ToString() + " " + measInfo.getProfile().ToString() + " " + measInfo.getSpeaker().ToString());
 
-            uint listenerPos = measInfo.getListenerPosition();
-            string xmlSubTag = "Pos";
-            writer.WriteAttributeString(xmlSubTag, XmlConvert.ToString(listenerPos));
+            writer.WriteAttributeString("Pos", XmlConvert.ToString(measInfo.getListenerPosition()));
 
             WriteXmlProfile(writer, measInfo.getProfile());
             WriteXmlSpeaker(writer, measInfo.getSpeaker());

@@ -365,11 +365,10 @@ namespace ProcessorLib
             int class_level = reader.Depth;
             TargetCustomizationInfo tci = new TargetCustomizationInfo();
 
-            string attName = "Version";
             // Files written without a Version attribute are treated as version 1. Only versions 1
             // to 4 are accepted.
             int version;
-            if (reader.MoveToAttribute(attName))
+            if (reader.MoveToAttribute("Version"))
                 version = reader.ReadContentAsInt();
             else
                 version = 1;
@@ -461,16 +460,10 @@ namespace ProcessorLib
         /// </summary>
         public void WriteXmlTargetCust(System.Xml.XmlWriter writer, TargetCustomizationInfo p)
         {
-            string attName = "Version";
-            writer.WriteAttributeString(attName, System.Xml.XmlConvert.ToString(4));
-            string attVale = p.Name;
-            writer.WriteAttributeString("Name", attVale);
-            double d = p.RoomGain;
-            string atttName = "RoomGain";
-            writer.WriteAttributeString(atttName, System.Xml.XmlConvert.ToString(d));
-            uint u = p.MaxEqFs;
-            string atttName2 = "MaxEqFs";
-            writer.WriteAttributeString(atttName2, System.Xml.XmlConvert.ToString(u));
+            writer.WriteAttributeString("Version", System.Xml.XmlConvert.ToString(4));
+            writer.WriteAttributeString("Name", p.Name);
+            writer.WriteAttributeString("RoomGain", System.Xml.XmlConvert.ToString(p.RoomGain));
+            writer.WriteAttributeString("MaxEqFs", System.Xml.XmlConvert.ToString(p.MaxEqFs));
 
             EqCaps caps = getCaps();
             // Iterates the model's combinations rather than p's own entries. Channels appear in
@@ -480,9 +473,7 @@ namespace ProcessorLib
                 if (!p.contains(spkr)) continue;
                 writer.WriteStartElement("Chan");
                 WriteXmlSpeakerCombination(writer, spkr);
-                u = p.get_Crossover(spkr);
-                string attgeValue = "XOver";
-                writer.WriteAttributeString(attgeValue, System.Xml.XmlConvert.ToString(u));
+                writer.WriteAttributeString("XOver", System.Xml.XmlConvert.ToString(p.get_Crossover(spkr)));
                 // The sub and non-sub branches must match the reader: subs get a SubInfo child,
                 // and all other channels get IsFullRange, LPQ and HPO attributes. A mismatch makes
                 // files unreadable or loses data.
@@ -495,18 +486,13 @@ namespace ProcessorLib
                 }
                 else
                 {
-                    int i;
                     // Stored as 1 or 0, which the XML boolean attribute reader accepts.
-                    i = p.get_IsFullRange(spkr) ? 1 : 0;
-                    string attgeValue2 = "IsFullRange";
-                    writer.WriteAttributeString(attgeValue2, System.Xml.XmlConvert.ToString(i));
+                    writer.WriteAttributeString("IsFullRange", System.Xml.XmlConvert.ToString(p.get_IsFullRange(spkr) ? 1 : 0));
                     SpkrInfo spkrInfo;
                     spkrInfo = p[spkr];
-                    string attgeValue3 = "LPQ";
-                    writer.WriteAttributeString(attgeValue3, System.Xml.XmlConvert.ToString(spkrInfo.Q));
+                    writer.WriteAttributeString("LPQ", System.Xml.XmlConvert.ToString(spkrInfo.Q));
                     spkrInfo = p[spkr];
-                    string attgeValue4 = "HPO";
-                    writer.WriteAttributeString(attgeValue4, System.Xml.XmlConvert.ToString((uint) spkrInfo.hpOrder));
+                    writer.WriteAttributeString("HPO", System.Xml.XmlConvert.ToString((uint) spkrInfo.hpOrder));
                 }
                 writer.WriteEndElement();
             }

@@ -503,8 +503,7 @@ namespace ProcessorLib
 
         public override void WriteXmlProfile(XmlWriter writer, Profile p)
         {
-            String n = p.Name;
-            writer.WriteAttributeString("nP", n);
+            writer.WriteAttributeString("nP", p.Name);
         }
 
         public override Frequency ReadXmlFrequency(XmlReader reader)
@@ -514,8 +513,7 @@ namespace ProcessorLib
 
         public override void WriteXmlFrequency(XmlWriter writer, Frequency p)
         {
-            uint n = p.Hertz;
-            writer.WriteAttributeString("F", XmlConvert.ToString(n));
+            writer.WriteAttributeString("F", XmlConvert.ToString(p.Hertz));
         }
 
         public override Speaker ReadXmlSpeaker(XmlReader reader)
@@ -525,8 +523,7 @@ namespace ProcessorLib
 
         public override void WriteXmlSpeaker(XmlWriter writer, Speaker p)
         {
-            String n = p.Name;
-            writer.WriteAttributeString("nS", n);
+            writer.WriteAttributeString("nS", p.Name);
         }
 
         public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader)
@@ -536,8 +533,7 @@ namespace ProcessorLib
 
         public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p)
         {
-            String n = p.Name;
-            writer.WriteAttributeString("nC", n);
+            writer.WriteAttributeString("nC", p.Name);
         }
 
         public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader)
