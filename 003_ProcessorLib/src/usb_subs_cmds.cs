@@ -81,16 +81,16 @@ internal class usb_subs_chan_eq
   {
     // The combined gain is folded into the first biquad only, so the chain gain is applied exactly
     // once; with no biquads it is dropped.
-    double agd = eq.gain * gain;
+    double local_gain = eq.gain * gain;
     biquads = new List<usb_subs_biquad>(eq.biquads.Count);
     foreach (Biquad biq in eq.biquads)
       {
         usb_subs_biquad added = new usb_subs_biquad(biq);
         biquads.Add(added);
-        if (agd != 1.0)
+        if (local_gain != 1.0)
           {
-            added.ApplyGain(agd);
-            agd = 1.0;
+            added.ApplyGain(local_gain);
+            local_gain = 1.0;
           }
       }
   }
@@ -98,17 +98,17 @@ internal class usb_subs_chan_eq
   public usb_subs_chan_eq(int biqCount, double gain)
   {
     int bc;
-    double agd = gain;
+    double local_gain = gain;
     biquads = new List<usb_subs_biquad>(biqCount);
     for (bc = biqCount; bc > 0; bc--)
       {
         usb_subs_biquad added = new usb_subs_biquad();
         biquads.Add(added);
         // Only the first unity biquad carries the gain, and the rest stay pass-through.
-        if (agd != 1.0)
+        if (local_gain != 1.0)
           {
-            added.ApplyGain(agd);
-            agd = 1.0;
+            added.ApplyGain(local_gain);
+            local_gain = 1.0;
           }
       }
   }

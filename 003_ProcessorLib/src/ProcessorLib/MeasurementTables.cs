@@ -481,10 +481,10 @@ namespace ProcessorLib
         /// </summary>
         public uint get_Crossover(SpeakerCombination spkr)
         {
-            uint co = 0;
-            if (!spkrCrossovers.TryGetValue(spkr, out co))
+            uint crossover = 0;
+            if (!spkrCrossovers.TryGetValue(spkr, out crossover))
                 throw new ArgumentException();
-            return co;
+            return crossover;
         }
         public void set_Crossover(SpeakerCombination spkr, uint value)
         {
@@ -499,10 +499,10 @@ namespace ProcessorLib
         /// </summary>
         public bool get_IsFullRange(SpeakerCombination spkr)
         {
-            bool ifr = false;
-            if (!isFullRange.TryGetValue(spkr, out ifr))
+            bool fullRange = false;
+            if (!isFullRange.TryGetValue(spkr, out fullRange))
                 throw new ArgumentException();
-            return ifr;
+            return fullRange;
         }
         /// <summary>
         /// Whether set_IsFullRange was called for the combination.

@@ -263,9 +263,9 @@ namespace ProcessorLib
         {
             // Measurement options are always default ones; the user is not asked. parent is
             // unused.
-            global::PriveRel.PriveRelMeasInfo combo = new global::PriveRel.PriveRelMeasInfo();
+            global::PriveRel.PriveRelMeasInfo measInfo = new global::PriveRel.PriveRelMeasInfo();
 
-            measurementList = global::PriveRel.PriveRelSpeakerMeasInfo.FromPriveRelMeasInfo(pair, combo, ref setupCommands);
+            measurementList = global::PriveRel.PriveRelSpeakerMeasInfo.FromPriveRelMeasInfo(pair, measInfo, ref setupCommands);
 
             context = new global::PriveRel.PriveRelMeasurementContext();
 

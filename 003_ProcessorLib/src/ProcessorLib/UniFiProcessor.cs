@@ -87,14 +87,14 @@ namespace ProcessorLib
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool getPreMeasCommands(ref List<Command> preSetupCommands, ref PreMeasurementInfo info)
         {
-            UniFiBasePreMeasurementInfo list = new UniFiBasePreMeasurementInfo();
-            info = list;
+            UniFiBasePreMeasurementInfo preInfo = new UniFiBasePreMeasurementInfo();
+            info = preInfo;
             // Both checks share the same info object and fill in its sub and switch fields.
             // getMeasurementInfoFromUser reads those fields later.
             preSetupCommands = new List<Command>(2);
 
-            preSetupCommands.Add(new CheckIfSubConnectedCommand(list));
-            preSetupCommands.Add(new CheckLSRSwitchCommand(list));
+            preSetupCommands.Add(new CheckIfSubConnectedCommand(preInfo));
+            preSetupCommands.Add(new CheckLSRSwitchCommand(preInfo));
 
             return true;
         }
@@ -107,13 +107,13 @@ namespace ProcessorLib
             if (info != null)
             {
                 UniFiBasePreMeasurementInfo uniFiInfo = (UniFiBasePreMeasurementInfo)info;
-                UniFiBaseMeasInfo list = new UniFiBaseMeasInfo(uniFiInfo.hasSubConnected, uniFiInfo.left, uniFiInfo.right, false);
-                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(list, ref setupCommands);
+                UniFiBaseMeasInfo measInfo = new UniFiBaseMeasInfo(uniFiInfo.hasSubConnected, uniFiInfo.left, uniFiInfo.right, false);
+                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(measInfo, ref setupCommands);
             }
             else
             {
-                UniFiBaseMeasInfo list = new UniFiBaseMeasInfo(false, false, false, true);
-                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(list, ref setupCommands);
+                UniFiBaseMeasInfo measInfo = new UniFiBaseMeasInfo(false, false, false, true);
+                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(measInfo, ref setupCommands);
             }
 
             context = new UniFiBaseMeasurementContext();
@@ -366,7 +366,7 @@ namespace ProcessorLib
                 // get the request values
                 System.Diagnostics.Debug.Assert(bytesUsedForData != 0, "bytes on this line must not be 0");
                 uint blockCrc = StaticHelper.CalculateCrcCCITT();
-                String ee = "";
+                String hex = "";
                 for (int j = 0; j < bytesUsedForData; j++)
                 {
                     byte d = data[i * MEMORY_BLOCK_WRITE_SIZE + j];
@@ -374,10 +374,10 @@ namespace ProcessorLib
                     // record. blockCrc covers only this block, for the device's per-block check.
                     crc = StaticHelper.CalculateCrcCCITT(d, crc);
                     blockCrc = StaticHelper.CalculateCrcCCITT(d, blockCrc);
-                    ee += d.ToString("X2");
+                    hex += d.ToString("X2");
                 }
                 blockCrc = StaticHelper.FlipCrc(blockCrc);
-                uploadCmds.Add(new CommandHelper(FormatHelper.Format("PRGB1{0:X8}{1:X4}{2}{3:X8}", currentAddr, bytesUsedForData, ee, blockCrc), null, FormatHelper.Format("Programming block {0}", (i + 1).ToString())));
+                uploadCmds.Add(new CommandHelper(FormatHelper.Format("PRGB1{0:X8}{1:X4}{2}{3:X8}", currentAddr, bytesUsedForData, hex, blockCrc), null, FormatHelper.Format("Programming block {0}", (i + 1).ToString())));
             }
 
             crc = StaticHelper.FlipCrc(crc);
