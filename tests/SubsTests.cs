@@ -115,7 +115,7 @@ namespace Tests
                 shown = ((ComboBox)Find(d, "order0")).SelectedIndex;
                 ((Button)Find(d, "okBtn")).PerformClick();
             });
-            Assert.True(usb.getTargetCusomizationInfoFromUser(null,
+            Assert.True(usb.getTargetCustomizationInfoFromUser(null,
                 new Dictionary<Profile, List<SpeakerCombination>> { { p, new List<SpeakerCombination> { sub.Combination } } },
                 new Detector(), ref custInfo,
                 new Dictionary<Profile, double> { { p, 75.0 } },
@@ -212,7 +212,7 @@ namespace Tests
                 ((NumericUpDown)Find(f, "roomGain")).Value = 2.5m;
                 ((Button)Find(f, "okBtn")).PerformClick();
             });
-            bool ok = usb.getTargetCusomizationInfoFromUser(null,
+            bool ok = usb.getTargetCustomizationInfoFromUser(null,
                 new Dictionary<Profile, List<SpeakerCombination>> { { p, new List<SpeakerCombination> { sub } } },
                 detector, ref custInfo,
                 new Dictionary<Profile, double> { { p, 75.0 } },
@@ -245,7 +245,7 @@ namespace Tests
                 Pick((ComboBox)Find(f, "crossover0"), "120 Hz");
                 ((Button)Find(f, "cancelBtn")).PerformClick();
             });
-            bool ok = pml.getTargetCusomizationInfoFromUser(null,
+            bool ok = pml.getTargetCustomizationInfoFromUser(null,
                 new Dictionary<Profile, List<SpeakerCombination>> { { p, new List<SpeakerCombination> { sub } } },
                 new Detector(), ref custInfo,
                 new Dictionary<Profile, double> { { p, 75.0 } },

@@ -106,7 +106,7 @@ namespace Tests
             var spkrs = new Dictionary<Profile, List<SpeakerCombination>> { { BasicProfile.Config1, pw.getCaps().combinations } };
             Dictionary<Profile, TargetCustomizationInfo> cust = null;
             Detector d = new Detector();
-            pw.getAutoTargetCusomizationInfo(null, spkrs, d, ref cust, new Dictionary<Profile, double> { { BasicProfile.Config1, 75.0 } });
+            pw.getAutoTargetCustomizationInfo(null, spkrs, d, ref cust, new Dictionary<Profile, double> { { BasicProfile.Config1, 75.0 } });
             Assert.Equal(181, d.offered.Count);
             TargetCustomizationInfo tci = cust[BasicProfile.Config1];
 
@@ -132,7 +132,7 @@ namespace Tests
                 fronts.SelectedIndex = 100 - 20;
                 ((Button)Find(f, "okBtn")).PerformClick();
             });
-            Assert.True(pw.getTargetCusomizationInfoFromUser(null, spkrs, null, ref cust, null, null, null));
+            Assert.True(pw.getTargetCustomizationInfoFromUser(null, spkrs, null, ref cust, null, null, null));
             // 20 to 200 Hz; the default 80 Hz became 100 Hz.
             Assert.Equal(181, items);
             Assert.Equal(100u, cust[BasicProfile.Config1].get_Crossover(BasicSpeakerCombination.Fronts));

@@ -117,7 +117,7 @@ namespace Tests
                 Assert.False(Find<ComboBox>(f, "pf1BacksCrossover").Enabled);
                 Find<Button>(f, "okBtn").PerformClick();
             });
-            Assert.True(Mrx710.getTargetCusomizationInfoFromUser(null, spkrList, null, ref cust, null, null, null));
+            Assert.True(Mrx710.getTargetCustomizationInfoFromUser(null, spkrList, null, ref cust, null, null, null));
             Assert.Equal(100u, cust[cfg1].get_Crossover(center));
             Assert.True(cust[cfg1].get_IsFullRange(center));
             Assert.Equal(80u, cust[cfg2].get_Crossover(center));
@@ -135,7 +135,7 @@ namespace Tests
                 Find<TextBox>(f, "pf1Name").Text = "Other";
                 Find<Button>(f, "cancelBtn").PerformClick();
             });
-            Assert.False(Mrx710.getTargetCusomizationInfoFromUser(null, spkrList, null, ref cust, null, null, null));
+            Assert.False(Mrx710.getTargetCustomizationInfoFromUser(null, spkrList, null, ref cust, null, null, null));
             Assert.Same(mine, cust);
             Assert.Equal("Mine", cust.Values.First().Name);
         }

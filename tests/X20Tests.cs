@@ -102,7 +102,7 @@ namespace Tests
                 Pick((ComboBox)Find(f, "pf1CenterCrossover"), "90 Hz");
                 ((Button)Find(f, "okBtn")).PerformClick();
             });
-            Assert.True(mrx.getTargetCusomizationInfoFromUser(null, SpeakerLists(mrx), detector, ref custInfo,
+            Assert.True(mrx.getTargetCustomizationInfoFromUser(null, SpeakerLists(mrx), detector, ref custInfo,
                 new Dictionary<Profile, double> { { BasicProfile.Config1, 75.0 } }, null, null));
             Assert.Equal(4, custInfo.Count);
             Assert.Equal(90u, custInfo[BasicProfile.Config1].get_Crossover(BasicSpeakerCombination.Center));
@@ -119,7 +119,7 @@ namespace Tests
             foreach (List<SpeakerCombination> l in spkrs.Values)
                 l.RemoveAll(c => c.IsSub);
             Dictionary<Profile, TargetCustomizationInfo> custInfo = null;
-            mrx.getAutoTargetCusomizationInfo(null, spkrs, new Detector(), ref custInfo, spkrs.Keys.ToDictionary(p => p, p => 75.0));
+            mrx.getAutoTargetCustomizationInfo(null, spkrs, new Detector(), ref custInfo, spkrs.Keys.ToDictionary(p => p, p => 75.0));
             Assert.Equal(4, custInfo.Count);
             Assert.All(custInfo.Values, t => Assert.False(t.get_IsFullRange(BasicSpeakerCombination.Center)));
             Assert.All(custInfo.Values, t => Assert.True(t.get_IsFullRange(BasicSpeakerCombination.Fronts)));

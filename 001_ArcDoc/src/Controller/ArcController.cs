@@ -103,8 +103,8 @@ namespace Controller
             // The automatic path makes the customisations anew (some models add to the ones given).
             Dictionary<Profile, TargetCustomizationInfo> custInfo = auto ? null : doc.Targets.Base.TargetCustomizations;
             if (auto)
-                doc.Proc.getAutoTargetCusomizationInfo(owner, ac.SpkrList, ac, ref custInfo, refLevels);
-            else if (!doc.Proc.getTargetCusomizationInfoFromUser(owner, ac.SpkrList, ac, ref custInfo, refLevels, m.GetRefLevelOffset(), m.GetSpkrLevels()))
+                doc.Proc.getAutoTargetCustomizationInfo(owner, ac.SpkrList, ac, ref custInfo, refLevels);
+            else if (!doc.Proc.getTargetCustomizationInfoFromUser(owner, ac.SpkrList, ac, ref custInfo, refLevels, m.GetRefLevelOffset(), m.GetSpkrLevels()))
                 return false;
             doc.Targets.Base.TargetCustomizations = custInfo;
             doc.GenerateTargets();

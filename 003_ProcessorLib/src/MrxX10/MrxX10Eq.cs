@@ -48,12 +48,12 @@ namespace MrxX10
             // passed them.
             return false;
         }
-        public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<ProcessorLib.Profile, List<ProcessorLib.SpeakerCombination>> spkrList, ProcessorLib.AutoDetector autoDetector, ref Dictionary<ProcessorLib.Profile, ProcessorLib.TargetCustomizationInfo> custInfo, Dictionary<ProcessorLib.Profile, double> refLevel)
+        public override void getAutoTargetCustomizationInfo(IWin32Window parent, Dictionary<ProcessorLib.Profile, List<ProcessorLib.SpeakerCombination>> spkrList, ProcessorLib.AutoDetector autoDetector, ref Dictionary<ProcessorLib.Profile, ProcessorLib.TargetCustomizationInfo> custInfo, Dictionary<ProcessorLib.Profile, double> refLevel)
         {
             ProcessorHelpers.AutoDetectX10Customizations(parent, spkrList, autoDetector, ref custInfo, refLevel);
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser(IWin32Window parent, Dictionary<ProcessorLib.Profile, List<ProcessorLib.SpeakerCombination>> spkrList, ProcessorLib.AutoDetector autoDetector, ref Dictionary<ProcessorLib.Profile, ProcessorLib.TargetCustomizationInfo> custInfo, Dictionary<ProcessorLib.Profile, double> refLevel, Dictionary<ProcessorLib.Profile, double> refLevelOffset, Dictionary<ProcessorLib.Profile, Dictionary<ProcessorLib.Speaker, double>> spkrLevels)
+        public override bool getTargetCustomizationInfoFromUser(IWin32Window parent, Dictionary<ProcessorLib.Profile, List<ProcessorLib.SpeakerCombination>> spkrList, ProcessorLib.AutoDetector autoDetector, ref Dictionary<ProcessorLib.Profile, ProcessorLib.TargetCustomizationInfo> custInfo, Dictionary<ProcessorLib.Profile, double> refLevel, Dictionary<ProcessorLib.Profile, double> refLevelOffset, Dictionary<ProcessorLib.Profile, Dictionary<ProcessorLib.Speaker, double>> spkrLevels)
         {
             // The dialog edits copies; custInfo is replaced only when the user presses OK.
             using (ProcessorLib.MrxX10TargetCustomizationPrompt dlg = new ProcessorLib.MrxX10TargetCustomizationPrompt(spkrList, custInfo))

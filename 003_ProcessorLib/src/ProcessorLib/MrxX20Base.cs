@@ -77,7 +77,7 @@ namespace ProcessorLib
 			}
 		}
 		
-		public override bool getTargetCusomizationInfoFromUser (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+		public override bool getTargetCustomizationInfoFromUser (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
 		{
 			MrxX20TargetCustomizationPrompt prompt = new MrxX20TargetCustomizationPrompt(type, this is PwSoundbarBase, spkrList, autoDetector, custInfo, refLevel, refLevelOffset, spkrLevels);
 			try
@@ -96,7 +96,7 @@ namespace ProcessorLib
 			}
 		}
 		
-		public override void getAutoTargetCusomizationInfo (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
+		public override void getAutoTargetCustomizationInfo (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
 		{
 			AutoTargetForm.ask(type, parent, spkrList, autoDetector, ref custInfo, refLevel, false);
 		}

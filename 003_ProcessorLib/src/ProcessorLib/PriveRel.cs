@@ -276,7 +276,7 @@ namespace ProcessorLib
 
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+        public override bool getTargetCustomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
         {
             // Only a single Config1 profile is accepted; defaults are made only when no
             // customization was given.
@@ -303,7 +303,7 @@ namespace ProcessorLib
             }
         }
 
-        public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
+        public override void getAutoTargetCustomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
         {
             // Only a single Config1 profile is accepted; any other input throws.
             if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)

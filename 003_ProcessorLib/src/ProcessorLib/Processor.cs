@@ -155,7 +155,7 @@ namespace ProcessorLib
         /// <summary>
         /// an app calls this when preparing to save. Output customization channels for user input.
         /// </summary>
-        public abstract bool getTargetCusomizationInfoFromUser(
+        public abstract bool getTargetCustomizationInfoFromUser(
             System.Windows.Forms.IWin32Window parent,
             Dictionary<Profile, List<SpeakerCombination>> spkrList,
             AutoDetector autoDetector,
@@ -165,10 +165,10 @@ namespace ProcessorLib
             Dictionary<Profile, Dictionary<Speaker, Double>> spkrLevels);
 
 	/// <summary>
-	/// used by ConsoleX10 to perform the equivalent of a GUI version of GravImpl.getTargetCusomizationInfoFromUser() without
+	/// used by ConsoleX10 to perform the equivalent of a GUI version of GravImpl.getTargetCustomizationInfoFromUser() without
 	/// any user interface
 	/// </summary>
-	public abstract void getAutoTargetCusomizationInfo (System.Windows.Forms.IWin32Window parent,
+	public abstract void getAutoTargetCustomizationInfo (System.Windows.Forms.IWin32Window parent,
 			    Dictionary<Profile, List<SpeakerCombination>> spkrList,
 			    AutoDetector autoDetector,
 			    ref Dictionary<Profile, TargetCustomizationInfo> custInfo,

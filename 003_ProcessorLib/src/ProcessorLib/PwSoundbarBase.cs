@@ -215,7 +215,7 @@ namespace ProcessorLib
 			return true;
 		}
 		
-		public override void getAutoTargetCusomizationInfo (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
+		public override void getAutoTargetCustomizationInfo (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
 		{
 			AutoTargetForm.ask(type, parent, spkrList, autoDetector, ref custInfo, refLevel, true);
 		}

@@ -124,7 +124,7 @@ internal class pml_subs:base_profile    {
         
         
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser
+        public override bool getTargetCustomizationInfoFromUser
             (IWin32Window parent, 
             Dictionary<Profile, List<SpeakerCombination>> spkrList, 
             AutoDetector autoDetector,
@@ -172,7 +172,7 @@ internal class pml_subs:base_profile    {
             }
 
         }
-        public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo,Dictionary<Profile, double> refLevel)
+        public override void getAutoTargetCustomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo,Dictionary<Profile, double> refLevel)
         {
             if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)
             {

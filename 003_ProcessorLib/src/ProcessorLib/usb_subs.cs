@@ -99,7 +99,7 @@ namespace ProcessorLib
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser(
+        public override bool getTargetCustomizationInfoFromUser(
             IWin32Window parent,
             Dictionary<Profile, List<SpeakerCombination>> spkrList,
             AutoDetector autoDetector,
@@ -149,7 +149,7 @@ namespace ProcessorLib
             }
         }
 
-        public override void getAutoTargetCusomizationInfo(
+        public override void getAutoTargetCustomizationInfo(
             IWin32Window parent,
             Dictionary<Profile, List<SpeakerCombination>> spkrList, 
             AutoDetector autoDetector, 
