@@ -83,7 +83,7 @@ namespace Tests
             StubDevice dev = (StubDevice)DeviceList.GetDevices().First(d => d.Name == name);
             List<Command> expected;
             using (BinaryReader br = new BinaryReader(File.OpenRead(updFile)))
-                expected = Processor.Lookup(Model).GetFirmwareReprogramer().getUpdateCommands(br, Path.GetFileName(updFile));
+                expected = Processor.Lookup(Model).GetFirmwareReprogrammer().getUpdateCommands(br, Path.GetFileName(updFile));
             List<string> received = dev.Received;
             int at = 0;
             foreach (Command c in expected)

@@ -185,7 +185,7 @@ namespace Tests
                 List<Command> cmds;
                 using (BinaryReader r = new BinaryReader(File.OpenRead(file)))
                 {
-                    cmds = pml.GetFirmwareReprogramer().getUpdateCommands(r, file);
+                    cmds = pml.GetFirmwareReprogrammer().getUpdateCommands(r, file);
                 }
                 Assert.NotEmpty(cmds);
                 Assert.All(cmds, c => Assert.True(c.setter() != null || c.getter() != null));

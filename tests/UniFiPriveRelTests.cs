@@ -205,7 +205,7 @@ namespace Tests
         public void FirmwareUpdateSendsTheFileAndChecksTheVersion()
         {
             byte[] bytes = Enumerable.Range(0, 300).Select(i => (byte)(i * 7)).ToArray();
-            ProcessorFirmware fw = Processor.Lookup("PW AMP").GetFirmwareReprogramer();
+            ProcessorFirmware fw = Processor.Lookup("PW AMP").GetFirmwareReprogrammer();
             string[] s = Setters(Update(fw, bytes));
             Assert.Equal(new[] { "Z1POW0", "PRGS01" }, s.Take(2).ToArray());
             Assert.Equal(6, s.Length);
@@ -232,7 +232,7 @@ namespace Tests
         [Fact]
         public void PairFirmwareUpdateProgramsTheRightUnitFirstAndComparesVersions()
         {
-            ProcessorFirmware fw = Processor.Lookup("CFS209x2").GetFirmwareReprogramer();
+            ProcessorFirmware fw = Processor.Lookup("CFS209x2").GetFirmwareReprogrammer();
             string[] s = Setters(Update(fw, new byte[10]));
             // No power commands; the two startup records go last.
             StartWith(s, "F1PRGS01", "F1PRGB0", "PRGS01", "PRGB0", "F1PRGF01", "PRGF01");

@@ -95,7 +95,7 @@ internal partial class Module1
         {
             return System.Windows.Forms.DialogResult.Cancel;
         }
-        ProcessorLib.ProcessorFirmware reprogrammer = proc.GetFirmwareReprogramer();
+        ProcessorLib.ProcessorFirmware reprogrammer = proc.GetFirmwareReprogrammer();
         if ((allowAutoFwUpdate) && (reprogrammer != null))
         {
             ProgrammingWorker worker = new ProgrammingWorker(proc, dev, reprogrammer, false);
@@ -117,7 +117,7 @@ internal partial class Module1
             return System.Windows.Forms.DialogResult.Cancel;
         }
 
-        ProcessorLib.ProcessorFirmware reprogrammer = proc.GetFirmwareReprogramer();
+        ProcessorLib.ProcessorFirmware reprogrammer = proc.GetFirmwareReprogrammer();
         if (reprogrammer == null)
         {
             MessageBox.Show(window, string.Format("The {0} does not support firmware updates via ARC2", model), "Contoso Room Correction 2", MessageBoxButtons.OK, MessageBoxIcon.Hand);

@@ -66,7 +66,7 @@ namespace MrxX10
             }
             return false;
         }
-        public override ProcessorLib.ProcessorFirmware GetFirmwareReprogramer()
+        public override ProcessorLib.ProcessorFirmware GetFirmwareReprogrammer()
         {
             // No firmware reprogramming is offered for these models.
             return null;

@@ -101,7 +101,7 @@ namespace ProcessorLib
 			AutoTargetForm.ask(type, parent, spkrList, autoDetector, ref custInfo, refLevel, false);
 		}
 		
-		public override ProcessorFirmware GetFirmwareReprogramer ()
+		public override ProcessorFirmware GetFirmwareReprogrammer ()
 		{
 			return null;
 		}

@@ -321,7 +321,7 @@ namespace ProcessorLib
         }
 
 
-        public override ProcessorFirmware GetFirmwareReprogramer()
+        public override ProcessorFirmware GetFirmwareReprogrammer()
         {
             return new EvroNiaProcessorFirmware(Name, ProductCode, PackageVersion, PackageName, pair);
         }

@@ -332,7 +332,7 @@ namespace ProcessorLib
         /// <summary>
         /// Null means the model offers no firmware reprogramming.
         /// </summary>
-        public virtual ProcessorFirmware GetFirmwareReprogramer()
+        public virtual ProcessorFirmware GetFirmwareReprogrammer()
         {
             return null;
         }

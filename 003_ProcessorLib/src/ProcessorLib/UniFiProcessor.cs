@@ -168,7 +168,7 @@ namespace ProcessorLib
                 throw new ArgumentException("Must include all profiles when auto detecting");
         }
 
-        public override ProcessorFirmware GetFirmwareReprogramer()
+        public override ProcessorFirmware GetFirmwareReprogrammer()
         {
             return new UniFiProcessorFirmware(Name, ProductCode, PackageVersion, PackageName, enableSystemPowerCommands);
         }

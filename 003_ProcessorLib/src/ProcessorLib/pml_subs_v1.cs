@@ -374,7 +374,7 @@ internal class pml_subs:base_profile    {
         {
             return null;
         }
-        public override ProcessorFirmware GetFirmwareReprogramer()
+        public override ProcessorFirmware GetFirmwareReprogrammer()
         {
             return new pml_subs_processor_firmware(Model, 
                                                    product_code, package_version,

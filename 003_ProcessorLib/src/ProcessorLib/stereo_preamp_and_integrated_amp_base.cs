@@ -93,7 +93,7 @@ namespace ProcessorLib
             return caps;
         }
 
-		public override ProcessorFirmware GetFirmwareReprogramer() {
+		public override ProcessorFirmware GetFirmwareReprogrammer() {
 			// The firmware reprogrammer is built from the virtual members, so each derived model
 			// gets a reprogrammer with its own name, product code, version and package.
 			return new stereo_preamp_and_integrated_amp_base_firmware(Name, ProductCode, PackageVersion, PackageName);
