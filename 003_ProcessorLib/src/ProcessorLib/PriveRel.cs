@@ -155,7 +155,7 @@ namespace ProcessorLib
 
                 Debug.Assert(thisByteCount != 0, "bytes on this line must not be 0");
 
-                string hexstuff = "";
+                string hex = "";
                 for (i = 0; i < thisByteCount; i++)
                 {
                     byte thisByte = buf[i + bufferPosition - 8];
@@ -163,7 +163,7 @@ namespace ProcessorLib
                     // command, and blockCrc covers only this block.
                     computed = CRC32Tables.calcNext(thisByte, computed);
                     blockCrc = CRC32Tables.calcNext(thisByte, blockCrc);
-                    hexstuff += thisByte.ToString("X2");
+                    hex += thisByte.ToString("X2");
                 }
 
                 // Final inversion depends on the table's noInvert setting. The same rule is
@@ -172,7 +172,7 @@ namespace ProcessorLib
 
                 // Fields are the 8-hex-digit address, the 4-hex-digit byte count, the data as hex,
                 // then the block CRC.
-                rv.Add(new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", bufferPosition, thisByteCount, hexstuff, blockCrc), null, FormatHelper.Format("Programming block {0}", blockindex + 1)));
+                rv.Add(new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", bufferPosition, thisByteCount, hex, blockCrc), null, FormatHelper.Format("Programming block {0}", blockindex + 1)));
             }
 
 
@@ -185,20 +185,20 @@ namespace ProcessorLib
 
             // header block (CRC and length) goes right after the erase command
             uint headerCrc = CRC32Tables.initialValue;
-            string hexstring = "";
-            byte[] writeme = new byte[8];
+            string headerHex = "";
+            byte[] headerBytes = new byte[8];
             // The header is the whole-image CRC followed by the total length, each in the host's
             // byte order from BitConverter (little-endian on Windows).
-            BitConverter.GetBytes(computed).CopyTo(writeme, 0);
-            BitConverter.GetBytes((UInt32)(buf.Length + 8)).CopyTo(writeme, 4);
+            BitConverter.GetBytes(computed).CopyTo(headerBytes, 0);
+            BitConverter.GetBytes((UInt32)(buf.Length + 8)).CopyTo(headerBytes, 4);
             for (i = 0; i < 8; i++)
             {
-                headerCrc = CRC32Tables.calcNext(writeme[i], headerCrc);
-                hexstring += writeme[i].ToString("X2");
+                headerCrc = CRC32Tables.calcNext(headerBytes[i], headerCrc);
+                headerHex += headerBytes[i].ToString("X2");
             }
             headerCrc = CRC32Tables.noInvert ? headerCrc : ~headerCrc;
 
-            rv.Insert(PRGS1ListPos, new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", 0, 8, hexstring, headerCrc), null, null));
+            rv.Insert(PRGS1ListPos, new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", 0, 8, headerHex, headerCrc), null, null));
 
             return rv;
         }

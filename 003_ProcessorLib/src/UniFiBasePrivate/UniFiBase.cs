@@ -187,7 +187,7 @@ namespace UniFiBasePrivate
 
         public UInt32[] GetCoeffs()
         {
-            UInt32[] c = new UInt32[CoefficientCount];
+            UInt32[] coeffs = new UInt32[CoefficientCount];
 
             int shift = 0;
             double maxVal = System.Math.Max(System.Math.Max(System.Math.Abs(a0), System.Math.Abs(a1)), System.Math.Abs(a2));
@@ -208,19 +208,19 @@ namespace UniFiBasePrivate
             // Between 1 and 2 the shift stays 0, so scale = 2 and every a/scale lies within ±1.
             double scale = System.Math.Pow(2.0, 1 - shift);
 
-            c[0] = (UInt32)(Int32)((a0 / scale) * 0x7fffffff);
-            c[1] = (UInt32)(Int32)((a1 / scale) * 0x7fffffff);
-            c[2] = (UInt32)(Int32)((a2 / scale) * 0x7fffffff);
+            coeffs[0] = (UInt32)(Int32)((a0 / scale) * 0x7fffffff);
+            coeffs[1] = (UInt32)(Int32)((a1 / scale) * 0x7fffffff);
+            coeffs[2] = (UInt32)(Int32)((a2 / scale) * 0x7fffffff);
 
             // The negated shift is stored as a two's-complement word so the device can undo the
             // scaling.
-            c[3] = (UInt32)(-shift);
+            coeffs[3] = (UInt32)(-shift);
             // Feedback terms are negated and halved, with a fixed scale of 2 and no shift, so |b|
             // must stay below 2 to fit.
-            c[4] = (UInt32)(Int32)((b1 * -0.5) * 0x7fffffff);
-            c[5] = (UInt32)(Int32)((b2 * -0.5) * 0x7fffffff);
+            coeffs[4] = (UInt32)(Int32)((b1 * -0.5) * 0x7fffffff);
+            coeffs[5] = (UInt32)(Int32)((b2 * -0.5) * 0x7fffffff);
 
-            return c;
+            return coeffs;
         }
 
         public UniFiBaseBiquad(ProcessorLib.Biquad b)
