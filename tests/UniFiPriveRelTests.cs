@@ -106,7 +106,7 @@ namespace Tests
             var spkrs = new Dictionary<Profile, List<SpeakerCombination>> { { BasicProfile.Config1, pw.getCaps().combinations } };
             Dictionary<Profile, TargetCustomizationInfo> cust = null;
             Detector d = new Detector();
-            pw.getAutoTargetCusomizationInfo(null, spkrs, d, ref cust, new Dictionary<Profile, double> { { BasicProfile.Config1, 75.0 } });
+            pw.getAutoTargetCustomizationInfo(null, spkrs, d, ref cust, new Dictionary<Profile, double> { { BasicProfile.Config1, 75.0 } });
             Assert.Equal(181, d.offered.Count);
             TargetCustomizationInfo tci = cust[BasicProfile.Config1];
 
@@ -132,7 +132,7 @@ namespace Tests
                 fronts.SelectedIndex = 100 - 20;
                 ((Button)Find(f, "okBtn")).PerformClick();
             });
-            Assert.True(pw.getTargetCusomizationInfoFromUser(null, spkrs, null, ref cust, null, null, null));
+            Assert.True(pw.getTargetCustomizationInfoFromUser(null, spkrs, null, ref cust, null, null, null));
             // 20 to 200 Hz; the default 80 Hz became 100 Hz.
             Assert.Equal(181, items);
             Assert.Equal(100u, cust[BasicProfile.Config1].get_Crossover(BasicSpeakerCombination.Fronts));
@@ -205,7 +205,7 @@ namespace Tests
         public void FirmwareUpdateSendsTheFileAndChecksTheVersion()
         {
             byte[] bytes = Enumerable.Range(0, 300).Select(i => (byte)(i * 7)).ToArray();
-            ProcessorFirmware fw = Processor.Lookup("PW AMP").GetFirmwareReprogramer();
+            ProcessorFirmware fw = Processor.Lookup("PW AMP").GetFirmwareReprogrammer();
             string[] s = Setters(Update(fw, bytes));
             Assert.Equal(new[] { "Z1POW0", "PRGS01" }, s.Take(2).ToArray());
             Assert.Equal(6, s.Length);
@@ -232,7 +232,7 @@ namespace Tests
         [Fact]
         public void PairFirmwareUpdateProgramsTheRightUnitFirstAndComparesVersions()
         {
-            ProcessorFirmware fw = Processor.Lookup("CFS209x2").GetFirmwareReprogramer();
+            ProcessorFirmware fw = Processor.Lookup("CFS209x2").GetFirmwareReprogrammer();
             string[] s = Setters(Update(fw, new byte[10]));
             // No power commands; the two startup records go last.
             StartWith(s, "F1PRGS01", "F1PRGB0", "PRGS01", "PRGB0", "F1PRGF01", "PRGF01");

@@ -51,7 +51,7 @@ internal class ProcessorHelpers
 			throw new System.Xml.XmlException("Invalid entry for " + name);
 		}
 
-		internal static void SetupX10CrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, g data, g extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
+		internal static void SetupX10CrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, GenericCrossoverList data, GenericCrossoverList extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
 		{
 			if (custInfo[p].contains(s))
 			{
@@ -78,10 +78,10 @@ internal class ProcessorHelpers
 			}
 		}
 
-		internal static void FillX10ComboBox(System.Windows.Forms.ComboBox box, ai strings)
+		internal static void FillX10ComboBox(System.Windows.Forms.ComboBox box, GenericSubOrderList strings)
 		{
 			box.Items.Clear();
-			foreach (ai.Entry entry in strings.Data())
+			foreach (GenericSubOrderList.Entry entry in strings.Data())
 			{
 				box.Items.Add(entry);
 			}
@@ -1272,7 +1272,7 @@ internal class ProcessorHelpers
 			return result;
 		}
 
-		internal static void SetupCrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, g data, g extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
+		internal static void SetupCrossoverCombo(System.Collections.Generic.Dictionary<Profile, TargetCustomizationInfo> custInfo, System.Collections.Generic.Dictionary<Profile, System.Collections.Generic.Dictionary<SpeakerCombination, SpkrComboInfo>> spkrInfo, Profile p, SpeakerCombination s, System.Windows.Forms.ComboBox comboBox, GenericCrossoverList data, GenericCrossoverList extended, uint defaultValue, System.Windows.Forms.CheckBox checkBox)
 		{
 			if (custInfo[p].contains(s))
 			{
@@ -1335,19 +1335,19 @@ internal class ProcessorHelpers
 			box.Text = "NA";
 		}
 
-		internal static void FillComboBox(System.Windows.Forms.ComboBox box, au strings)
+		internal static void FillComboBox(System.Windows.Forms.ComboBox box, GenericSpkrOrderList strings)
 		{
 			box.Items.Clear();
-			foreach (au.Entry entry in strings.Data())
+			foreach (GenericSpkrOrderList.Entry entry in strings.Data())
 			{
 				box.Items.Add(entry);
 			}
 		}
 
-		internal static void FillComboBox(System.Windows.Forms.ComboBox box, ai strings)
+		internal static void FillComboBox(System.Windows.Forms.ComboBox box, GenericSubOrderList strings)
 		{
 			box.Items.Clear();
-			foreach (ai.Entry entry in strings.Data())
+			foreach (GenericSubOrderList.Entry entry in strings.Data())
 			{
 				box.Items.Add(entry);
 			}
@@ -1365,34 +1365,34 @@ internal class ProcessorHelpers
 
 		internal static void AddModeCommands(System.Collections.Generic.List<Command> dest, app_mode mode)
 		{
-			if (mode == app_mode.an)
+			if (mode == app_mode.DEFAULT)
 			{
 				// Step 2 ignores a failure, so this mode continues even if the "t0" reply is bad.
 				dest.Add(new CommandHelper("t1", "<GET>", "Verifying state (step 1)"));
 				dest.Add(new CommandHelper("t0", "<GET_IGNORE_FAILURE>", "Verifying state (step 2)"));
 				return;
 			}
-			if (mode == app_mode.ao)
+			if (mode == app_mode.ARC_MODE)
 			{
 				dest.Add(new CommandHelper("t0", "<GET>", "Verifying state"));
 				return;
 			}
-			if (mode == app_mode.ap)
+			if (mode == app_mode.MUTE)
 			{
 				dest.Add(new CommandHelper("t4", "<GET>", "Muting"));
 				return;
 			}
-			if (mode == app_mode.aq)
+			if (mode == app_mode.ARC_CHIRP_0)
 			{
 				dest.Add(new CommandHelper("t4", "<GET>", "Stoping the ARC chirp"));
 				return;
 			}
-			if (mode == app_mode.ar)
+			if (mode == app_mode.ARC_CHIRP_1)
 			{
 				dest.Add(new CommandHelper("t3", "<GET>", "Starting the ARC chirp"));
 				return;
 			}
-			if (mode == app_mode.@as)
+			if (mode == app_mode.ARC_CHIRP_EQ)
 			{
 				dest.Add(new CommandHelper("t2", "<GET>", "Starting the ARC chirp with EQ"));
 			}

@@ -145,14 +145,14 @@ namespace ProcessorLib
         /// <summary>
         /// Returns the same deep copy as Clone(), typed as object for ICloneable.
         /// </summary>
-        public object C()
+        public object CloneAsObject()
         {
             return new ChanEq(this);
         }
 
         object ICloneable.Clone()
         {
-            return this.C();
+            return this.CloneAsObject();
         }
 
         public ChanEq Clone()
@@ -170,11 +170,11 @@ namespace ProcessorLib
     public class SystemEq : ICloneable
     {
         #region protected member "data"
-        private Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> ld;
+        private Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> eqData;
         protected Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> data
         {
-            get { return ld; }
-            set { ld = value; }
+            get { return eqData; }
+            set { eqData = value; }
         }
         /// <summary>
         /// Only subclasses can create an instance directly; callers outside go through Clone.
@@ -187,8 +187,8 @@ namespace ProcessorLib
         /// </summary>
         public Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>> Data
         {
-            get { return ld; }
-            set { ld = value; }
+            get { return eqData; }
+            set { eqData = value; }
         }
         #endregion
         #region public member "ChanEqData"
@@ -203,18 +203,18 @@ namespace ProcessorLib
             // when a key may be absent.
             get
             {
-                return ld[p][s][f];
+                return eqData[p][s][f];
             }
             // Builds the missing inner levels, but the final Add throws if the sample rate is
-            // already present, so this only inserts and never replaces. It also needs ld to be
-            // non-null, whereas AddGain creates ld itself.
+            // already present, so this only inserts and never replaces. It also needs eqData to be
+            // non-null, whereas AddGain creates eqData itself.
             set
             {
-                if (!ld.ContainsKey(p))
+                if (!eqData.ContainsKey(p))
                 {
-                    ld.Add(p, new Dictionary<Speaker, Dictionary<Frequency, ChanEq>>());
+                    eqData.Add(p, new Dictionary<Speaker, Dictionary<Frequency, ChanEq>>());
                 }
-                Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS = ld[p];
+                Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS = eqData[p];
                 if (!byS.ContainsKey(s))
                 {
                     byS.Add(s, new Dictionary<Frequency, ChanEq>());
@@ -227,11 +227,11 @@ namespace ProcessorLib
         /// </summary>
         public ChanEq TryGetChanEq(Profile p, Speaker s, Frequency f)
         {
-            // Needs ld to be non-null, because the first TryGetValue is called on it.
+            // Needs eqData to be non-null, because the first TryGetValue is called on it.
             Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS = null;
             Dictionary<Frequency, ChanEq> byF = null;
             ChanEq eq = null;
-            if (ld.TryGetValue(p, out byS) &&
+            if (eqData.TryGetValue(p, out byS) &&
                 byS.TryGetValue(s, out byF) &&
                 byF.TryGetValue(f, out eq)
                 )
@@ -247,22 +247,22 @@ namespace ProcessorLib
         /// </summary>
         public void AddGain(Profile p, Speaker s, Frequency f, double gain, int biqCount)
         {
-            // ld starts null, and AddGain is the one shown path that creates it.
-            if (ld == null)
+            // eqData starts null; AddGain creates it when it is still missing.
+            if (eqData == null)
             {
-                ld = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>();
+                eqData = new Dictionary<Profile, Dictionary<Speaker, Dictionary<Frequency, ChanEq>>>();
             }
             Dictionary<Frequency, ChanEq> byF;
             Dictionary<Speaker, Dictionary<Frequency, ChanEq>> byS;
 
-            if (!ld.ContainsKey(p))
+            if (!eqData.ContainsKey(p))
             {
                 byS = new Dictionary<Speaker, Dictionary<Frequency, ChanEq>>();
-                ld.Add(p, byS);
+                eqData.Add(p, byS);
             }
             else
             {
-                byS = ld[p];
+                byS = eqData[p];
             }
             if (!byS.ContainsKey(s))
             {
@@ -293,7 +293,7 @@ namespace ProcessorLib
         /// <returns>The "magnitude" of the eq data from a "slice" of this guy, by p, s, and f</returns>
         public double GetGain(Profile p, Speaker s, Frequency f)
         {
-            return ld[p][s][f].gain;
+            return eqData[p][s][f].gain;
         }
         /// <summary>
         /// Needs the entry to exist, for example through AddGain, and biqIndx must be below that
@@ -301,34 +301,34 @@ namespace ProcessorLib
         /// </summary>
         public void SetBiq(Profile p, Speaker s, Frequency f, int biqIndx, Biquad b)
         {
-            ld[p][s][f].biquads[biqIndx] = b;
+            eqData[p][s][f].biquads[biqIndx] = b;
         }
         public Biquad GetBiq(Profile p, Speaker s, Frequency f, int biqIndx)
         {
-            return ld[p][s][f].biquads[biqIndx];
+            return eqData[p][s][f].biquads[biqIndx];
         }
         #endregion
         #region ICloneable Members
-        public virtual object C()
+        public virtual object CloneAsObject()
         {
             return Clone();
         }
 
         object ICloneable.Clone()
         {
-            return this.C();
+            return this.CloneAsObject();
         }
 
         /// <summary>
-        /// Copies every ChanEq, so the result shares no biquads with this object. A null ld stays
+        /// Copies every ChanEq, so the result shares no biquads with this object. A null eqData stays
         /// null in the copy.
         /// </summary>
         public SystemEq Clone()
         {
             SystemEq result = new SystemEq();
-            var d = ld;
+            var d = eqData;
             if (d != null)
-                result.ld = Helper.CloneSimpleDictionary(d);
+                result.eqData = Helper.CloneSimpleDictionary(d);
             return result;
         }
 
@@ -481,10 +481,10 @@ namespace ProcessorLib
         /// </summary>
         public uint get_Crossover(SpeakerCombination spkr)
         {
-            uint co = 0;
-            if (!spkrCrossovers.TryGetValue(spkr, out co))
+            uint crossover = 0;
+            if (!spkrCrossovers.TryGetValue(spkr, out crossover))
                 throw new ArgumentException();
-            return co;
+            return crossover;
         }
         public void set_Crossover(SpeakerCombination spkr, uint value)
         {
@@ -499,10 +499,10 @@ namespace ProcessorLib
         /// </summary>
         public bool get_IsFullRange(SpeakerCombination spkr)
         {
-            bool ifr = false;
-            if (!isFullRange.TryGetValue(spkr, out ifr))
+            bool fullRange = false;
+            if (!isFullRange.TryGetValue(spkr, out fullRange))
                 throw new ArgumentException();
-            return ifr;
+            return fullRange;
         }
         /// <summary>
         /// Whether set_IsFullRange was called for the combination.
@@ -554,14 +554,14 @@ namespace ProcessorLib
         }
         #region ICloneable Members
 
-        public virtual object C()
+        public virtual object CloneAsObject()
         {
             return Clone();
         }
 
         object ICloneable.Clone()
         {
-            return this.C();
+            return this.CloneAsObject();
         }
 
         /// <summary>
@@ -595,16 +595,16 @@ namespace ProcessorLib
         }
         /// <summary>
         /// These maps are stored by reference and never null-checked, except refLev in calLevel.
-        /// Callers must pass non-null tc and lev and must not share them unintentionally.
+        /// Callers must pass non-null custInfo and lev and must not share them unintentionally.
         /// </summary>
-        private Dictionary<Profile, TargetCustomizationInfo> tc;
+        private Dictionary<Profile, TargetCustomizationInfo> custInfo;
         private Dictionary<Profile, Dictionary<Speaker, double>> lev;
         private Dictionary<Profile, double> refLev;
         private string arcName;
         public Dictionary<Profile, TargetCustomizationInfo> TargetCustomizations
         {
-            get { return tc; }
-            set { tc = value; }
+            get { return custInfo; }
+            set { custInfo = value; }
         }
         public Dictionary<Profile, Dictionary<Speaker, double>> SpkrLevels
         {
@@ -625,7 +625,7 @@ namespace ProcessorLib
             Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels,
             Dictionary<Profile, double> refLevelOffset, string arcName)
         {
-            tc = targetCustomizations;
+            custInfo = targetCustomizations;
             lev = spkrLevels;
             refLev = refLevelOffset;
             this.arcName = FilterArcNameToASCIICharacters(arcName);
@@ -635,7 +635,7 @@ namespace ProcessorLib
         public TargetCustomizationInfo GetCustInfo(Profile p)
         {
             TargetCustomizationInfo c = null;
-            if (tc.TryGetValue(p, out c))
+            if (custInfo.TryGetValue(p, out c))
             {
                 return c;
             }
@@ -656,7 +656,7 @@ namespace ProcessorLib
         public string GetProfileName(Profile p)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }
@@ -676,7 +676,7 @@ namespace ProcessorLib
         public bool GetCombinationState(Profile p, SpeakerCombination c)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }
@@ -689,7 +689,7 @@ namespace ProcessorLib
         public bool isFullRange(Profile p, SpeakerCombination c)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }
@@ -703,7 +703,7 @@ namespace ProcessorLib
         public uint crossover(Profile p, SpeakerCombination c)
         {
             TargetCustomizationInfo tci = null;
-            if (!tc.TryGetValue(p, out tci))
+            if (!custInfo.TryGetValue(p, out tci))
             {
                 tci = null;
             }

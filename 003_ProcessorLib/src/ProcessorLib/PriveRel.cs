@@ -95,7 +95,7 @@ namespace ProcessorLib
             // Each biquad is 5 uint coefficients of 4 bytes. With the values from getCaps (1 rate,
             // 10 biquads) this is 1*10*5*4 = 200 bytes. Sizing uses only the sample rates, not the
             // profile count, so more than one profile would overrun the buffer.
-            byte[] buf = new byte[sampleRates.Count * biquadCount * 5 * sizeof(UInt32)];
+            byte[] buf = new byte[sampleRates.Count * biquadCount * PriveRelBiquad.CoefficientCount * sizeof(UInt32)];
 
 
             foreach (Profile profile in caps.profiles)
@@ -155,7 +155,7 @@ namespace ProcessorLib
 
                 Debug.Assert(thisByteCount != 0, "bytes on this line must not be 0");
 
-                string hexstuff = "";
+                string hex = "";
                 for (i = 0; i < thisByteCount; i++)
                 {
                     byte thisByte = buf[i + bufferPosition - 8];
@@ -163,7 +163,7 @@ namespace ProcessorLib
                     // command, and blockCrc covers only this block.
                     computed = CRC32Tables.calcNext(thisByte, computed);
                     blockCrc = CRC32Tables.calcNext(thisByte, blockCrc);
-                    hexstuff += thisByte.ToString("X2");
+                    hex += thisByte.ToString("X2");
                 }
 
                 // Final inversion depends on the table's noInvert setting. The same rule is
@@ -172,7 +172,7 @@ namespace ProcessorLib
 
                 // Fields are the 8-hex-digit address, the 4-hex-digit byte count, the data as hex,
                 // then the block CRC.
-                rv.Add(new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", bufferPosition, thisByteCount, hexstuff, blockCrc), null, FormatHelper.Format("Programming block {0}", blockindex + 1)));
+                rv.Add(new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", bufferPosition, thisByteCount, hex, blockCrc), null, FormatHelper.Format("Programming block {0}", blockindex + 1)));
             }
 
 
@@ -185,20 +185,20 @@ namespace ProcessorLib
 
             // header block (CRC and length) goes right after the erase command
             uint headerCrc = CRC32Tables.initialValue;
-            string hexstring = "";
-            byte[] writeme = new byte[8];
+            string headerHex = "";
+            byte[] headerBytes = new byte[8];
             // The header is the whole-image CRC followed by the total length, each in the host's
             // byte order from BitConverter (little-endian on Windows).
-            BitConverter.GetBytes(computed).CopyTo(writeme, 0);
-            BitConverter.GetBytes((UInt32)(buf.Length + 8)).CopyTo(writeme, 4);
+            BitConverter.GetBytes(computed).CopyTo(headerBytes, 0);
+            BitConverter.GetBytes((UInt32)(buf.Length + 8)).CopyTo(headerBytes, 4);
             for (i = 0; i < 8; i++)
             {
-                headerCrc = CRC32Tables.calcNext(writeme[i], headerCrc);
-                hexstring += writeme[i].ToString("X2");
+                headerCrc = CRC32Tables.calcNext(headerBytes[i], headerCrc);
+                headerHex += headerBytes[i].ToString("X2");
             }
             headerCrc = CRC32Tables.noInvert ? headerCrc : ~headerCrc;
 
-            rv.Insert(PRGS1ListPos, new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", 0, 8, hexstring, headerCrc), null, null));
+            rv.Insert(PRGS1ListPos, new CommandHelper(FormatHelper.Format(prepend + "PRGB1{0:X8}{1:X4}{2}{3:X8}", 0, 8, headerHex, headerCrc), null, null));
 
             return rv;
         }
@@ -263,9 +263,9 @@ namespace ProcessorLib
         {
             // Measurement options are always default ones; the user is not asked. parent is
             // unused.
-            global::PriveRel.PriveRelMeasInfo combo = new global::PriveRel.PriveRelMeasInfo();
+            global::PriveRel.PriveRelMeasInfo measInfo = new global::PriveRel.PriveRelMeasInfo();
 
-            measurementList = global::PriveRel.PriveRelSpeakerMeasInfo.FromPriveRelMeasInfo(pair, combo, ref setupCommands);
+            measurementList = global::PriveRel.PriveRelSpeakerMeasInfo.FromPriveRelMeasInfo(pair, measInfo, ref setupCommands);
 
             context = new global::PriveRel.PriveRelMeasurementContext();
 
@@ -276,7 +276,7 @@ namespace ProcessorLib
 
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+        public override bool getTargetCustomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
         {
             // Only a single Config1 profile is accepted; defaults are made only when no
             // customization was given.
@@ -303,7 +303,7 @@ namespace ProcessorLib
             }
         }
 
-        public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
+        public override void getAutoTargetCustomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
         {
             // Only a single Config1 profile is accepted; any other input throws.
             if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)
@@ -321,7 +321,7 @@ namespace ProcessorLib
         }
 
 
-        public override ProcessorFirmware GetFirmwareReprogramer()
+        public override ProcessorFirmware GetFirmwareReprogrammer()
         {
             return new EvroNiaProcessorFirmware(Name, ProductCode, PackageVersion, PackageName, pair);
         }
@@ -430,11 +430,7 @@ namespace ProcessorLib
 
         public override void WriteXmlProfile(XmlWriter writer, Profile p)
         {
-
-            string xmlSubTag = "nP";
-            string profilename = p.Name;
-
-            writer.WriteAttributeString(xmlSubTag, profilename);
+            writer.WriteAttributeString("nP", p.Name);
         }
 
         public override ProcessorLib.Frequency ReadXmlFrequency(XmlReader reader)
@@ -444,12 +440,7 @@ namespace ProcessorLib
 
         public override void WriteXmlFrequency(XmlWriter writer, Frequency p)
         {
-            uint hertz;
-            string xmlSubTag;
-
-            hertz = p.Hertz;
-            xmlSubTag = "F";
-            writer.WriteAttributeString(xmlSubTag, XmlConvert.ToString(hertz));
+            writer.WriteAttributeString("F", XmlConvert.ToString(p.Hertz));
         }
 
         public override Speaker ReadXmlSpeaker(XmlReader reader)
@@ -458,12 +449,7 @@ namespace ProcessorLib
         }
         public override void WriteXmlSpeaker(XmlWriter writer, Speaker p)
         {
-            string xmlSubTag;
-            string speakerName;
-
-            speakerName = p.Name;
-            xmlSubTag = "nS";
-            writer.WriteAttributeString(xmlSubTag, speakerName);
+            writer.WriteAttributeString("nS", p.Name);
         }
 
         public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader)
@@ -473,12 +459,7 @@ namespace ProcessorLib
 
         public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p)
         {
-            string xmlSubTag;
-            string combinationName;
-
-            combinationName = p.Name;
-            xmlSubTag = "nC";
-            writer.WriteAttributeString(xmlSubTag, combinationName);
+            writer.WriteAttributeString("nC", p.Name);
         }
 
 
@@ -493,9 +474,7 @@ namespace ProcessorLib
             BasicProfile profile = (BasicProfile)ReadXmlProfile(reader);
             BasicSpeaker speaker = (BasicSpeaker)ReadXmlSpeaker(reader);
 
-            global::PriveRel.PriveRelSpeakerMeasInfo rv =
-                new global::PriveRel.PriveRelSpeakerMeasInfo(pair, speaker, profile, listenerPos);
-            return rv;
+            return new global::PriveRel.PriveRelSpeakerMeasInfo(pair, speaker, profile, listenerPos);
         }
 
         public override void WriteXmlMeasurementInfo(XmlWriter writer, MeasurementInfo p)
@@ -503,12 +482,10 @@ namespace ProcessorLib
             global::PriveRel.PriveRelSpeakerMeasInfo measInfo = (global::PriveRel.PriveRelSpeakerMeasInfo)p;
 
             // The description shows the position 1-based, but Pos is stored 0-based.
-            uint position = (uint)(measInfo.getListenerPosition() + 1);
+            uint position = measInfo.getListenerPosition() + 1;
             writer.WriteAttributeString("Desc", "Position #" + position.ToString() + " " + measInfo.getProfile().ToString() + " " + measInfo.getSpeaker().ToString());
 
-            uint listenerPos = measInfo.getListenerPosition();
-            string xmlSubTag = "Pos";
-            writer.WriteAttributeString(xmlSubTag, XmlConvert.ToString(listenerPos));
+            writer.WriteAttributeString("Pos", XmlConvert.ToString(measInfo.getListenerPosition()));
 
             WriteXmlProfile(writer, measInfo.getProfile());
             WriteXmlSpeaker(writer, measInfo.getSpeaker());

@@ -65,15 +65,15 @@ namespace ProcessorLib
 		}
 		
 		private class PwSoundbarBase_PreMeasurementInfo : PreMeasurementInfo {
-			private bool mb;
-			private bool mc;
-			public bool hasSubConnected{get { return mb; } set { mb = value; }}
-			public bool wirelessSurrounds { get { return mc; } set { mc = value; } }
+			private bool m_hasSubConnected;
+			private bool m_wirelessSurrounds;
+			public bool hasSubConnected{get { return m_hasSubConnected; } set { m_hasSubConnected = value; }}
+			public bool wirelessSurrounds { get { return m_wirelessSurrounds; } set { m_wirelessSurrounds = value; } }
 			
 			public PwSoundbarBase_PreMeasurementInfo ()
 			{
-				mb = false;
-				mc = false;
+				m_hasSubConnected = false;
+				m_wirelessSurrounds = false;
 			}
 		}
 		
@@ -215,7 +215,7 @@ namespace ProcessorLib
 			return true;
 		}
 		
-		public override void getAutoTargetCusomizationInfo (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
+		public override void getAutoTargetCustomizationInfo (IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
 		{
 			AutoTargetForm.ask(type, parent, spkrList, autoDetector, ref custInfo, refLevel, true);
 		}

@@ -87,14 +87,14 @@ namespace ProcessorLib
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool getPreMeasCommands(ref List<Command> preSetupCommands, ref PreMeasurementInfo info)
         {
-            UniFiBasePreMeasurementInfo list = new UniFiBasePreMeasurementInfo();
-            info = list;
+            UniFiBasePreMeasurementInfo preInfo = new UniFiBasePreMeasurementInfo();
+            info = preInfo;
             // Both checks share the same info object and fill in its sub and switch fields.
             // getMeasurementInfoFromUser reads those fields later.
             preSetupCommands = new List<Command>(2);
 
-            preSetupCommands.Add(new CheckIfSubConnectedCommand(list));
-            preSetupCommands.Add(new CheckLSRSwitchCommand(list));
+            preSetupCommands.Add(new CheckIfSubConnectedCommand(preInfo));
+            preSetupCommands.Add(new CheckLSRSwitchCommand(preInfo));
 
             return true;
         }
@@ -107,13 +107,13 @@ namespace ProcessorLib
             if (info != null)
             {
                 UniFiBasePreMeasurementInfo uniFiInfo = (UniFiBasePreMeasurementInfo)info;
-                UniFiBaseMeasInfo list = new UniFiBaseMeasInfo(uniFiInfo.hasSubConnected, uniFiInfo.left, uniFiInfo.right, false);
-                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(list, ref setupCommands);
+                UniFiBaseMeasInfo measInfo = new UniFiBaseMeasInfo(uniFiInfo.hasSubConnected, uniFiInfo.left, uniFiInfo.right, false);
+                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(measInfo, ref setupCommands);
             }
             else
             {
-                UniFiBaseMeasInfo list = new UniFiBaseMeasInfo(false, false, false, true);
-                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(list, ref setupCommands);
+                UniFiBaseMeasInfo measInfo = new UniFiBaseMeasInfo(false, false, false, true);
+                measurementList = UniFiBaseSpeakerMeasInfo.FromUniFiBaseMeasInfo(measInfo, ref setupCommands);
             }
 
             context = new UniFiBaseMeasurementContext();
@@ -121,7 +121,7 @@ namespace ProcessorLib
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
+        public override bool getTargetCustomizationInfoFromUser(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel, Dictionary<Profile, double> refLevelOffset, Dictionary<Profile, Dictionary<Speaker, double>> spkrLevels)
         {
             // Only the single Config1 profile is accepted. Existing customization is shown as it
             // is; defaults are made only when none was given.
@@ -148,7 +148,7 @@ namespace ProcessorLib
                 throw new ArgumentException("Must include all profiles in the customization window");
         }
 
-        public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
+        public override void getAutoTargetCustomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo, Dictionary<Profile, double> refLevel)
         {
             // Auto-detection accepts only the single Config1 profile. Any other key set throws.
             if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)
@@ -168,7 +168,7 @@ namespace ProcessorLib
                 throw new ArgumentException("Must include all profiles when auto detecting");
         }
 
-        public override ProcessorFirmware GetFirmwareReprogramer()
+        public override ProcessorFirmware GetFirmwareReprogrammer()
         {
             return new UniFiProcessorFirmware(Name, ProductCode, PackageVersion, PackageName, enableSystemPowerCommands);
         }
@@ -234,7 +234,7 @@ namespace ProcessorLib
             // combination and rate. For the non-woofer caps: (3 speakers * 2 rates * 10 biquads *
             // 6 + 2 * 2 * 12) * 4 = (360 + 48) * 4 = 1632 bytes. The woofer case: 1 * 1 * 10 * 6 *
             // 4 = 240 bytes.
-            byte[] data = new byte[(allSpeakers.Count * supportedSamplingFrequencies.Count * (int)(biquadCount) * 6
+            byte[] data = new byte[(allSpeakers.Count * supportedSamplingFrequencies.Count * (int)(biquadCount) * UniFiBaseBiquad.CoefficientCount
                                     +  lowPassCount) << 2];
             uint dataLength = 0;
 
@@ -364,9 +364,9 @@ namespace ProcessorLib
                     bytesUsedForData = MEMORY_BLOCK_WRITE_SIZE;
 
                 // get the request values
-                System.Diagnostics.Debug.Assert(((bytesUsedForData != 0) ? 1 : 0) != 0, "bytes on this line must not be 0");
+                System.Diagnostics.Debug.Assert(bytesUsedForData != 0, "bytes on this line must not be 0");
                 uint blockCrc = StaticHelper.CalculateCrc32();
-                String ee = "";
+                String hex = "";
                 for (int j = 0; j < bytesUsedForData; j++)
                 {
                     byte d = data[i * MEMORY_BLOCK_WRITE_SIZE + j];
@@ -374,10 +374,10 @@ namespace ProcessorLib
                     // record. blockCrc covers only this block, for the device's per-block check.
                     crc = StaticHelper.CalculateCrc32(d, crc);
                     blockCrc = StaticHelper.CalculateCrc32(d, blockCrc);
-                    ee += d.ToString("X2");
+                    hex += d.ToString("X2");
                 }
                 blockCrc = StaticHelper.FlipCrc(blockCrc);
-                uploadCmds.Add(new CommandHelper(FormatHelper.Format("PRGB1{0:X8}{1:X4}{2}{3:X8}", currentAddr, bytesUsedForData, ee, blockCrc), null, FormatHelper.Format("Programming block {0}", (i + 1).ToString())));
+                uploadCmds.Add(new CommandHelper(FormatHelper.Format("PRGB1{0:X8}{1:X4}{2}{3:X8}", currentAddr, bytesUsedForData, hex, blockCrc), null, FormatHelper.Format("Programming block {0}", (i + 1).ToString())));
             }
 
             crc = StaticHelper.FlipCrc(crc);
@@ -503,8 +503,7 @@ namespace ProcessorLib
 
         public override void WriteXmlProfile(XmlWriter writer, Profile p)
         {
-            String n = p.Name;
-            writer.WriteAttributeString("nP", n);
+            writer.WriteAttributeString("nP", p.Name);
         }
 
         public override Frequency ReadXmlFrequency(XmlReader reader)
@@ -514,8 +513,7 @@ namespace ProcessorLib
 
         public override void WriteXmlFrequency(XmlWriter writer, Frequency p)
         {
-            uint n = p.Hertz;
-            writer.WriteAttributeString("F", XmlConvert.ToString(n));
+            writer.WriteAttributeString("F", XmlConvert.ToString(p.Hertz));
         }
 
         public override Speaker ReadXmlSpeaker(XmlReader reader)
@@ -525,8 +523,7 @@ namespace ProcessorLib
 
         public override void WriteXmlSpeaker(XmlWriter writer, Speaker p)
         {
-            String n = p.Name;
-            writer.WriteAttributeString("nS", n);
+            writer.WriteAttributeString("nS", p.Name);
         }
 
         public override SpeakerCombination ReadXmlSpeakerCombination(XmlReader reader)
@@ -536,8 +533,7 @@ namespace ProcessorLib
 
         public override void WriteXmlSpeakerCombination(XmlWriter writer, SpeakerCombination p)
         {
-            String n = p.Name;
-            writer.WriteAttributeString("nC", n);
+            writer.WriteAttributeString("nC", p.Name);
         }
 
         public override MeasurementInfo ReadXmlMeasurementInfo(XmlReader reader)

@@ -113,18 +113,18 @@ internal class pml_subs:base_profile    {
             for (uint i = 0; i < 5; i++)
             {
                 measurementList.Add(new base_measurement_info(this, BasicSpeaker.Subwoofer,
-                           BasicProfile.Config1, (uint)i));
+                           BasicProfile.Config1, i));
             }
 
             setupCommands = new List<Command>();
 
-            context = new base_measurmeent_context();
+            context = new base_measurement_context();
             return true;
         }
         
         
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser
+        public override bool getTargetCustomizationInfoFromUser
             (IWin32Window parent, 
             Dictionary<Profile, List<SpeakerCombination>> spkrList, 
             AutoDetector autoDetector,
@@ -172,7 +172,7 @@ internal class pml_subs:base_profile    {
             }
 
         }
-        public override void getAutoTargetCusomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo,Dictionary<Profile, double> refLevel)
+        public override void getAutoTargetCustomizationInfo(IWin32Window parent, Dictionary<Profile, List<SpeakerCombination>> spkrList, AutoDetector autoDetector, ref Dictionary<Profile, TargetCustomizationInfo> custInfo,Dictionary<Profile, double> refLevel)
         {
             if (spkrList.ContainsKey(BasicProfile.Config1) && spkrList.Count == 1)
             {
@@ -218,12 +218,12 @@ internal class pml_subs:base_profile    {
         public override List<Command> getUploadCommands
             (SystemEq eq, SpeakerConfiguration spkrConfig,
              MeasurementContext context){
-			// Called before any checksum is started, so it must stay ahead of the first kr.
-			Module1.ko();
+			// Called before any checksum is started, so it must stay ahead of the first StartChecksum.
+			Module1.InitChecksum();
             List<Command> cmds = new List<Command>();
 
             //setup start up first
-            uint crc = Module1.kr();
+            uint crc = Module1.StartChecksum();
             byte [] startupWords;
             //pre commands
             cmds.Add(new CommandHelper("PRGS11", "PRGS1?", "Erasing old coefficients..."));
@@ -246,7 +246,7 @@ internal class pml_subs:base_profile    {
                 20];
 
 
-            uint uniqIndex = 0;
+            uint offset = 0;
             foreach (Profile p in c.profiles) {
                 foreach (Frequency sampleF in sampleRates) {
                     foreach (Speaker spkr in sprs) {
@@ -264,11 +264,10 @@ internal class pml_subs:base_profile    {
                             in meq.biquads) {
                             uint[] bf = b.GetCoeffs();
                             foreach (uint coeff in bf) {
-                                uint flipped = coeff;
-                                // FillBytesLE returns the next write position, so uniqIndex
+                                // FillBytesLE returns the next write position, so offset
                                 // advances by four per coefficient.
-                                uniqIndex = FormatHelper.FillBytesLE
-                                    (allSubs, uniqIndex, flipped);
+                                offset = FormatHelper.FillBytesLE
+                                    (allSubs, offset, coeff);
                                 
                                 
                             }
@@ -289,8 +288,8 @@ internal class pml_subs:base_profile    {
             for (int i = 0; i < (allSubs.Length + (block_upload_row - 1))
                 / block_upload_row; i++)
             {
-                uint runningBlockCrc = Module1.kr();
-                int start = 0;
+                uint runningBlockCrc = Module1.StartChecksum();
+                int blockLength = 0;
 
                 // The header is subtracted back out, so this is the count of coefficient bytes not
                 // yet sent; it stays positive for every block because the loop bound rounds up.
@@ -298,34 +297,34 @@ internal class pml_subs:base_profile    {
 
                 if (amountLeft >= block_upload_row)
                 {
-                    start = block_upload_row;
+                    blockLength = block_upload_row;
                 }
                 else
                 {
                     // Only reached when fewer than a full row remain, so the modulo leaves the
-                    // value unchanged; start is the byte count of this block, not an offset.
-                    start = amountLeft % block_upload_row;
+                    // value unchanged: what remains is the length of this block.
+                    blockLength = amountLeft % block_upload_row;
 
                 }
-                Debug.Assert(start != 0, "bytes on this line must not be 0");
+                Debug.Assert(blockLength != 0, "bytes on this line must not be 0");
 
                 string toSend = "";
-                for (int j = 0; j < start; j++)
+                for (int j = 0; j < blockLength; j++)
                 {
                     byte b = allSubs[j + i * block_upload_row];
                     // Every payload byte feeds both the whole-file checksum and this block's
                     // checksum, in the same order as they are sent.
-                    crc = Module1.kq(b, crc);
-                    runningBlockCrc = Module1.kq(b, runningBlockCrc);
+                    crc = Module1.UpdateChecksum(b, crc);
+                    runningBlockCrc = Module1.UpdateChecksum(b, runningBlockCrc);
                     toSend += b.ToString("X2");
                 }
-                // Each block's checksum covers only that block's bytes, finished with kp before
-                // being appended to the command.
-                runningBlockCrc = Module1.kp(runningBlockCrc);
+                // Each block's checksum covers only that block's bytes, finished with FinishChecksum
+                // before being appended to the command.
+                runningBlockCrc = Module1.FinishChecksum(runningBlockCrc);
                 // The block address is the byte offset past the 12-byte header, and the length is
                 // written as four hex digits, which limits one block to 0xFFFF bytes.
                 cmds.Add(new CommandHelper(FormatHelper.Format("PRGB1{0:X8}{1:X4}{2}{3:X8}",
-                    (uint)header + i*block_upload_row, start, toSend, runningBlockCrc),
+                    (uint)header + i*block_upload_row, blockLength, toSend, runningBlockCrc),
                                    null, 
                                     FormatHelper.Format
                                         ("Programming block {0}",
@@ -334,16 +333,15 @@ internal class pml_subs:base_profile    {
             }
             // The file checksum is finished only after every block has been fed, so it must stay
             // after the block loop.
-            crc = Module1.kp(crc);
-            object [] qq = new object[]{fileUploadLength, crc};
+            crc = Module1.FinishChecksum(crc);
             cmds.Add(new CommandHelper(FormatHelper.Format("PRGF11{0:X8}{1:X8}",
-                qq),
+                fileUploadLength, crc),
                                    null,
                                     "Setting startup information..."));
             //append the commmand to the uploads
-            uint h2 = Module1.kr(); 
+            uint headerCrc = Module1.StartChecksum(); 
 
-            string fromHex2 = "";
+            string headerHex = "";
             // Header layout: finished file checksum little-endian, then file length little-endian,
             // then the value 2 in the next byte and three zero bytes, twelve bytes in all.
             startupWords = new byte[]{(byte)crc, 
@@ -356,10 +354,10 @@ internal class pml_subs:base_profile    {
                 (byte)( fileUploadLength >> 24),
                 (byte)0x02, 0,0,0};
             for (int i = 0; i < startupWords.Length; i++) {
-                h2 = Module1.kq(startupWords[i], h2);
-                fromHex2 += startupWords[i].ToString("X2");
+                headerCrc = Module1.UpdateChecksum(startupWords[i], headerCrc);
+                headerHex += startupWords[i].ToString("X2");
             }
-            h2 = Module1.kp(h2);
+            headerCrc = Module1.FinishChecksum(headerCrc);
             // The header block is inserted at address 0 straight after the erase command, ahead of
             // the payload blocks, but it can only be built once the file checksum over all payload
             // bytes is known.
@@ -367,7 +365,7 @@ internal class pml_subs:base_profile    {
                 (erasePos,
                 new CommandHelper(FormatHelper.Format
                         ("PRGB1{0:X8}{1:X4}{2}{3:X8}",
-                            0,12,fromHex2,h2),null ,null));
+                            0,header,headerHex,headerCrc),null ,null));
             return cmds;
         }
         
@@ -376,7 +374,7 @@ internal class pml_subs:base_profile    {
         {
             return null;
         }
-        public override ProcessorFirmware GetFirmwareReprogramer()
+        public override ProcessorFirmware GetFirmwareReprogrammer()
         {
             return new pml_subs_processor_firmware(Model, 
                                                    product_code, package_version,

@@ -93,13 +93,13 @@ namespace ProcessorLib
             }
 
             setupCommands = new List<Command>();
-            context = new base_measurmeent_context();
+            context = new base_measurement_context();
 
             return true;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getTargetCusomizationInfoFromUser(
+        public override bool getTargetCustomizationInfoFromUser(
             IWin32Window parent,
             Dictionary<Profile, List<SpeakerCombination>> spkrList,
             AutoDetector autoDetector,
@@ -149,7 +149,7 @@ namespace ProcessorLib
             }
         }
 
-        public override void getAutoTargetCusomizationInfo(
+        public override void getAutoTargetCustomizationInfo(
             IWin32Window parent,
             Dictionary<Profile, List<SpeakerCombination>> spkrList, 
             AutoDetector autoDetector, 
