@@ -10,12 +10,12 @@ namespace PriveRel
         /// Maps each valid woofer crossover frequency to its "Hz" label; filled once by the static
         /// constructor and only ever holds values from GetValidCrossoverRangeWoofer.
         /// </summary>
-        public static readonly StringStrings crossoverStringsWoofer;
-        public static readonly ENUMORDER hpOrder;
+        public static readonly GenericCrossoverList crossoverStringsWoofer;
+        public static readonly GenericSubOrderList hpOrder;
         static EvsaVioStaticHelpers()
         {
-            crossoverStringsWoofer = new StringStrings();
-            hpOrder = new ENUMORDER();
+            crossoverStringsWoofer = new GenericCrossoverList();
+            hpOrder = new GenericSubOrderList();
 
             // Labels follow the valid range, so changing that list changes the offered choices
             // here without further edits.

@@ -32,7 +32,7 @@ namespace ProcessorLib
         private class SubComboInfo
         {
 
-            public SubComboInfo(Label mainlabel, Label hplabel, Label minEqLabel, NumericUpDown hpOrderFreq, ComboBox hpOrderCombo, NumericUpDown minEqFreq, HpStrings hpStrings)
+            public SubComboInfo(Label mainlabel, Label hplabel, Label minEqLabel, NumericUpDown hpOrderFreq, ComboBox hpOrderCombo, NumericUpDown minEqFreq, GenericSubOrderList hpStrings)
             {
                 this.mainlabel = mainlabel;
                 this.hplabel = hplabel;
@@ -49,7 +49,7 @@ namespace ProcessorLib
             public NumericUpDown hpOrderFreq;
             public ComboBox hpOrderCombo;
             public NumericUpDown minEqFreq;
-            public HpStrings hpStrings;
+            public GenericSubOrderList hpStrings;
         }
 
 

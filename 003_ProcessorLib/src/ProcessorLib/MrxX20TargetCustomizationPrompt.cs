@@ -13,12 +13,12 @@ namespace ProcessorLib
         /// </summary>
         private X20ModelType type;
         private bool updatingControls;
-        private readonly CrossoverStringList crossoverStrings;
-        private readonly CrossoverStringList crossoverStringsFronts;
-        private readonly CrossoverStringList crossoverStringsExtended;
-        private readonly CrossoverStringList crossoverStringsFrontsExtended;
-        private readonly SubHpOrderList hpOrderSub;
-        private readonly SpkrHpOrderList hpOrderSpkr;
+        private readonly GenericCrossoverList crossoverStrings;
+        private readonly GenericCrossoverList crossoverStringsFronts;
+        private readonly GenericCrossoverList crossoverStringsExtended;
+        private readonly GenericCrossoverList crossoverStringsFrontsExtended;
+        private readonly GenericSubOrderList hpOrderSub;
+        private readonly GenericSpkrOrderList hpOrderSpkr;
         private Profile curProfileView;
         /// <summary>
         /// The subwoofer fields are kept per profile, so each of the four listening profiles can
@@ -388,10 +388,10 @@ namespace ProcessorLib
             crossoverStringsFronts = MakeCrossoverStrings(GetMrxX20ValidCrossoverRange(type, soundbar));
             crossoverStringsExtended = MakeCrossoverStrings(GetMrxX20ExtendedCrossoverRange(soundbar));
             crossoverStringsFrontsExtended = MakeCrossoverStrings(GetMrxX20ExtendedCrossoverRange(soundbar));
-            hpOrderSub = new SubHpOrderList();
+            hpOrderSub = new GenericSubOrderList();
             for (SubInfo.ORDER o = SubInfo.ORDER.AUTO; o < SubInfo.ORDER.LAST; o++)
                 hpOrderSub.Add(o, o == SubInfo.ORDER.AUTO ? "Auto" : o == SubInfo.ORDER.FLAT ? "Flat" : OrderName((int)o - 1));
-            hpOrderSpkr = new SpkrHpOrderList();
+            hpOrderSpkr = new GenericSpkrOrderList();
             for (SpkrInfo.ORDER o = SpkrInfo.ORDER.AUTO; o < SpkrInfo.ORDER.LAST; o++)
                 hpOrderSpkr.Add(o, o == SpkrInfo.ORDER.AUTO ? "Auto" : OrderName((int)o));
             spkrInfo = new Dictionary<Profile, Dictionary<SpeakerCombination, SpkrComboInfo>>();
@@ -438,9 +438,9 @@ namespace ProcessorLib
             updateControls_impl(true);
         }
 
-        private static CrossoverStringList MakeCrossoverStrings(List<uint> values)
+        private static GenericCrossoverList MakeCrossoverStrings(List<uint> values)
         {
-            CrossoverStringList list = new CrossoverStringList();
+            GenericCrossoverList list = new GenericCrossoverList();
             foreach (uint v in values)
                 list.Add(v, v + " Hz");
             return list;
@@ -485,7 +485,7 @@ namespace ProcessorLib
                             {
                                 object entry = info.FindByValue(ci[kv.Key].hpOrder);
                                 if (entry != null)
-                                    info.order.SelectedIndex = ((SpkrHpOrderList.Entry)entry).index;
+                                    info.order.SelectedIndex = ((GenericSpkrOrderList.Entry)entry).index;
                                 info.order.Enabled = orderEnable;
                             }
                         }

@@ -5,17 +5,17 @@ namespace ProcessorLib {
 	// a drop-down list of optional speakers to set
 	// an associated check box to indicate whether we are setting the optional speakers
 	internal class SpkrComboInfo {
-		public ValueStringDrop dropData;
+		public GenericCrossoverList dropData;
 		public ValueType defaultDropData;
 
-		public ValueStringDrop dropDataExtended;
+		public GenericCrossoverList dropDataExtended;
 		public ValueType defaultDropDataExtended;
 
 		public ComboBox combo;
 		public CheckBox check;
 		public bool isFullRange;
 
-		public ValueStringDrop DropData {
+		public GenericCrossoverList DropData {
 			get {
 				if (isFullRange) {
 					return dropDataExtended;
@@ -47,7 +47,7 @@ namespace ProcessorLib {
 				}
 			}
 			if (idx == -1) {
-				idx = ((ValueStringDrop.Entry)this.Default).index;
+				idx = ((GenericCrossoverList.Entry)this.Default).index;
 			}
 			combo.SelectedIndex = idx;
 		}
