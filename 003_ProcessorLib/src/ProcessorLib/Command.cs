@@ -16,12 +16,7 @@ namespace ProcessorLib
             FAIL = 0,
             RETRY,
             RESEND,
-            OK,
-            // The names another version used for the same results.
-            Error = FAIL,
-            Okay = OK,
-            QUERY_OK = OK,
-            QUERY_BAD = RETRY
+            OK
         }
         public abstract string setter();
         public abstract string getter();

@@ -132,9 +132,9 @@ namespace ProcessorLib
                 // error.
                 if (!response.Equals(this.expectedResult))
                 {
-                    return Command.Result.Error;
+                    return Command.Result.FAIL;
                 }
-                return Command.Result.Okay;
+                return Command.Result.OK;
             }
         }
 

@@ -15,7 +15,7 @@ namespace ProcessorLib
         override public Result isRespOk(String response)
         {
             // Only an exact, case-sensitive echo of the set command counts as OK.
-            Result result = @set.Equals(response) ? Result.QUERY_OK : Result.QUERY_BAD;
+            Result result = @set.Equals(response) ? Result.OK : Result.RETRY;
             // Blocks the caller on both outcomes, so repeated commands stay paced.
             Thread.Sleep(delay);
             return result;
