@@ -30,7 +30,7 @@ namespace MrxX10
         /// </summary>
         public void check(BACK_AMP_SELECTION backAmp)
         {
-            if ((!this.surrounds || backAmp != BACK_AMP_SELECTION.FromProcessor))
+            if ((!this.surrounds || backAmp != BACK_AMP_SELECTION.MainBack))
             {
                 this.backs = false;
             }
@@ -78,7 +78,7 @@ namespace MrxX10
             this.pf1 = new MrxX10ProfileMeasInfo(disableBacks);
             this.pf2 = new MrxX10ProfileMeasInfo(disableBacks);
             this.pf2SameAs1 = true;
-            this.backAmpSelection = BACK_AMP_SELECTION.FromProcessor;
+            this.backAmpSelection = BACK_AMP_SELECTION.MainBack;
             this.type = type;
         }
     }

@@ -6,10 +6,6 @@ namespace MrxX10
         MainBack = 0,
         Zone2 = 1,
         MainFrontBiAMP = 2,
-        FromProcessor = MainBack,
-        MAIN_BACK = MainBack,
-        COMBINED = MainBack,
-        SPEAKER = MainFrontBiAMP,
     }
 
     /// <summary>The X10 models, and two of another version.</summary>

@@ -204,10 +204,10 @@ namespace MrxX10
             int depth = reader.Depth;
             rslt = new MrxX10MeasurementContext();
             backAmpSelection = (BACK_AMP_SELECTION)ProcessorHelpers.ReadIntAttribute(reader, "BackAmpSelection");
-            // Only values from COMBINED through SPEAKER are accepted; anything else in the file
+            // Only values from MainBack through MainFrontBiAMP are accepted; anything else in the file
             // stops the load with an ArgumentException rather than keeping an unknown selection.
-            if (backAmpSelection >= BACK_AMP_SELECTION.COMBINED &&
-            backAmpSelection <= BACK_AMP_SELECTION.SPEAKER)
+            if (backAmpSelection >= BACK_AMP_SELECTION.MainBack &&
+            backAmpSelection <= BACK_AMP_SELECTION.MainFrontBiAMP)
             {
                 rslt.BackAmpSelection = backAmpSelection;
             }

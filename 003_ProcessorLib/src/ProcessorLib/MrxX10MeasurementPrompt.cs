@@ -925,7 +925,7 @@ namespace ProcessorLib
 			this.pf2SubwooferEnable.Enabled = !this.info.pf2SameAs1;
 			this.pf2PositionCount.Enabled = !this.info.pf2SameAs1;
 			MrxX10.MrxX10MeasInfo mrxX10MeasInfo = this.info;
-			if (mrxX10MeasInfo.pf2.surrounds && mrxX10MeasInfo.backAmpSelection == MrxX10.BACK_AMP_SELECTION.MAIN_BACK)
+			if (mrxX10MeasInfo.pf2.surrounds && mrxX10MeasInfo.backAmpSelection == MrxX10.BACK_AMP_SELECTION.MainBack)
 			{
 				this.pf2BacksEnable.Enabled = !mrxX10MeasInfo.pf2SameAs1;
 			}
@@ -936,7 +936,7 @@ namespace ProcessorLib
 			MrxX10.MrxX10MeasInfo mrxX10MeasInfo2 = this.info;
 			// Backs can only be enabled when surrounds are on and the back amp drives the main
 			// backs. Profile 2 also locks its checkbox while it mirrors profile 1.
-			this.pf1BacksEnable.Enabled = (mrxX10MeasInfo2.pf1.surrounds && mrxX10MeasInfo2.backAmpSelection == MrxX10.BACK_AMP_SELECTION.MAIN_BACK);
+			this.pf1BacksEnable.Enabled = (mrxX10MeasInfo2.pf1.surrounds && mrxX10MeasInfo2.backAmpSelection == MrxX10.BACK_AMP_SELECTION.MainBack);
 			this.pf1BackLeft.Visible = this.pf1BacksEnable.Checked;
 			this.pf1BackRight.Visible = this.pf1BacksEnable.Checked;
 			// With backs on, the surrounds are drawn in the side positions of the seven-speaker
