@@ -97,9 +97,16 @@ namespace Tests
             Processor mrx = Processor.Lookup("MRX 520");
             Detector detector = new Detector();
             Dictionary<Profile, TargetCustomizationInfo> custInfo = null;
+            Exception error = null;
+            decimal gain = 0;
             WhenDialogShows("MrxX20TargetCustomizationPrompt", f =>
             {
                 Pick((ComboBox)Find(f, "pf1CenterCrossover"), "90 Hz");
+                // An emptied room-gain box (its text box, as typing does) keeps its last value.
+                NumericUpDown roomGain = (NumericUpDown)Find(f, "pf1RoomGain");
+                gain = roomGain.Value;
+                roomGain.Controls.OfType<TextBox>().First().Text = "";
+                try { f.ValidateChildren(); } catch (Exception ex) { error = ex; }
                 ((Button)Find(f, "okBtn")).PerformClick();
             });
             Assert.True(mrx.getTargetCustomizationInfoFromUser(null, SpeakerLists(mrx), detector, ref custInfo,
@@ -107,6 +114,8 @@ namespace Tests
             Assert.Equal(4, custInfo.Count);
             Assert.Equal(90u, custInfo[BasicProfile.Config1].get_Crossover(BasicSpeakerCombination.Center));
             Assert.Equal(120u, custInfo[BasicProfile.Config2].get_Crossover(BasicSpeakerCombination.Center));
+            Assert.Null(error);
+            Assert.Equal((double)gain, custInfo[BasicProfile.Config1].RoomGain);
             Assert.True(detector.curves > 0);
         }
 

@@ -293,9 +293,7 @@ namespace ProcessorLib
         {
             if (!updatingControls)
             {
-                // uint.Parse throws on empty, negative or non-numeric text, so the control has to
-                // keep its text a valid whole number.
-                uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderFreq.Text);
+                uint frequency = (uint)subInfo[curProfileView][GetSubwoofers2(curProfileView)].hpOrderFreq.Value;
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
                 if (si.HpFreq != frequency)
                 {
@@ -312,7 +310,7 @@ namespace ProcessorLib
         {
             if (!updatingControls)
             {
-                uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Text);
+                uint frequency = (uint)subInfo[curProfileView][GetSubwoofers2(curProfileView)].minEqFreq.Value;
                 SubInfo si = custInfo[curProfileView].get_SubInfo(GetSubwoofers2(curProfileView));
                 if (si.MinSubEqFreq != frequency)
                 {
@@ -335,9 +333,8 @@ namespace ProcessorLib
         {
             if (!updatingControls)
             {
-                // double.Parse uses the current culture, so the decimal separator follows the
-                // user's locale.
-                double newValue = double.Parse(roomGain[curProfileView].Text);
+                // The box's Value, not its text: an emptied box keeps its last value.
+                double newValue = (double)roomGain[curProfileView].Value;
                 if (custInfo[curProfileView].RoomGain != newValue)
                 {
                     custInfo[curProfileView].RoomGain = newValue;
@@ -353,7 +350,7 @@ namespace ProcessorLib
             {
                 // Unlike room gain, this is stored and refreshed on every validation, even when
                 // the value has not changed.
-                custInfo[curProfileView].MaxEqFs = uint.Parse(maximumEqFrequency[curProfileView].Text);
+                custInfo[curProfileView].MaxEqFs = (uint)maximumEqFrequency[curProfileView].Value;
                 updateControls();
             }
         }

@@ -657,11 +657,9 @@ namespace ProcessorLib
             {
                 return;
             }
-            // uint.Parse throws on empty, negative or non-numeric text, so the box's text must
-            // hold a plain unsigned number when validation fires.
-            uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].hpOrderFreq.Text);
+            uint frequency = (uint)subInfo[curProfileView][GetSubwoofers1(curProfileView)].hpOrderFreq.Value;
             SubInfo currentInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
-            // The value is stored, and the controls refreshed, only when the parsed frequency
+            // The value is stored, and the controls refreshed, only when the box's frequency
             // differs from the stored one.
             if (currentInfo.HpFreq != frequency)
             {
@@ -679,9 +677,8 @@ namespace ProcessorLib
             {
                 return;
             }
-            // The same parsing rule applies here, and the value is compared with MinSubEqFreq
-            // before storing.
-            uint frequency = uint.Parse(subInfo[curProfileView][GetSubwoofers1(curProfileView)].minEqFreq.Text);
+            // The value is compared with MinSubEqFreq before storing.
+            uint frequency = (uint)subInfo[curProfileView][GetSubwoofers1(curProfileView)].minEqFreq.Value;
             SubInfo currentInfo = custInfo[curProfileView].get_SubInfo(GetSubwoofers1(curProfileView));
             if (currentInfo.MinSubEqFreq != frequency)
             {
