@@ -116,6 +116,7 @@ namespace Tests
             Assert.Equal(120u, custInfo[BasicProfile.Config2].get_Crossover(BasicSpeakerCombination.Center));
             Assert.Null(error);
             Assert.Equal((double)gain, custInfo[BasicProfile.Config1].RoomGain);
+            Assert.Equal(20u, custInfo[BasicProfile.Config1].get_SubInfo(BasicSpeakerCombination.Subwoofer).HpFreq);
             Assert.True(detector.curves > 0);
         }
 

@@ -216,12 +216,12 @@ namespace ProcessorLib
                 // For example, a crossover of 80 gives a maximum of 80, and a crossover of 12
                 // gives 20. This branch only runs when the crossover is nonzero.
                 uint val = Math.Max(20u, targetCustomizationInfo.get_Crossover(subs));
-                // The Maximum is set before the stored frequencies are written into Text, so each
+                // The Maximum is set before the stored frequencies are written into Value, so each
                 // value is limited by this profile's crossover and not by the previous one.
                 subComboInfo.hpOrderFreq.Maximum = val;
                 subComboInfo.minEqFreq.Maximum = val;
-                subComboInfo.hpOrderFreq.Text = targetCustomizationInfo.get_SubInfo(subs).HpFreq.ToString();
-                subComboInfo.minEqFreq.Text = targetCustomizationInfo.get_SubInfo(subs).MinSubEqFreq.ToString();
+                subComboInfo.hpOrderFreq.Value = Math.Max(subComboInfo.hpOrderFreq.Minimum, Math.Min(val, targetCustomizationInfo.get_SubInfo(subs).HpFreq));
+                subComboInfo.minEqFreq.Value = Math.Max(subComboInfo.minEqFreq.Minimum, Math.Min(val, targetCustomizationInfo.get_SubInfo(subs).MinSubEqFreq));
             }
             else
             {
